@@ -1,0 +1,2 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;
+namespace BradaNo.SwapDrop.Web.Contracts { [Serializable] public class FriendRequestData { public enum RequestStates { Sent, Seen, Granted, Available, Consumed };public enum RequestTypes {Powerup, Lives}  public RequestStates state = RequestStates.Sent;public string facebookId = string.Empty; public int requestId = -1; public int itemId =-1; public DateTime date = DateTime.UtcNow; public RequestTypes requestType; } }

@@ -1,0 +1,2 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;
+namespace BradaNo.SwapDrop.Web.Contracts {  public class PokerTableResponse : DtoBase {  public int TableId;  public DateTime ResetDate; public string Name; public int? lastWinner; public int CreatorUserId;  public int Age; public DateTime CreatedDate;  public bool IsPublic; public IEnumerable<PokerTableUserResponse> Users; } }

@@ -1,0 +1,2 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;
+namespace BradaNo.SwapDrop.Web.Contracts {  public class PokerTableUserResponse : DtoBase { public int UserId; public int HighScore; public string FacebookId; public DateTime? LastPlayedDate;  public string PowerupsUsed;  public int NumWins; public string Alias; public int? LastHighScore; public string LastPowerupsUsed; public bool NudgedOnThisTable;public int Level; } }

@@ -1,0 +1,2 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;
+namespace BradaNo.SwapDrop.Web.Contracts { public class SavePokerTableResponse:DtoBase { public int TableId; public DateTime ResetDate; public IEnumerable<SavePokerTableUserResponse> Users; } public class SavePokerTableUserResponse:DtoBase { public int UserId; public int HighScore; public string FacebookId; public string PowerupsUsed; } }

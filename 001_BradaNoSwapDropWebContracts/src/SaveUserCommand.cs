@@ -1,0 +1,2 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;
+namespace BradaNo.SwapDrop.Web.Contracts { public class SaveUserCommand : DtoBase { public const string GAME_VERSION = "SAGA_MODE_2.1"; public int Id;public int HighScore;public int NumberOfCoins;public string PowerupsUsed;public int Level;public int Progression;public string Language;public int ChallengeTier;public string DoneChallengesAtCurrentTier;public int CoinsBought;public int CoinsSpent;public int Lives; public string Version; } }

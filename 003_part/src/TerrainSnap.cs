@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TerrainSnap : SnapObject
+{
+	public NormalType normalMethod = NormalType.Raycast;
+
+	public enum NormalType
+	{
+		InterpolateFromTerrain,
+		Raycast
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary>
+///  Called when the board is built
+/// </summary>
+public delegate void BoardBuiltEventType();

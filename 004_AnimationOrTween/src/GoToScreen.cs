@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GoToScreen : MonoBehaviour
+{
+	public GameScreenType goToScreen;
+	
+	void OnClick()
+	{
+		ScreenManager.GoToScreen(goToScreen, true);
+	}
+}

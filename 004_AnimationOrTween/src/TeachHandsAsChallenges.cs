@@ -1,0 +1,10 @@
+using UnityEngine;
+using HandTracker;
+
+/// <summary>
+/// Has no behaviour of its own beyond the Scenario base class.
+/// </summary>
+public class TeachHandsAsChallenges : Scenario
+{
+
+}

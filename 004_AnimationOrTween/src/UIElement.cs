@@ -1,0 +1,20 @@
+/* UIElement.cs
+*  This file declares the UIElement enum that is used for defining the type of a UI element.
+*/
+
+public enum UIElement
+{
+	/// <summary>
+	/// InputBlocker is zero, so it is the default element.
+	/// </summary>
+	InputBlocker,
+	LoadingScreen,
+	NavBar,
+	CompactHeader,
+	ExpandedHeader,
+	BuyChipsButton,
+	SuperLoadingScreen,
+	InputBlockerDark,
+	SuperInputBlockerDark,
+	AdInputBlockerDark
+}
