@@ -121,7 +121,13 @@ namespace BradaNo.SwapDrop.Web.Contracts { public static class NotificationParse
 		FriendRequestCheatNote,
 		SendSelfDebugCheatNote,
 		ForceTableToExpireCheatNote,
-		ForceTableToBePublicCheatNote
+		ForceTableToBePublicCheatNote,
+		// Named by the client's note lists only; ParseNote returns none of these.
+		RandomTableInvite,
+		TableInviteAccepted,
+		UnknownUserNudged,
+		UserBet,
+		CurrentServerTime
 	}
 	
 	/// <summary>
@@ -153,6 +159,8 @@ namespace BradaNo.SwapDrop.Web.Contracts { public static class NotificationParse
 			return NotificationTypes.TableInvitation;
 		case "user_nudged": 
 			return NotificationTypes.UserNudged;
+		case "table_about_to_die":
+			return NotificationTypes.TableAboutToDie;
 		case "friend_request":
 			return NotificationTypes.FriendRequest;
 		case "grant_friend_request":

@@ -4,7 +4,8 @@ public enum CardClearIntensityTypes
     Low,
     Medium,
     High,
-    VeryHigh
+    VeryHigh,
+    HOTHAND
 }
 
 public enum CardClearSwipeDirections
@@ -42,6 +43,11 @@ public enum CardFlags
     ScenarioDisabled = 0x0040,
 
     Static = 0x0080,
+
+    /// <summary>
+    /// Outside the low seven bits, like Static, so RemoveFromBoard keeps it.
+    /// </summary>
+    IgnoreSolver = 0x0100,
 
     /// <summary>
     /// Covers every flag except Static.

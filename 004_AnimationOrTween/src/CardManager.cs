@@ -14,7 +14,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using BradaNo.BradaNoServerEnums;
 
 public class CardManager : MonoBehaviour
 {
@@ -327,7 +326,7 @@ public class CardManager : MonoBehaviour
     {
         // Layout-placed keys skip the queue and the maxKeys cap, but they still count toward
         // spawnedKeys.
-        if ((KeyDeck.Count > 0) && (data.Type == CardType.SpecialCard) && (data.CardValue == (int)SpecialCardID.Key))
+        if ((KeyDeck.Count > 0) && (data.Type == CardType.SpecialCard) && (data.CardValue == (int)SpecialCardValues.Key))
         {
             Card key = KeyDeck[0];
             KeyDeck.RemoveAt(0);
@@ -394,7 +393,7 @@ public class CardManager : MonoBehaviour
         }
 
         // DECK
-        int numActivePowerups = ActiveCards.Count(card => (card.Type == CardType.SpecialCard) && (card.CardValue != (int)SpecialCardID.Brick));
+        int numActivePowerups = ActiveCards.Count(card => (card.Type == CardType.SpecialCard) && (card.CardValue != (int)SpecialCardValues.Brick));
         bool shouldGetPowerup = (SpecialDeck.Count > 0) && (numActivePowerups < ScenarioManager.GameplaySettings.Cards.MaxPickupsOnBoard);
 
         // First check if it should be a powerup card

@@ -1,6 +1,11 @@
 using UnityEngine;
  
 public class CharacterPopup : ScalingPopup {
+	/// <summary>
+	/// Quote indices of the characters, in this order; callers pick from ranges of them.
+	/// </summary>
+	public enum Character { HAL, BOB, TONY, JILL, OLINA, BOTH }
+
 	public UISprite icon;
 	public UILabel description;
 	public float activeTimeInSec; 
@@ -72,6 +77,11 @@ public class CharacterPopup : ScalingPopup {
 	public static void Activate(int qouteIndex)
 	{
 		instance.ActivateInternal(qouteIndex);
+	}
+
+	public static void Activate(Character character)
+	{
+		Activate((int)character);
 	}
 	
 	public static void ActivateRandom()

@@ -331,7 +331,7 @@ public class CheatManager : MonoBehaviour
 				{
 					// Only a sent request to the chosen friend for the same item is force-granted
 					// by the follow-up cheat command.
-					FriendRequestData friendRequestData = response.requests.FirstOrDefault((FriendRequestData r) => r.requestType == FriendRequestData.RequestTypes.Sent && r.facebookId == selectedFriend && r.itemId == 14);
+					FriendRequestData friendRequestData = response.requests.FirstOrDefault((FriendRequestData r) => r.state == FriendRequestData.RequestStates.Sent && r.facebookId == selectedFriend && r.itemId == 14);
 					if (friendRequestData != null)
 					{
 						DebugCheatCommand grantCommand = new DebugCheatCommand

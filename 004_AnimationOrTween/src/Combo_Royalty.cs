@@ -33,7 +33,7 @@ public class Combo_Royalty : ComboWatcher
 	protected override void CheckForCombo(MatchBase match)
 	{
 		// pair's prevent combo...
-		if (match.Type == MatchType.Pair || match.Type == MatchType.NONE)
+		if (match.Type == MatchType.Pair || match.Type == MatchType.None)
 		{
 			return;
 		}
@@ -44,7 +44,7 @@ public class Combo_Royalty : ComboWatcher
 			if (card.Type == CardType.PowerupCard 
 			    || card.Type == CardType.SpecialCard 
 			    || card.Type == CardType.WildCard
-			    || card.Type == CardType.NONE)
+			    || card.Type == CardType.None)
 			{
 				return;
 			}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Plays one pooled star explosion at a world position and finishes when its particle system stops

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Attaches a pooled flame to a card until the manager ends it; Update never reports Done by

@@ -412,7 +412,7 @@ public sealed class GameManager : MonoBehaviour
 		UserData.UserDataLoadFailure -= UserDataRetrievalFailureHandler;
 		
 		MessagePopup.Buttons buttons = MessagePopup.Buttons.Confirm | MessagePopup.Buttons.Cancel;
-		MessagePopup.Activate(Localization.Get("288"), Localization.Get("350"), buttons, RepromptLoginCB, Localization.Get("348"), Localization.Get("349"));
+		MessagePopup.Activate(Localization.Get("288"), Localization.Get("350"), (uint)buttons, RepromptLoginCB, Localization.Get("348"), Localization.Get("349"));
 	}
 	
 	private static void RepromptLoginCB(MessagePopup.Responses response)

@@ -956,7 +956,7 @@ public sealed class GameplayScreen : GameScreen
 			shouldPowerupsUpdate = true;
 			GameManager.TimeManager.PauseGame(false);
 			
-			if (decision == KeepPlayingPopup.UserDecision.OUT_OF_CHIPS)
+			if (decision == KeepPlayingPopup.UserDecision.Finished)
 			{
 				StartPostGamePowerups();
 			}

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Pooled particle burst whose material is chosen by name; every name shares one prefab and one

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Plays a hammer sprite animation once at a given spot and finishes when the animation stops.

@@ -130,6 +130,6 @@ public class HotSuit : Powerup
     private void ApplyHotSuitEffect(Card card)
     {
         // Permanent bonus: a card at 3 becomes 5, and stays so after this power-up ends.
-        card.PermanentMultiplier = card.PermanentMultiplier + 2;
+        card.PermanentMultiplier = (short)(card.PermanentMultiplier + 2);
     }
 }

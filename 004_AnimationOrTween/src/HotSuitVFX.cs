@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Sends a meteor at each affected card, applies the effect on impact, then leaves a smoulder on

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Stays active until OnHotterHandIntroComplete is called; Start resets the flag for each run.

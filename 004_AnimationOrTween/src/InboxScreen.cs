@@ -220,10 +220,10 @@ public class InboxScreen : GameScreen
         FriendRequestData request = UserData.GetReceivedFriendRequest(facebookId, requestId, requestType, itemId);
         
         // Make sure a request was found and that it's new (to prevent multiple messages from the same character)
-        if (request.state == FriendRequestData.RequestStates.New && UserData.FacebookData != null)
+        if (request.state == FriendRequestData.RequestStates.Sent && UserData.FacebookData != null)
         {
             // Set to read, so it doesn't get queued up again and update the server otherwise the inbox won't count correctly
-            request.state = FriendRequestData.RequestStates.ReadButNotGrabbed;
+            request.state = FriendRequestData.RequestStates.Seen;
             UserData.SaveUserData(true);
 
             UpdateFriendRequestCommand command = new UpdateFriendRequestCommand();
@@ -248,16 +248,16 @@ public class InboxScreen : GameScreen
         FriendRequestData request = UserData.GetSentFriendRequest(facebookId, requestId, FriendRequestData.RequestTypes.Lives, requestId);
         
         // Make sure a request was found and that it's new (to prevent multiple messages from the same character)
-        if (request.state == FriendRequestData.RequestStates.New || request.state == FriendRequestData.RequestStates.ReadButNotGrabbed)
+        if (request.state == FriendRequestData.RequestStates.Sent || request.state == FriendRequestData.RequestStates.Seen)
         {       
             if (requestType == FriendRequestData.RequestTypes.Powerup)
             {
-                request.state = FriendRequestData.RequestStates.ReadAndGrabbed;
+                request.state = FriendRequestData.RequestStates.Available;
             }
             else if (requestType == FriendRequestData.RequestTypes.Lives)
             {
                 ProgressionManager.AddMoreLives(ProgressionManager.RequestLivesAmount);
-                request.state = FriendRequestData.RequestStates.GrantReadAndGrabbed;
+                request.state = FriendRequestData.RequestStates.Consumed;
             }
 
             UserData.SaveUserData(true);
@@ -335,10 +335,10 @@ public class InboxScreen : GameScreen
         switch (type)
         {
 
-            case NotificationParser.NotificationTypes.TABLE_END:
+            case NotificationParser.NotificationTypes.TableEndNote:
                 Debug.Log("InboxScreen::InitializeNote -Table end note received");
                 break;
-            case NotificationParser.NotificationTypes.TABLE_RESULTS:
+            case NotificationParser.NotificationTypes.TableResultsNote:
                 if(NotificationParser.ParseTableResultsNote(tokens,
                     out tableId, out age,
                     out tier, out place,
@@ -353,7 +353,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.TABLE_REMINDER:
+            case NotificationParser.NotificationTypes.TableReminder:
                 if(NotificationParser.ParseTableReminderNote(tokens, out tableId, out age))
                 {
                     // We might have since joined another table
@@ -379,7 +379,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.DEBUGGING:
+            case NotificationParser.NotificationTypes.DebuggingNote:
                 string notificationText;
                 if(NotificationParser.ParseDebuggingNote(tokens, out notificationText))
                 {
@@ -391,7 +391,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.TABLE_INVITATION:
+            case NotificationParser.NotificationTypes.TableInvitation:
                 if(NotificationParser.ParseTableInvitationNote(tokens, out tableId, out facebookId))
                 {
                     // We might have since left this table
@@ -417,7 +417,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.USER_SCORE_WAS_BEAT:
+            case NotificationParser.NotificationTypes.UserScoreWasBeat:
                 if (NotificationParser.ParseUserScoreWasBeatNote(tokens, out tableId, out facebookId, out place))
                 {
                     // The table may have been removed since this notification was sent
@@ -441,7 +441,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.USER_NUDGED:
+            case NotificationParser.NotificationTypes.UserNudged:
                 if (NotificationParser.ParseUserNudgedNote(tokens, out tableId, out facebookId))
                 {
                     // The table may have been removed since this notification was sent
@@ -465,8 +465,8 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.FRIEND_POWERUP_REQUEST:
-                if (NotificationParser.ParseFriendRequestNote(tokens, ref facebookId, ref friendRequestId, ref friendRequestType, ref itemId))
+            case NotificationParser.NotificationTypes.FriendRequest:
+                if (NotificationParser.ParseFriendRequestNote(tokens, out facebookId, out friendRequestId, out friendRequestType, out itemId))
                 {
                     FriendRequestReceived(facebookId, friendRequestId, friendRequestType, itemId);
 
@@ -479,8 +479,8 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.GRANT_FRIEND_POWERUP_REQUEST:
-                if (NotificationParser.ParseGrantFriendRequestNote(tokens, ref facebookId, ref friendRequestId, ref friendRequestType, ref itemId))
+            case NotificationParser.NotificationTypes.GrantFriendRequest:
+                if (NotificationParser.ParseGrantFriendRequestNote(tokens, out facebookId, out friendRequestId, out friendRequestType, out itemId))
                 {
                     GrantFriendRequestReceived(facebookId, friendRequestId, friendRequestType, itemId);
 
@@ -493,7 +493,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.TABLE_ABOUT_TO_DIE:
+            case NotificationParser.NotificationTypes.TableAboutToDie:
                 if (NotificationParser.ParseTableAboutToDieNote(tokens, out tableId))
                 {
                     // The table may have been removed since this notification was sent
@@ -517,7 +517,7 @@ public class InboxScreen : GameScreen
                     Debug.LogWarning("InboxScreen::InitializeNote - Error reading notification. Type: " + type);
                 }
                 break;
-            case NotificationParser.NotificationTypes.BAD:
+            case NotificationParser.NotificationTypes.Unknown:
                 Debug.LogWarning("InboxScreen::InitializeNote - Unsuccessfully attempted to parse server notification: " + note);
                 break;
             default:
@@ -611,21 +611,21 @@ public class InboxScreen : GameScreen
             {
                 switch (NotificationParser.ParseNote(message, tokens))
                 {
-                    case NotificationParser.NotificationTypes.FRIEND_POWERUP_REQUEST:
-                        if (NotificationParser.ParseFriendRequestNote(tokens, ref facebookId, ref friendRequestId, ref friendRequestType, ref itemId))
+                    case NotificationParser.NotificationTypes.FriendRequest:
+                        if (NotificationParser.ParseFriendRequestNote(tokens, out facebookId, out friendRequestId, out friendRequestType, out itemId))
                         {
                             FriendRequestReceived(facebookId, friendRequestId, friendRequestType, itemId);
                         }
 
                         break;
 
-                    case NotificationParser.NotificationTypes.GRANT_FRIEND_POWERUP_REQUEST:
-                        if (NotificationParser.ParseGrantFriendRequestNote(tokens, ref facebookId, ref friendRequestId, ref friendRequestType, ref itemId))
+                    case NotificationParser.NotificationTypes.GrantFriendRequest:
+                        if (NotificationParser.ParseGrantFriendRequestNote(tokens, out facebookId, out friendRequestId, out friendRequestType, out itemId))
                         {
                             GrantFriendRequestReceived(facebookId, friendRequestId, friendRequestType, itemId);
                         }
                         break;
-                    case NotificationParser.NotificationTypes.TABLE_RESULTS:
+                    case NotificationParser.NotificationTypes.TableResultsNote:
                         totalMessageCount--;
                         unreadMessageCount--;
                         int tableId, age, tier, place, numTop, userScore;
@@ -636,7 +636,7 @@ public class InboxScreen : GameScreen
                             TableResultsReceived(tableId, age, tier, place, numTop, ranks, scores, userScore);
                         }
                         break;
-                    case NotificationParser.NotificationTypes.TABLE_END:
+                    case NotificationParser.NotificationTypes.TableEndNote:
                         totalMessageCount--;
                         unreadMessageCount--;
                         break;
@@ -723,21 +723,21 @@ public class InboxScreen : GameScreen
             NotificationParser.NotificationTypes type = NotificationParser.ParseNote(notifications[i].Text, tokens);
             switch (type)
             {
-                case NotificationParser.NotificationTypes.USER_SCORE_WAS_BEAT:
-                case NotificationParser.NotificationTypes.TABLE_INVITATION:
-                case NotificationParser.NotificationTypes.USER_NUDGED:
-                case NotificationParser.NotificationTypes.FRIEND_POWERUP_REQUEST:
-                case NotificationParser.NotificationTypes.GRANT_FRIEND_POWERUP_REQUEST:
+                case NotificationParser.NotificationTypes.UserScoreWasBeat:
+                case NotificationParser.NotificationTypes.TableInvitation:
+                case NotificationParser.NotificationTypes.UserNudged:
+                case NotificationParser.NotificationTypes.FriendRequest:
+                case NotificationParser.NotificationTypes.GrantFriendRequest:
                     retrieveFriends = true;
                     break;
-                case NotificationParser.NotificationTypes.BAD:
-                case NotificationParser.NotificationTypes.TABLE_END:
-                case NotificationParser.NotificationTypes.TABLE_RESULTS:
-                case NotificationParser.NotificationTypes.TABLE_REMINDER:
-                case NotificationParser.NotificationTypes.DEBUGGING:
-                case NotificationParser.NotificationTypes.UNKNOWN_USER_NUDGED:
-                case NotificationParser.NotificationTypes.USER_BET:
-	            case NotificationParser.NotificationTypes.CURRENT_SERVER_TIME:
+                case NotificationParser.NotificationTypes.Unknown:
+                case NotificationParser.NotificationTypes.TableEndNote:
+                case NotificationParser.NotificationTypes.TableResultsNote:
+                case NotificationParser.NotificationTypes.TableReminder:
+                case NotificationParser.NotificationTypes.DebuggingNote:
+                case NotificationParser.NotificationTypes.UnknownUserNudged:
+                case NotificationParser.NotificationTypes.UserBet:
+	            case NotificationParser.NotificationTypes.CurrentServerTime:
                 default:
                     break;
             }

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Drops a jester from y=600, bounces it with simulated gravity, waits half a second, then bursts

@@ -28,5 +28,11 @@ public enum MatchType
     Straight,
     FullHouse,
     StraightFlush,
-    RoyalFlush
+    RoyalFlush,
+
+    /// <summary>
+    /// Stat-only tallies kept by StatManager; no match has these types.
+    /// </summary>
+    FiveKind,
+    HandOfGod
 }

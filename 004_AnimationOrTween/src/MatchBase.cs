@@ -155,9 +155,9 @@ public abstract class MatchBase
         // accumulate multipliers
         int multiplier = GameManager.MultiplierManager.Multiplier;
 
-        if (GameManager.ScoreMultiplier > ScoreMultiplierType.One)
+        if (GameManager.ScoreMultiplier > 1f)
         {
-            // The integer value of the enum is added, and only when it is above One.
+            // The integer part of the score multiplier is added, and only when it is above 1.
             multiplier += ((int)GameManager.ScoreMultiplier);
         }
 

@@ -16,6 +16,17 @@ public class MessagePopup : ScalingPopup
     public const uint OPTION_OK_BUTTON = 0x01;
     public const uint OPTION_CANCEL_BUTTON = 0x02;
 
+    /// <summary>
+    /// The option bits as flags; Confirm is another name for Ok. Cast to uint for Activate.
+    /// </summary>
+    [Flags]
+    public enum Buttons : uint
+    {
+        Ok = OPTION_OK_BUTTON,
+        Confirm = OPTION_OK_BUTTON,
+        Cancel = OPTION_CANCEL_BUTTON
+    }
+
     public enum Responses
     {
         None,

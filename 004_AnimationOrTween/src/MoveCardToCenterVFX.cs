@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Floats a card to the centre over 0.5s, runs the given effect there, and returns the card to the

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Explodes the card, then flies a projectile to the multiplier meter and calls the hit callback on
@@ -33,7 +33,7 @@ public class MultiplierDoublerVFX : VFXManager.VFX
 		if (card != null)
 		{
 			card.PlayWiggleAnimation();
-			vfxManager.AddEffect(new PowVFX(card.WorldPosition, CardClearIntensityTypes.High, playSfx: false));
+			vfxManager.AddEffect(new PowVFX(card.WorldPosition, CardClearIntensityTypes.High, _playSfx: false));
 			vfxManager.AddEffect(new GenericParticleExplosionVFX(GenericParticleExplosionVFX.Names.Thunder, card.WorldPosition));
 		}
 

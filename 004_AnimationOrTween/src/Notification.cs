@@ -43,7 +43,7 @@ public class Notification : MonoBehaviour
 
         descriptionLabel.text = msg;
         detailLabel.text = "This note is purely for debugging purposes.";
-        noteType = NotificationParser.NotificationTypes.Debugging;
+        noteType = NotificationParser.NotificationTypes.DebuggingNote;
         icon.spriteName = "Button_OptionsNudged";
     }
 
@@ -54,7 +54,7 @@ public class Notification : MonoBehaviour
 		var otherUserName = string.Format(Localization.Get("307"), GetOtherUserName(facebookId), table.Name);
         descriptionLabel.text = otherUserName;
         detailLabel.text = table.Name;
-        noteType = NotificationParser.NotificationTypes.TableInvite;
+        noteType = NotificationParser.NotificationTypes.TableInvitation;
         noteTable = table;
         icon.spriteName = "Button_OptionsNudged";
     }
@@ -65,7 +65,7 @@ public class Notification : MonoBehaviour
 
         descriptionLabel.text = string.Format(Localization.Get("308"), GetOtherUserName(facebookId), table.Name);
         detailLabel.text = table.Name;
-        noteType = NotificationParser.NotificationTypes.FriendBeatScore;
+        noteType = NotificationParser.NotificationTypes.UserScoreWasBeat;
         noteTable = table;
         icon.spriteName = "Button_OptionsBeatScore";
 
@@ -81,7 +81,7 @@ public class Notification : MonoBehaviour
 
         descriptionLabel.text = string.Format(Localization.Get("309"), GetOtherUserName(facebookId), table.Name);
         detailLabel.text = table.Name;
-        noteType = NotificationParser.NotificationTypes.NudgeOnTable;
+        noteType = NotificationParser.NotificationTypes.UserNudged;
         noteTable = table;
         icon.spriteName = "Button_OptionsNudge";
     }
@@ -120,7 +120,7 @@ public class Notification : MonoBehaviour
                 detailLabel.text = powerup.Title;
             }
         }
-        else if (requestType == FriendRequestData.RequestTypes.Gift)
+        else if (requestType == FriendRequestData.RequestTypes.Lives)
         {
             descriptionLabel.text = string.Format(Localization.Get("799"), GetOtherUserName(otherUser));
             detailLabel.text = string.Empty;
@@ -135,8 +135,8 @@ public class Notification : MonoBehaviour
         friendRequestButtonObject.SetActive(true);
         // Only a request still requested or received can be granted; any other state shows the
         // done text and turns off both the button and its sprite.
-        if (fbFriendRequestData.state == FriendRequestData.RequestStates.Requested ||
-            fbFriendRequestData.state == FriendRequestData.RequestStates.Received)
+        if (fbFriendRequestData.state == FriendRequestData.RequestStates.Sent ||
+            fbFriendRequestData.state == FriendRequestData.RequestStates.Seen)
         {
             friendRequestLabel.text = Localization.Get("801");
             friendRequestButton.enabled = true;
@@ -158,7 +158,7 @@ public class Notification : MonoBehaviour
         //get the facebookuser (if they have played before)
         SocialMediaManager.FacebookUserCache.TryGetValue(facebookId, out otherUser);
         //for the note description
-        noteType = NotificationParser.NotificationTypes.FriendRequestGranted;
+        noteType = NotificationParser.NotificationTypes.GrantFriendRequest;
 
         Init(read, date);
 
@@ -173,7 +173,7 @@ public class Notification : MonoBehaviour
                 detailLabel.text = powerup.Title;
             }
         }
-        else if (requestType == FriendRequestData.RequestTypes.Gift)
+        else if (requestType == FriendRequestData.RequestTypes.Lives)
         {
             descriptionLabel.text = string.Format(Localization.Get("800"), GetOtherUserName(otherUser));
             detailLabel.text = string.Empty;
@@ -189,12 +189,12 @@ public class Notification : MonoBehaviour
     {
         switch (noteType)
         {
-            case NotificationParser.NotificationTypes.TableInvite:
+            case NotificationParser.NotificationTypes.TableInvitation:
             case NotificationParser.NotificationTypes.RandomTableInvite:
             case NotificationParser.NotificationTypes.TableAboutToDie:
-            case NotificationParser.NotificationTypes.FriendBeatScore:
+            case NotificationParser.NotificationTypes.UserScoreWasBeat:
             case NotificationParser.NotificationTypes.TableInviteAccepted:
-            case NotificationParser.NotificationTypes.NudgeOnTable:
+            case NotificationParser.NotificationTypes.UserNudged:
                 // The table is set before the screen change so the details screen opens on this
                 // note's table.
                 GameManager.CurrentTable = noteTable;

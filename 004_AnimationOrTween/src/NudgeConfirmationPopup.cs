@@ -139,7 +139,7 @@ public class NudgeConfirmationPopup : ScalingPopup
         {
             UIManager.ToggleUIElement(UIElement.LoadingScreen, true);
             SocialMediaManager.SendAppRequestToFriends(title, message, friendsToNudge, SocialMediaManager.AppRequestType.Nudge, success, failure);
-        }, onFailure: onFailure, onFinal: onSuccess);
+        }, retryableCondition: onFailure, onSuccess: onSuccess);
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Pooled burst scaled by clear intensity, optionally playing a clear sound chosen by the

@@ -101,7 +101,7 @@ public class PowerMeterFreezeVFX : VFXManager.VFX
 
 	public override void UnloadContent()
 	{
-		Destroy( meterIceExplosionObject );
+		Object.Destroy( meterIceExplosionObject );
 		meterIceExplosionObject = null;
 		meterIceExplosion = null;
 

@@ -21,6 +21,8 @@ public abstract class Powerup
         /// The associated VFX is no longer playing
         /// </summary>
         Complete,
+        Active = Playing,
+        Queueing = Playing,
     }
 
     public enum UseType

@@ -65,10 +65,10 @@ public class PowerupCard : Card
 
     protected override void HandleInit()
     {
-        SetFlags(CardFlags.CantMove | // Looks weird when moving it around
-                 CardFlags.CannotClear| // Need it to keep track of powerup placed on it
+        SetFlags((uint)(CardFlags.Unmovable | // Looks weird when moving it around
+                 CardFlags.Unclearable| // Need it to keep track of powerup placed on it
                  CardFlags.IgnoreSolver // So the card solver will never try to place this powerup
-        );
+        ));
         UnityObject.name = DisplayText;
         TemporaryMultiplier = 1;
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Utility;
+using static Utility;
 
 /// <summary>
 /// While PureMultiplier is active, fires a seeker from the card to the multiplier meter and sends a

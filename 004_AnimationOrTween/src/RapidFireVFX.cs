@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Holds the major-effect queue until OnRapidFireIntroComplete is called.

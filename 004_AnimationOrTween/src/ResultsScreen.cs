@@ -1,5 +1,4 @@
 using ChartboostSDK;
-using SolmeZo.POP;
 using System;
 using UnityEngine;
 

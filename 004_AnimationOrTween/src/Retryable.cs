@@ -56,7 +56,7 @@ public static class Retryable
 			MessagePopup.Activate(
 				retryTitle,
 				retryText,
-				BUTTONS_OKCANCEL,
+				(uint)BUTTONS_OKCANCEL,
 				retryPromptCB,
 				retryButtonText,
 				cancelButtonText);

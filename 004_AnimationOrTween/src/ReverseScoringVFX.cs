@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Runs in the editor too, so the wick heights follow the serialized lengths while editing.
@@ -115,7 +115,7 @@ public class ReverseScoringVFX : VFXManager.VFX
 
 	public override void UnloadContent()
 	{
-		Destroy( gameObject );
+		Object.Destroy( gameObject );
 		gameObject = null;
 		script = null;
 	} // end UnloadContent

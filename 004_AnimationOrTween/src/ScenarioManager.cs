@@ -214,7 +214,7 @@ public class ScenarioManager : MonoBehaviour
 		// the defaults.
 		GameplaySettings.EnforcePowerupSettings();
 		
-		GameScreenType goToScreen = straightToGameplay ? GameScreenType.Gameplay : GameScreenType.ScenarioIntroduction;
+		GameScreenType goToScreen = straightToGameplay ? GameScreenType.Gameplay : GameScreenType.PowerupSelection;
 		ScreenManager.GoToScreen(goToScreen, true);
 	}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Short gold-score burst at a card, holding the queue for TOTAL_TIME seconds.

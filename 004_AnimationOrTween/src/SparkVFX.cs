@@ -54,7 +54,7 @@ public class SparkVFX : VFXManager.VFX
 
 	public override void UnloadContent()
 	{
-		Destroy( gameObject );
+		Object.Destroy( gameObject );
 		gameObject = null;
 		particleSystems = null;
 	} // end UnloadContent

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Utility;
+using static Utility;
 
 /// <summary>
 /// Each frame updates a special card's connector arrows toward neighbouring cards; never finishes

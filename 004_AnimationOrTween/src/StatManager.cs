@@ -111,7 +111,6 @@ public static class StatManager
             else if (match.Type == MatchType.StraightFlush)
             {
                 ++MatchStats[MatchType.FiveKind];
-                ++MatchStats[MatchType.StraightFlush];
             }
 
             if (AutoMatchClearActive)

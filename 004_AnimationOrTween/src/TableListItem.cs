@@ -55,7 +55,7 @@ public class TableListItem : MonoBehaviour
 		Table = table;
 
 		tableNameLabel.text = table.Name;
-        payoutLabel.text = table.GetTotalPayout().ToString();
+        payoutLabel.text = Rewards.GetTotalPayout(table).ToString();
 
 		infoLabel.enabled = false;
 

@@ -494,7 +494,7 @@ public static class TableManager
                 UIManager.ToggleUIElement(UIElement.LoadingScreen, true);
                 SocialMediaManager.SendAppRequestToFriends(title, notification, userFacebookIDs, SocialMediaManager.AppRequestType.TableInvite, onSuccess, onFailure);
             },
-            actionSuccessCallback: actionCallback,
+            retryableCondition: actionCallback,
             onSuccess: fbPostingCompleteBlock);
         }
 
@@ -650,7 +650,7 @@ public static class TableManager
             UIManager.ToggleUIElement(UIElement.LoadingScreen, true);
             SocialMediaManager.SendAppRequestToFriends(title, notification, userFacebookIDs, SocialMediaManager.AppRequestType.TableInvite, onSuccess, onFailure);
         },
-        actionSuccessCallback: actionCallback,
+        retryableCondition: actionCallback,
         onSuccess: callSuccess);
     }
 

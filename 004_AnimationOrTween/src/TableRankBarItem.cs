@@ -24,7 +24,7 @@ public class TableRankBarItem : MonoBehaviour {
         // Falls back to the empty picture when the Facebook cache is not ready or holds no entry
         // for this id.
         if (SocialMediaManager.FacebookHasBeenInitialized && SocialMediaManager.FacebookUserCache.ContainsKey(facebookId)) {
-            FBUser facebookUser = SocialMediaManager.FacebookUserCache[facebookId];
+            FacebookUser facebookUser = SocialMediaManager.FacebookUserCache[facebookId];
             profilePicture.SetFBUserPicture(facebookUser);
         } else {
             SetEmptyProfilePicture();

@@ -211,7 +211,7 @@ public class TableStatusPopup : MonoBehaviour
 
 		SocialMediaManager.RetrieveFacebookUsers
 		(
-			tableHistory.players.Select( (BradaNo.SwapDrop.Web.Contracts.TableHistory.PlayerData p) => p.facebookId ).ToList(),
+			tableHistory.players.Select( (TableHistory.PlayerData p) => p.facebookId ).ToList(),
 			LoadInfoSuccessHandler,
 			LoadInfoFailedHandler
 		);
@@ -230,7 +230,7 @@ public class TableStatusPopup : MonoBehaviour
 	/// </summary>
 	private void LoadInfoFailedHandler()
 	{
-		List<string> failedUserFids = tableHistory.players.Select( (BradaNo.SwapDrop.Web.Contracts.TableHistory.PlayerData p) => p.facebookId ).ToList();
+		List<string> failedUserFids = tableHistory.players.Select( (TableHistory.PlayerData p) => p.facebookId ).ToList();
 
 		Debug.LogWarning("TableStatusPopup::LoadInfoFailedHandler - Failed to retrieve facebook data for these ids: ");
 		foreach(string userFid in failedUserFids)

@@ -189,7 +189,7 @@ public class TeachActivatedPowerups : Scenario
 
         // Clears pending matches so the board stays as it is while the player is shown the
         // powerup.
-        this.GameManager.CardManager.CleanupAllMatches();
+        this.cardManager.CleanupAllMatches();
 
         // Create Hand
         this.explainTriggerPopup.Activate();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HandTracker;
 
 /// <summary>
 /// Has no behaviour of its own beyond the Scenario base class.

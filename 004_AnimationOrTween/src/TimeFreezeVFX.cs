@@ -94,7 +94,7 @@ class TimeFreezeVFX : VFXManager.VFX
 
 	public override void UnloadContent()
 	{
-		Destroy( clockIceExplosionObject );
+		Object.Destroy( clockIceExplosionObject );
 		clockIceExplosionObject = null;
 		clockIceExplosion = null;
 

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-public delegate void CardsHaveBeenSelectedEventType();
-public delegate void CardsHaveBeenDeselectedEventType();
-
 /// <summary>
 /// Reads NGUI press and drag events on the board. It turns them into a single-card select, a swap,
 /// or a swipe clear. Its state is static, so only one instance can work at a time.

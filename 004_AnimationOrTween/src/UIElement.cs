@@ -16,5 +16,9 @@ public enum UIElement
 	SuperLoadingScreen,
 	InputBlockerDark,
 	SuperInputBlockerDark,
-	AdInputBlockerDark
+	AdInputBlockerDark,
+	/// <summary>
+	/// No element; -1 so the serialized values above keep their numbers.
+	/// </summary>
+	None = -1
 }

@@ -4,9 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using BradaNo.Input;
-using Phonebook.Game.Capri.Debug;
-
 public class UIManager : MonoBehaviour
 {
     [SerializeField] private GameObject inputBlocker;

@@ -1123,9 +1123,9 @@ public static class UserData
 		
         foreach (FriendRequestData req in profile.SentFriendRequests)
         {
-            // A sent powerup request that a friend answered, in the RECEIVED state, grants one
+            // A sent powerup request that a friend answered, in the Available state, grants one
             // free use of that powerup. itemId holds the powerup as a byte.
-            if (req.requestType == FriendRequestData.RequestTypes.POWERUP && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.RECEIVED)
+            if (req.requestType == FriendRequestData.RequestTypes.Powerup && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.Available)
             {
                 ret++;
             }
@@ -1142,7 +1142,7 @@ public static class UserData
 	{
 		foreach (FriendRequestData req in profile.SentFriendRequests)
 		{
-			if (req.requestType == FriendRequestData.RequestTypes.POWERUP && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.RECEIVED)
+			if (req.requestType == FriendRequestData.RequestTypes.Powerup && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.Available)
 			{
 				return true;
 			}
@@ -1181,15 +1181,15 @@ public static class UserData
 			return false;
 		}
 
-        // Here we grab the first request matching the given powerup type that is in the RECEIVED state. Usually there is just one!
+        // Here we grab the first request matching the given powerup type that is in the Available state. Usually there is just one!
         FriendRequestData matchingRequest = profile.SentFriendRequests.FirstOrDefault(
-                r => r.requestType == FriendRequestData.RequestTypes.POWERUP && r.state == FriendRequestData.RequestStates.RECEIVED && r.itemId == (byte)pow);
+                r => r.requestType == FriendRequestData.RequestTypes.Powerup && r.state == FriendRequestData.RequestStates.Available && r.itemId == (byte)pow);
 
         if (matchingRequest != null)
         {
             // Only one request per powerup is consumed per call. The server update is
             // fire-and-forget, and the local state changes even without Facebook data.
-            matchingRequest.state = FriendRequestData.RequestStates.USED;
+            matchingRequest.state = FriendRequestData.RequestStates.Consumed;
 
             if (FacebookData != null)
             {
@@ -1213,7 +1213,7 @@ public static class UserData
 	public static void AskFriendForPowerup(PowerupType pow)
 	{
 		AnalyticsManager.LogPowerupFriendRequest(pow, ScenarioManager.CurrentScenario != null, ScenarioManager.CurrentScenarioNumber);
-		AskFriend(FriendRequestData.RequestTypes.POWERUP, (byte)pow);
+		AskFriend(FriendRequestData.RequestTypes.Powerup, (byte)pow);
 	}
 	/// <summary>
 	/// Asks your facebook friends for a life.
@@ -1221,7 +1221,7 @@ public static class UserData
 	public static void AskFriendForLives()
 	{
 		AnalyticsManager.LogLivesFriendRequest(OverallScenarioProgress);
-		AskFriend(FriendRequestData.RequestTypes.LIVES, 0);
+		AskFriend(FriendRequestData.RequestTypes.Lives, 0);
 	}
 	// Actual ask from facebook friends routine.
 	private static void AskFriend(FriendRequestData.RequestTypes requestType, int itemId)
@@ -1254,13 +1254,13 @@ public static class UserData
         }
 
         // Open up a friend selector for getting some free points!
-        SocialMediaManager.AppRequestType reqType = (askFriendRequestType == FriendRequestData.RequestTypes.LIVES ? SocialMediaManager.AppRequestType.Lives : SocialMediaManager.AppRequestType.Powerup);
+        SocialMediaManager.AppRequestType reqType = (askFriendRequestType == FriendRequestData.RequestTypes.Lives ? SocialMediaManager.AppRequestType.LifeRequest : SocialMediaManager.AppRequestType.PowerupRequest);
         string title = Localization.Get("510");
         // FacebookData is dereferenced here. Both routes in are expected to leave an online
         // profile with Facebook data.
         string phrase = string.Format(Localization.Get("335"), FacebookData.FullName);
 
-        if (askFriendRequestType == FriendRequestData.RequestTypes.LIVES)
+        if (askFriendRequestType == FriendRequestData.RequestTypes.Lives)
         {
             title = Localization.Get("790");
             phrase = string.Format(Localization.Get("799"), FacebookData.FullName);
@@ -1306,7 +1306,7 @@ public static class UserData
 				command,
 				(response) => 
 				{ 
-					if (response.overallStatus == FriendRequestResponse.Status.OK)
+					if (response.overallStatus == FriendRequestResponse.Status.Successful)
 					{
                         if (response.individualStatus != null && response.individualStatus.Count > 0)
 						{
@@ -1325,7 +1325,7 @@ public static class UserData
 
 								switch (response.individualStatus[i])
 								{
-									case FriendRequestResponse.Status.OK:
+									case FriendRequestResponse.Status.Successful:
 										AnalyticsManager.LogFriendRequestSucceeded(friends.Count, askFriendRequestType, askFriendItemId);
 										// Merging the full response request list on each OK is
 										// repeated per friend. This is harmless because merging by
@@ -1333,11 +1333,11 @@ public static class UserData
 										UpdateSentFriendRequests(response.requests);
                                         infractionNumber++;
 										break;
-									case FriendRequestResponse.Status.TOO_MANY_FOR_USER:
+									case FriendRequestResponse.Status.TooSoon:
 										AnalyticsManager.LogFriendRequestFailed(friends.Count, askFriendRequestType, askFriendItemId);
 										MessagePopup.Activate(Localization.Get("790"), string.Format(Localization.Get("793"), infractionName));
 										break;
-                                    case FriendRequestResponse.Status.ALREADY_SENT_TO_USER:
+                                    case FriendRequestResponse.Status.OpenRequest:
                                         AnalyticsManager.LogFriendRequestFailed(friends.Count, askFriendRequestType, askFriendItemId);
                                         infractionNumber++;
                                         break;
@@ -1361,7 +1361,7 @@ public static class UserData
                             MessagePopup.Activate(Localization.Get("790"), Localization.Get("792"));
                         }
 					}
-					else if (response.overallStatus == FriendRequestResponse.Status.TOO_MANY_FROM_USER || response.overallStatus == FriendRequestResponse.Status.BAD_REQUEST || response.overallStatus == FriendRequestResponse.Status.CANT_SEND_TO_SELF)
+					else if (response.overallStatus == FriendRequestResponse.Status.TooSoon || response.overallStatus == FriendRequestResponse.Status.NoUser || response.overallStatus == FriendRequestResponse.Status.EmptyFriendList)
 					{
 						MessagePopup.Activate(Localization.Get("790"), Localization.Get("792"));
 					}

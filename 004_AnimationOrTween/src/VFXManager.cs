@@ -6,8 +6,13 @@ using System.Collections.Generic;
 
 public class VFXManager
 {
+    public interface IVFXResource
+    {
+        void LoadContent();
+        void UnloadContent();
+    }
 
-    public abstract class VFX
+    public abstract class VFX : IVFXResource
     {
         public enum Results
         {

@@ -28,7 +28,7 @@ public class WelcomeScreen : GameScreen
         // Ignores presses once another screen has taken over.
         if (ScreenManager.CurrentScreen == GameScreenType.Welcome)
         {
-            ScenarioManager.PlayScenario();
+            ScenarioManager.PlayScenario(UserData.OverallScenarioProgress);
         }
     }
 
@@ -77,7 +77,7 @@ public class WelcomeScreen : GameScreen
         }
         else
         {
-            ScenarioManager.PlayScenario();
+            ScenarioManager.PlayScenario(UserData.OverallScenarioProgress);
         }
     }
 
