@@ -46,7 +46,8 @@ static class Program
 	/// </summary>
 	static IEnumerable<string> Scene1()
 	{
-		yield return "Camera: Camera UICamera = tag=MainCamera";
+		// Presses that hit no collider (the board) reach TouchManager.
+		yield return "Camera: Camera UICamera = fallThrough=@TouchManager";
 		yield return "ReferenceManager";
 		yield return "LogManager";
 		yield return "ScenarioManager: ScenarioSettings ScenarioManager = defaultSettings=@ScenarioManager";

@@ -157,11 +157,11 @@ public class ChipPromoPopUp : ScalingPopup
 
         if (purchasedChips > 0)
         {
-            unibillID = "com.bradanostudios.pokerpuzzle.product_8";
+            unibillID = "com.belrolix.pokerpuzzle.product_8";
         }
         else
         {
-            unibillID = "com.bradanostudios.pokerpuzzle.product_8";
+            unibillID = "com.belrolix.pokerpuzzle.product_8";
         }
     }
 

@@ -252,7 +252,7 @@ public class InboxScreen : GameScreen
         {       
             if (requestType == FriendRequestData.RequestTypes.Powerup)
             {
-                request.state = FriendRequestData.RequestStates.Available;
+                request.state = FriendRequestData.RequestStates.Granted;
             }
             else if (requestType == FriendRequestData.RequestTypes.Lives)
             {

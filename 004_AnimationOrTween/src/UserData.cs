@@ -1123,9 +1123,9 @@ public static class UserData
 		
         foreach (FriendRequestData req in profile.SentFriendRequests)
         {
-            // A sent powerup request that a friend answered, in the Available state, grants one
+            // A sent powerup request that a friend answered, in the Granted state, grants one
             // free use of that powerup. itemId holds the powerup as a byte.
-            if (req.requestType == FriendRequestData.RequestTypes.Powerup && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.Available)
+            if (req.requestType == FriendRequestData.RequestTypes.Powerup && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.Granted)
             {
                 ret++;
             }
@@ -1142,7 +1142,7 @@ public static class UserData
 	{
 		foreach (FriendRequestData req in profile.SentFriendRequests)
 		{
-			if (req.requestType == FriendRequestData.RequestTypes.Powerup && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.Available)
+			if (req.requestType == FriendRequestData.RequestTypes.Powerup && req.itemId == (byte)pow && req.state == FriendRequestData.RequestStates.Granted)
 			{
 				return true;
 			}
@@ -1181,9 +1181,9 @@ public static class UserData
 			return false;
 		}
 
-        // Here we grab the first request matching the given powerup type that is in the Available state. Usually there is just one!
+        // Here we grab the first request matching the given powerup type that is in the Granted state. Usually there is just one!
         FriendRequestData matchingRequest = profile.SentFriendRequests.FirstOrDefault(
-                r => r.requestType == FriendRequestData.RequestTypes.Powerup && r.state == FriendRequestData.RequestStates.Available && r.itemId == (byte)pow);
+                r => r.requestType == FriendRequestData.RequestTypes.Powerup && r.state == FriendRequestData.RequestStates.Granted && r.itemId == (byte)pow);
 
         if (matchingRequest != null)
         {

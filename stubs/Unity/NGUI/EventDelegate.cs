@@ -14,6 +14,8 @@ public class EventDelegate
 
 	public EventDelegate(Callback call) { mCallback = call; }
 
+	public bool isValid { get { return mCallback != null; } }
+
 	public bool Execute()
 	{
 		if (mCallback == null) return false;

@@ -30,8 +30,6 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 	int mLastFrame = -1;
 
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
-
 	float amountPerDelta { get { return (duration > 0f ? 1f / duration : 1000f) * mDirection; } }
 
 	void Start() { Update(); }
@@ -56,8 +54,7 @@ public abstract class UITweener : MonoBehaviour
 		mFactor += amountPerDelta * delta;
 		if (style == Style.Loop)
 		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-			else if (mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
+			if (mFactor > 1f || mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
 		}
 		else if (style == Style.PingPong)
 		{
@@ -81,7 +78,7 @@ public abstract class UITweener : MonoBehaviour
 	/// <summary>
 	/// Applies the eased factor to the target.
 	/// </summary>
-	public void Sample(float factor, bool isFinished)
+	void Sample(float factor, bool isFinished)
 	{
 		float val = Mathf.Clamp01(factor);
 		switch (method)
@@ -145,9 +142,7 @@ public class TweenScale : UITweener
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
 
-	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
-
-	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { transform.localScale = from * (1f - factor) + to * factor; }
 }
 
 public class TweenRotation : UITweener
@@ -155,30 +150,23 @@ public class TweenRotation : UITweener
 	public Vector3 from;
 	public Vector3 to;
 
-	public Quaternion value { get { return transform.localRotation; } set { transform.localRotation = value; } }
-
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
-		value = Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor)));
+		transform.localRotation = Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor)));
 	}
 }
 
 /// <summary>
-/// Fades the widget or panel on the same object.
+/// Fades the widget or panel on the same object, else the first one under it.
 /// </summary>
 public class TweenAlpha : UITweener
 {
 	public float from = 1f;
 	public float to = 1f;
-	float mAlpha = 1f;
 
-	UIRect target { get { UIRect[] rects = GetComponents<UIRect>(); return rects.Length > 0 ? rects[0] : null; } }
-
-	public float value
+	protected override void OnUpdate(float factor, bool isFinished)
 	{
-		get { UIRect rect = target; return rect != null ? rect.alpha : mAlpha; }
-		set { mAlpha = value; UIRect rect = target; if (rect != null) rect.alpha = value; }
+		UIRect[] rects = GetComponentsInChildren<UIRect>();
+		if (rects.Length > 0) rects[0].alpha = Mathf.Lerp(from, to, factor);
 	}
-
-	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
 }

@@ -33,20 +33,17 @@ namespace UnityEngine
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
-		static LogCallback mainCallback, threadedCallback;
+		static LogCallback logCallback;
 		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
 
-		/// <summary>Sets the one main-thread log handler (replacing the previous one).</summary>
-		public static void RegisterLogCallback(LogCallback handler) { mainCallback = handler; }
-		/// <summary>Sets the one any-thread log handler (replacing the previous one); both handlers hear every log.</summary>
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { threadedCallback = handler; }
+		/// <summary>Sets the one log handler (Unity keeps only one; the later registration replaces the earlier).</summary>
+		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
+		/// <summary>Sets the same one log handler, allowed to be called from any thread.</summary>
+		public static void RegisterLogCallbackThreaded(LogCallback handler) { logCallback = handler; }
 
 		internal static void CallLogHandlers(string condition, string stackTrace, LogType type)
 		{
-			threadedCallback?.Invoke(condition, stackTrace, type);
-			logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
-			mainCallback?.Invoke(condition, stackTrace, type);
+			logCallback?.Invoke(condition, stackTrace, type);
 			logMessageReceived?.Invoke(condition, stackTrace, type);
 		}
 
@@ -97,8 +94,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			mainCallback = threadedCallback = null;
-			logMessageReceived = logMessageReceivedThreaded = null;
+			logCallback = null;
+			logMessageReceived = null;
 			loadedLevel = 0;
 			isLoadingLevel = false;
 			targetFrameRate = -1;
@@ -135,7 +132,7 @@ namespace UnityEngine
 		static void Write(LogType type, object message, string stackTrace = null)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			Console.WriteLine("[" + type + "] " + text);
+			Console.WriteLine("[" + type + "] " + text + (type == LogType.Exception && !string.IsNullOrEmpty(stackTrace) ? "\n" + stackTrace : ""));
 			Application.CallLogHandlers(text, stackTrace ?? new System.Diagnostics.StackTrace(2, false).ToString(), type);
 		}
 

@@ -213,6 +213,7 @@ namespace UnityEngine
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool ignoreListenerVolume { get; set; }
+		public int priority { get; set; } = 128;
 		public float time { get { return playing ? Time.time - startedAt : 0f; } set { startedAt = Time.time - value; } }
 		public bool isPlaying { get { return playing && (loop || clip == null || time < clip.length / Math.Max(Math.Abs(pitch), 0.0001f)); } }
 		public void Play() { playing = true; startedAt = Time.time; }
@@ -240,6 +241,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>One clip's play state in an Animation; it plays for length / speed unless it loops.</summary>
+	[Serializable]
 	public class AnimationState
 	{
 		internal float startedAt;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -74,18 +75,23 @@ namespace UnityEngine
 
 		// ---- placeholders ----
 
-		/// <summary>Fills every null serialized reference of c (public or [SerializeField], through base classes) with a blank placeholder:
-		/// a component type of which the scene holds exactly one object points at that object; another component type gets a new inactive GameObject
-		/// (isPlaceholder) carrying it, filled the same way up to PlaceholderDepth; a GameObject gets a blank inactive placeholder;
-		/// null arrays and lists of these become empty. Other fields are left alone.</summary>
+		/// <summary>Fills every null serialized field of c (public or [SerializeField], through base classes) as a scene would have set it:
+		/// a component type of which the scene holds exactly one object points at that object; another component type gets a new
+		/// inactive GameObject (isPlaceholder) carrying it, filled the same way up to PlaceholderDepth; a GameObject gets a blank
+		/// inactive placeholder; a [Serializable] class gets a new instance, filled the same way (Unity never leaves these null);
+		/// a null array or List becomes empty. Other fields (strings included) are left alone.</summary>
 		public static void FillReferences(Component c) { FillReferences(c, 0); }
 
 		internal static void FillReferences(Component c, int depth)
 		{
-			if (c == null) return;
-			foreach (FieldInfo f in Object.InstanceFields(c.GetType()))
+			if (c != null) FillFields(c, depth, 0);
+		}
+
+		static void FillFields(object target, int depth, int nesting)
+		{
+			foreach (FieldInfo f in Object.InstanceFields(target.GetType()))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.GetValue(target) != null) continue;
 				Type t = f.FieldType;
 				object value = null;
 				if (t == typeof(GameObject)) value = NewPlaceholder(f.Name, depth);
@@ -100,12 +106,18 @@ namespace UnityEngine
 						FillReferences((Component)value, depth + 1);
 					}
 				}
-				else if (t.IsArray && IsReferenceType(t.GetElementType())) value = Array.CreateInstance(t.GetElementType(), 0);
-				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && IsReferenceType(t.GetGenericArguments()[0])) value = Activator.CreateInstance(t);
-				if (value != null) f.SetValue(c, value);
+				else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+				else if (nesting < 7 && t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
+					&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && !t.ContainsGenericParameters && !(t.Namespace ?? "").StartsWith("System"))
+				{
+					value = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+						? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+					FillFields(value, depth, nesting + 1);
+				}
+				if (value != null) f.SetValue(target, value);
 			}
 		}
-		static bool IsReferenceType(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }
 		static GameObject NewPlaceholder(string name, int depth)
 		{
 			return new GameObject(name, false) { activeSelfRaw = false, isPlaceholder = true, isAsset = true, placeholderDepth = depth + 1 };

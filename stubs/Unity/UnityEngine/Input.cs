@@ -138,8 +138,6 @@ namespace UnityEngine
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
-	public struct Matrix4x4 { }
-
 	public static class GUILayout
 	{
 		public static void Label(string text, params object[] options) { }

@@ -345,6 +345,51 @@ namespace UnityEngine
 		public Vector3 GetPoint(float distance) { return origin + m_Direction * distance; }
 	}
 
+	/// <summary>A 4x4 matrix (row r, column c = m[r, c]) for transforms: TRS, products and applying to points and vectors.</summary>
+	public struct Matrix4x4
+	{
+		float[] m;
+		float[] M { get { return m ?? (m = new float[16]); } }
+		public float this[int row, int column] { get { return M[row * 4 + column]; } set { M[row * 4 + column] = value; } }
+		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+		public static Matrix4x4 identity { get { var r = new Matrix4x4(); for (int i = 0; i < 4; i++) r[i, i] = 1f; return r; } }
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			var r = new Matrix4x4();
+			for (int i = 0; i < 4; i++)
+				for (int j = 0; j < 4; j++)
+				{
+					float sum = 0f;
+					for (int k = 0; k < 4; k++) sum += a[i, k] * b[k, j];
+					r[i, j] = sum;
+				}
+			return r;
+		}
+		public static Matrix4x4 Translate(Vector3 v) { Matrix4x4 r = identity; r[0, 3] = v.x; r[1, 3] = v.y; r[2, 3] = v.z; return r; }
+		public static Matrix4x4 Scale(Vector3 v) { Matrix4x4 r = identity; r[0, 0] = v.x; r[1, 1] = v.y; r[2, 2] = v.z; return r; }
+		public static Matrix4x4 Rotate(Quaternion q)
+		{
+			Matrix4x4 r = identity;
+			Vector3 x = q * Vector3.right, y = q * Vector3.up, z = q * Vector3.forward;
+			r[0, 0] = x.x; r[1, 0] = x.y; r[2, 0] = x.z;
+			r[0, 1] = y.x; r[1, 1] = y.y; r[2, 1] = y.z;
+			r[0, 2] = z.x; r[1, 2] = z.y; r[2, 2] = z.z;
+			return r;
+		}
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) { return Translate(pos) * Rotate(q) * Scale(s); }
+		public Vector3 MultiplyPoint3x4(Vector3 p) { return MultiplyVector(p) + new Vector3(this[0, 3], this[1, 3], this[2, 3]); }
+		public Vector3 MultiplyPoint(Vector3 p)
+		{
+			Vector3 v = MultiplyPoint3x4(p);
+			float w = this[3, 0] * p.x + this[3, 1] * p.y + this[3, 2] * p.z + this[3, 3];
+			return w != 0f && w != 1f ? v / w : v;
+		}
+		public Vector3 MultiplyVector(Vector3 v)
+		{
+			return new Vector3(this[0, 0] * v.x + this[0, 1] * v.y + this[0, 2] * v.z, this[1, 0] * v.x + this[1, 1] * v.y + this[1, 2] * v.z, this[2, 0] * v.x + this[2, 1] * v.y + this[2, 2] * v.z);
+		}
+	}
+
 	public struct Resolution
 	{
 		public int width, height, refreshRate;

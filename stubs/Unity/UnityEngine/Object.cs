@@ -124,13 +124,15 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in InstanceFields(type))
 			{
+				if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 				object v = f.GetValue(from);
 				if (Copyable(f.FieldType, v)) f.SetValue(to, CopyValue(v, map, depth));
 			}
 		}
 
-		/// <summary>Values, strings, Unity objects, arrays, lists and [Serializable] classes are copied; delegates
-		/// and other containers stay as the new component's constructor made them (as Unity does not serialize them).</summary>
+		/// <summary>Values, strings, Unity objects, arrays, lists and [Serializable] classes are copied (a delegate inside these
+		/// is bound to the copy of its target when that is in the tree); delegate fields, other
+		/// containers and [NonSerialized] fields stay as the new component's constructor made them (Unity does not serialize them).</summary>
 		static bool Copyable(Type ft, object v)
 		{
 			if (v == null) return !typeof(Delegate).IsAssignableFrom(ft) && (ft.IsClass || ft.IsInterface) && !IsOtherContainer(ft);
@@ -146,6 +148,9 @@ namespace UnityEngine
 		{
 			if (v == null) return null;
 			if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+			if (v is Delegate d)
+				return d.Target is Object target && map.TryGetValue(target, out Object mt) && d.GetInvocationList().Length == 1
+					? Delegate.CreateDelegate(d.GetType(), mt, d.Method) : d;
 			Type t = v.GetType();
 			if (t.IsValueType || t == typeof(string) || depth > 7) return v;
 			if (v is Array a)
@@ -160,7 +165,7 @@ namespace UnityEngine
 				foreach (object e in (IList)v) nl.Add(CopyValue(e, map, depth + 1));
 				return nl;
 			}
-			if (t.IsDefined(typeof(SerializableAttribute), false) && !(v is Delegate))
+			if (t.IsDefined(typeof(SerializableAttribute), false))
 			{
 				object n = RuntimeHelpers.GetUninitializedObject(t);
 				for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
