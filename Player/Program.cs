@@ -32,7 +32,7 @@ static class Program
 		"MultiplayerPowerupSelectionScreen GameplayScreen ResultsScreen RankScreen AboutScreen SettingsScreen InboxScreen MainMenuScreen " +
 		"WelcomeScreen MapScreen TablesScreen").Split(' ');
 
-	/// <summary>Each object the screens open (a timeup popup before its KeepPlaying subclass).</summary>
+	/// <summary>The popups and overlays the screens open.</summary>
 	static readonly string[] Popups = ("TimeupPopup KeepPlayingPopup AliasPopup ChallengeCompletePopup ChallengePopup CharacterPopup ChipPromoPopUp " +
 		"DisableAdsReminderPopup FirstTimePowerupPopup FriendUnlockPopup LevelUpPopup NewCardPopup NudgeConfirmationPopup OutOfLivesPopup " +
 		"PausePopup PowerupDetailsPopup PowerupDiscountPopup PowerupTitlePopup PowerupUnlockedPopup PurchaseChipsPopup RateUsPopup " +
@@ -40,8 +40,8 @@ static class Program
 
 	/// <summary>
 	/// Scene 1 in the Awake order the code needs, one object a line: "path: components = field=value ...".
-	/// No components means the one named like the object; a leading '-' makes the object start inactive;
-	/// a value "@path" is the object built at that path ("@" alone is none). Each root is filled and
+	/// No ": components" means the one named like the object; a leading '-' makes the object start inactive;
+	/// a value "@path" is the object built at that path ("@" alone is none, "@a,@b" an array). Each root is filled and
 	/// activated in this order.
 	/// </summary>
 	static IEnumerable<string> Scene1()
@@ -50,13 +50,17 @@ static class Program
 		yield return "Camera: Camera UICamera = fallThrough=@TouchManager";
 		yield return "ReferenceManager";
 		yield return "LogManager";
-		yield return "ScenarioManager: ScenarioSettings ScenarioManager = defaultSettings=@ScenarioManager";
+		yield return "ScenarioManager: ScenarioSettings ScenarioManager";
 		for (int i = 0; i < Levels.Length; i++)
 			yield return "ScenarioManager/Level " + (i + 1) + ": ChallengeXScore " + Levels[i];
 		foreach (string name in "ProgressionManager AdManager AnalyticsManager CheatManager MessagePopup".Split(' '))
 			yield return name;
 		yield return "GameManager: CardManager ChipManager GameManager";
-		foreach (string name in "SoundManager MultiplierManager TouchManager HintManager StoreManager".Split(' '))
+		// Before MultiplierManager, whose Awake reaches ScreenManager.GameplayScreen (through CardManager.MultiplierChangedCB).
+		yield return "ScreenManager = startScreen=Home";
+		// The scene's two music tracks (0 in game, 1 in the menus); there is no audio here.
+		yield return "SoundManager = musicTracks=2";
+		foreach (string name in "MultiplierManager TouchManager HintManager StoreManager".Split(' '))
 			yield return name;
 		yield return "Combos: Combo_AceOfSpades Combo_Broke Combo_ColorMatch Combo_Consolation Combo_DeadmansHand Combo_Escalation " +
 			"Combo_Forethought Combo_LuckySevens Combo_Potential Combo_QuickMatch Combo_RedBalloons Combo_Royalty Combo_YouAgain";
@@ -74,10 +78,20 @@ static class Program
 		yield return "UIManager/ExpandedHeader: Header";
 		yield return "TeachTables";
 		yield return "TeachTableDetails";
-		yield return "ScreenManager = startScreen=Home";
+		yield return "Screens:";
 		foreach (string name in Screens)
-			yield return "ScreenManager/" + name + " = firstTimeVisitScenario=@" +
+			yield return "Screens/" + name + " = firstTimeVisitScenario=@" +
 				(name == "HomeScreen" ? "TeachTables" : name == "TableDetailsScreen" ? "TeachTableDetails" : "");
+		// The map's sections, each with its six level buttons, pooled by its scrolling list.
+		int sections = (Levels.Length + 5) / 6;
+		yield return "Screens/MapScreen/Map: InfiniteScrollingList = positioningItems=" +
+			string.Join(",", Enumerable.Range(1, sections).Select(n => "@Screens/MapScreen/Map/Section" + n));
+		for (int n = 1; n <= sections; n++)
+		{
+			yield return "Screens/MapScreen/Map/Section" + n + ":";
+			for (int i = 0; i < 6; i++)
+				yield return "Screens/MapScreen/Map/Section" + n + "/Button" + i + ": ScenarioItemButton = orderNumber=" + i;
+		}
 		foreach (string name in Popups)
 			yield return name;
 		yield return "MatchOutlineManager";
@@ -172,10 +186,7 @@ static class Program
 			Type type = (member as FieldInfo)?.FieldType ?? (member as PropertyInfo)?.PropertyType;
 			if (type == null)
 				continue;
-			object value = !text.StartsWith("@") ? Parse(text, type)
-				: text == "@" ? null
-				: type == typeof(GameObject) ? made[text.Substring(1)]
-				: made[text.Substring(1)].GetComponent(type);
+			object value = Value(text, type, made);
 			if (member is FieldInfo field)
 				field.SetValue(c, value);
 			else
@@ -227,8 +238,33 @@ static class Program
 		}
 	}
 
+	/// <summary>"@path" is the object built there (or its component of that type), "@" none, "@a,@b" an array of them; else Parse.</summary>
+	static object Value(string text, Type type, Dictionary<string, GameObject> made)
+	{
+		if (!text.StartsWith("@"))
+			return Parse(text, type);
+		if (type.IsArray)
+		{
+			string[] items = text.Split(',');
+			Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+			for (int i = 0; i < items.Length; i++)
+				array.SetValue(Value(items[i], type.GetElementType(), made), i);
+			return array;
+		}
+		GameObject go = text.Length > 1 ? made[text.Substring(1)] : null;
+		return go == null || type == typeof(GameObject) ? go : go.GetComponent(type);
+	}
+
+	/// <summary>A value from text: an enum name, a number, a bool, or for an array its length (blank elements).</summary>
 	static object Parse(string text, Type type)
 	{
+		if (type.IsArray)
+		{
+			Array array = Array.CreateInstance(type.GetElementType(), int.Parse(text, CultureInfo.InvariantCulture));
+			for (int i = 0; i < array.Length; i++)
+				array.SetValue(Activator.CreateInstance(type.GetElementType()), i);
+			return array;
+		}
 		return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 

@@ -26,7 +26,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class Application
@@ -55,7 +54,6 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.WP8Player; } }
 		/// <summary>From SWAPDROP_PLATFORM (a RuntimePlatform name; default Android).</summary>
 		public static RuntimePlatform platform { get { return Enum.TryParse(Setting("SWAPDROP_PLATFORM", "Android"), true, out RuntimePlatform p) ? p : RuntimePlatform.Android; } }
 		/// <summary>From SWAPDROP_LANGUAGE (a SystemLanguage name; default English).</summary>
@@ -65,15 +63,9 @@ namespace UnityEngine
 		{
 			get { string p = Path.GetFullPath(Setting("SWAPDROP_PERSISTENT", "persistent")); Directory.CreateDirectory(p); return p; }
 		}
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-		public static string dataPath { get { return Path.GetFullPath("."); } }
-		public static string streamingAssetsPath { get { return Path.GetFullPath(Setting("SWAPDROP_RESOURCES", "Resources")); } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int loadedLevel { get; internal set; }
-		public static string loadedLevelName { get { return "Level" + loadedLevel; } }
-		public static bool isLoadingLevel { get; internal set; }
 
 		public static void OpenURL(string url) { Console.WriteLine("[Application] OpenURL " + url); }
 
@@ -86,8 +78,6 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(int index)
 		{
 			var op = new AsyncOperation();
-			isLoadingLevel = true;
-			op.onComplete = () => isLoadingLevel = false;
 			Engine.QueueLevelLoad(op, index);
 			return op;
 		}
@@ -97,7 +87,6 @@ namespace UnityEngine
 			logCallback = null;
 			logMessageReceived = null;
 			loadedLevel = 0;
-			isLoadingLevel = false;
 			targetFrameRate = -1;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
@@ -116,18 +105,15 @@ namespace UnityEngine
 		/// <summary>From SWAPDROP_DPI (default 326).</summary>
 		public static float dpi { get { return float.TryParse(Application.Setting("SWAPDROP_DPI", "326"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float d) ? d : 326f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
+		public static int sleepTimeout { get; set; }
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
-		public static void SetResolution(int w, int h, bool full) { }
 	}
 
 	/// <summary>Logs to standard output with the level in front, and hands each message to the log handlers.</summary>
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return false; } }
-		public static bool developerConsoleVisible { get; set; }
 
 		static void Write(LogType type, object message, string stackTrace = null)
 		{
@@ -138,23 +124,14 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 	}
 }
 
@@ -164,6 +141,5 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static void LoadScene(int sceneBuildIndex) { Application.LoadLevel(sceneBuildIndex); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Application.LoadLevelAsync(sceneBuildIndex); }
 	}
 }

@@ -151,7 +151,6 @@ namespace UnityEngine
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		/// <summary>Serialized fields as Unity sees them: public or [SerializeField], not [NonSerialized].</summary>
 		sealed class FieldResolver : DefaultContractResolver

@@ -21,7 +21,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		/// <summary>Maximum depth of placeholder chains that FillReferences builds.</summary>
-		public const int PlaceholderDepth = 3;
+		internal const int PlaceholderDepth = 3;
 
 		/// <summary>True once the game called Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
@@ -68,37 +68,45 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.Reset();
 			Application.Reset();
-			Input.Reset();
+			Input.mousePosition = Vector3.zero;
 			PlayerPrefs.Reset();
-			Camera.main = null;
 		}
 
 		// ---- placeholders ----
 
 		/// <summary>Fills every null serialized field of c (public or [SerializeField], through base classes) as a scene would have set it:
-		/// a component type of which the scene holds exactly one object points at that object; another component type gets a new
-		/// inactive GameObject (isPlaceholder) carrying it, filled the same way up to PlaceholderDepth; a GameObject gets a blank
-		/// inactive placeholder; a [Serializable] class gets a new instance, filled the same way (Unity never leaves these null);
-		/// a null array or List becomes empty. Other fields (strings included) are left alone.</summary>
+		/// a component reference takes that type on c's own GameObject, else the scene's one object of that type (an exact type match
+		/// before a subtype, on each step), else a new inactive GameObject (isPlaceholder) carrying it, filled the same way up to
+		/// PlaceholderDepth; a tween (TweenScale for the abstract UITweener) is added disabled to c's own GameObject, one per field, as
+		/// a scene tween waiting to be played; a Transform or GameObject gets a blank inactive placeholder; a string gets "";
+		/// a [Serializable] class gets a new instance, filled the same way; a null array or List becomes empty.</summary>
 		public static void FillReferences(Component c) { FillReferences(c, 0); }
 
 		internal static void FillReferences(Component c, int depth)
 		{
-			if (c != null) FillFields(c, depth, 0);
+			if (c != null) FillFields(c, c, depth, 0);
 		}
 
-		static void FillFields(object target, int depth, int nesting)
+		static void FillFields(object target, Component owner, int depth, int nesting)
 		{
 			foreach (FieldInfo f in Object.InstanceFields(target.GetType()))
 			{
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.GetValue(target) != null) continue;
 				Type t = f.FieldType;
 				object value = null;
-				if (t == typeof(GameObject)) value = NewPlaceholder(f.Name, depth);
+				if (t == typeof(string)) value = "";
+				else if (t == typeof(GameObject)) value = NewPlaceholder(f.Name, depth);
 				else if (t == typeof(Transform)) value = NewPlaceholder(f.Name, depth).transform;
+				else if (typeof(UITweener).IsAssignableFrom(t))
+				{
+					var tween = (UITweener)owner.gameObject.AddComponent(t.IsAbstract ? typeof(TweenScale) : t);
+					tween.enabled = false;
+					value = tween;
+				}
 				else if (typeof(Component).IsAssignableFrom(t))
 				{
-					value = FindScene(t);
+					value = Pick(owner.gameObject.components.Where(x => x != owner && !x.destroyed && t.IsInstanceOfType(x)), t, false)
+						?? Pick(Find(t, true).Cast<Component>().Where(x => !x.gameObject.isPlaceholder), t, true);
 					if (value == null && depth < PlaceholderDepth && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters)
 					{
 						GameObject g = NewPlaceholder(f.Name, depth);
@@ -113,7 +121,7 @@ namespace UnityEngine
 				{
 					value = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 						? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
-					FillFields(value, depth, nesting + 1);
+					FillFields(value, owner, depth, nesting + 1);
 				}
 				if (value != null) f.SetValue(target, value);
 			}
@@ -122,11 +130,12 @@ namespace UnityEngine
 		{
 			return new GameObject(name, false) { activeSelfRaw = false, isPlaceholder = true, isAsset = true, placeholderDepth = depth + 1 };
 		}
-		/// <summary>The scene object of that type (active or not, placeholders excluded) when the scene holds exactly one.</summary>
-		static Component FindScene(Type t)
+		/// <summary>Of these components of type t, the exact-type ones if any, else all: the first, or (single) only when there is exactly one.</summary>
+		static Component Pick(IEnumerable<Component> found, Type t, bool single)
 		{
-			Component[] found = Find(t, true).Cast<Component>().Where(c => !c.gameObject.isPlaceholder).Take(2).ToArray();
-			return found.Length == 1 ? found[0] : null;
+			Component[] all = found.ToArray(), exact = all.Where(x => x.GetType() == t).ToArray();
+			if (exact.Length > 0) all = exact;
+			return all.Length == 1 || (!single && all.Length > 0) ? all[0] : null;
 		}
 
 		internal static void RemoveRef<T>(List<T> list, T item) where T : class
@@ -150,7 +159,6 @@ namespace UnityEngine
 			{
 				AsyncOperation op = pendingLoads[i].Key;
 				if (op.progress < 0.9f) { op.progress = 0.9f; continue; }
-				if (!op.allowSceneActivation) continue;
 				int level = pendingLoads[i].Value;
 				pendingLoads.RemoveAt(i--);
 				LoadScene(level);
@@ -306,22 +314,16 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float timeSinceLevelLoad { get; internal set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		internal static void Advance(float dt)
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			unscaledTime += dt;
 			realtimeSinceStartup += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
@@ -330,7 +332,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
 			frameCount = 0;
 			timeScale = 1f;
 		}

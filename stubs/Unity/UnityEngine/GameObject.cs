@@ -44,8 +44,6 @@ namespace UnityEngine
 		public Transform transform { get { return (Transform)components[0]; } }
 		public bool activeSelf { get { return activeSelfRaw; } }
 		public bool activeInHierarchy { get { return activeInHierarchyRaw; } }
-		[Obsolete] public bool active { get { return activeInHierarchyRaw; } set { SetActive(value); } }
-		public GameObject[] Children { get { return transform.children.Select(c => c.gameObject).ToArray(); } }
 
 		public void SetActive(bool value)
 		{
@@ -54,18 +52,27 @@ namespace UnityEngine
 			RefreshActive(false);
 		}
 
-		/// <summary>Recomputes activeInHierarchy for this subtree and runs Awake/OnEnable/OnDisable as it changes.</summary>
+		/// <summary>Recomputes activeInHierarchy for this subtree, then runs Awake/OnEnable/OnDisable as it changed
+		/// (as Unity, the whole subtree counts as active before the first Awake runs).</summary>
 		internal void RefreshActive(bool force)
+		{
+			var changed = new List<GameObject>();
+			MarkActive(force, changed);
+			foreach (GameObject g in changed)
+				foreach (Component c in g.components.ToArray())
+					if (c is Behaviour b && !b.destroyed && b.gameObject == g) b.RefreshState();
+		}
+
+		void MarkActive(bool force, List<GameObject> changed)
 		{
 			Transform p = transform.parent;
 			bool now = activeSelfRaw && !destroyed && (p == null || p.gameObject.activeInHierarchyRaw);
 			if (now == activeInHierarchyRaw && !force) return;
 			activeInHierarchyRaw = now;
 			if (!now) Engine.StopCoroutines(this);
-			foreach (Component c in components.ToArray())
-				if (c is Behaviour b && !b.destroyed && b.gameObject == this) b.RefreshState();
+			changed.Add(this);
 			foreach (Transform child in transform.children.ToArray())
-				if (!child.destroyed) child.gameObject.RefreshActive(force);
+				if (!child.destroyed) child.gameObject.MarkActive(force, changed);
 		}
 
 		// ---- components ----
@@ -194,9 +201,6 @@ namespace UnityEngine
 			}
 			return Engine.objects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchyRaw && g.name == name);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return Engine.objects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchyRaw && g.tag == tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => !g.destroyed && g.activeInHierarchyRaw && g.tag == tag).ToArray(); }
 
 		// ---- engine internals ----
 		/// <summary>Mirrors this tree (objects and blank components) without running any callback; map gets original -> copy.</summary>

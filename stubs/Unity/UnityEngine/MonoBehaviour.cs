@@ -17,7 +17,6 @@ namespace UnityEngine
 			get { return enabledRaw; }
 			set { if (enabledRaw == value) return; enabledRaw = value; if (!destroyed) RefreshState(); }
 		}
-		public bool isActiveAndEnabled { get { return enabledActive; } }
 
 		/// <summary>Runs Awake once the object is active, then OnEnable/OnDisable as enabled-and-active changes.</summary>
 		internal void RefreshState()
@@ -44,7 +43,6 @@ namespace UnityEngine
 	{
 		internal bool started;
 		internal bool inLive;
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 
@@ -76,33 +74,14 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 
 	/// <summary>A progress that completes over frames (level loads) or at once.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
-		internal Action onComplete;
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
-		internal void Complete() { progress = 1f; isDone = true; onComplete?.Invoke(); }
+		internal void Complete() { progress = 1f; isDone = true; }
 	}
 
 	/// <summary>A running coroutine: a stack of iterators (nested IEnumerator yields) and what it waits on.</summary>
@@ -135,7 +114,6 @@ namespace UnityEngine
 				case Coroutine c: return !endOfFrame && (c.finished || c.owner.destroyed);
 				case AsyncOperation a: return !endOfFrame && a.isDone;
 				case WWW w: return !endOfFrame && w.isDone;
-				case CustomYieldInstruction cy: return !endOfFrame && !cy.keepWaiting;
 				default: return !endOfFrame && Time.frameCount >= resumeFrame;
 			}
 		}
@@ -156,7 +134,7 @@ namespace UnityEngine
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
+				if (y is IEnumerator nested) { stack.Push(nested); continue; }
 				waitOn = y;
 				resumeFrame = Time.frameCount + 1;
 				if (y is WaitForSeconds ws) resumeTime = Time.time + ws.seconds;

@@ -67,7 +67,6 @@ namespace UnityEngine
 		public string url { get; }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
-		public float uploadProgress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? errorText : null; } }
 		public byte[] bytes { get { return done ? body : new byte[0]; } }
 		public string text { get { return done ? new UTF8Encoding(false).GetString(body).TrimStart('\uFEFF') : ""; } }
@@ -75,13 +74,9 @@ namespace UnityEngine
 		/// <summary>A blank texture of the downloaded image's size.</summary>
 		public Texture2D texture { get { if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(bytes); } return tex; } }
 		public Texture2D textureNonReadable { get { return texture; } }
-		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }
 		public void Dispose() { if (!done) cancel.Cancel(); }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string EscapeURL(string s, Encoding e) { return Uri.EscapeDataString(s); }
 		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
-		public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
 	}
 
 	/// <summary>Form fields sent url-encoded.</summary>
@@ -91,8 +86,6 @@ namespace UnityEngine
 		public Dictionary<string, string> headers { get; } = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Encoding.UTF8.GetString(contents)); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { AddBinaryData(fieldName, contents); }
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? "")))); } }
 	}
 }
