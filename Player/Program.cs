@@ -104,8 +104,7 @@ static class Program
 	static int Main(string[] args)
 	{
 		double seconds = args.Length > 0 ? double.Parse(args[0], CultureInfo.InvariantCulture) : double.PositiveInfinity;
-		Engine.RegisterScene(0, () => Build(new[] { "LevelLoader" }));
-		Engine.RegisterScene(1, () => Build(Scene1()));
+		RegisterScenes();
 		Engine.LoadScene(0);
 
 		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) typed.Enqueue(line); }) { IsBackground = true }.Start();
@@ -122,6 +121,13 @@ static class Program
 		}
 		Engine.Quit();
 		return 0;
+	}
+
+	/// <summary>Scene 0 holds the LevelLoader, which loads scene 1.</summary>
+	internal static void RegisterScenes()
+	{
+		Engine.RegisterScene(0, () => Build(new[] { "LevelLoader" }));
+		Engine.RegisterScene(1, () => Build(Scene1()));
 	}
 
 	/// <summary>Creates the objects (roots inactive), adds their components, fills their references, sets the table's values, then activates the roots in order.</summary>
@@ -197,7 +203,7 @@ static class Program
 	}
 
 	/// <summary>A line "ComponentType Method [arg]" calls that method on the live object carrying the component, as a wired button would.</summary>
-	static void Send(string line)
+	internal static void Send(string line)
 	{
 		if (line.Length == 0)
 			return;

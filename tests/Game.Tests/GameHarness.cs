@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using System.Threading;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Starts the game as the Player does (scene 0, then scene 1 on the engine stand-in), against one game server
+	/// stand-in on a free localhost port that lives for the whole test run.
+	/// </summary>
+	public static class GameHarness
+	{
+		public const float Step = 1f / 30f;
+		static string serverUrl;
+
+		/// <summary>
+		/// Runs testClass's static method with args in a fresh load of the game's assemblies, as a new process of the game:
+		/// the game keeps its state in statics and loads its scene once per process.
+		/// </summary>
+		public static void InFreshGame(Type testClass, string method, params object[] args)
+		{
+			var context = new GameLoadContext();
+			MethodInfo body = context.LoadFromAssemblyPath(typeof(GameHarness).Assembly.Location).GetType(testClass.FullName)
+				.GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+			try { body.Invoke(null, args); }
+			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+		}
+
+		class GameLoadContext : AssemblyLoadContext
+		{
+			static readonly string[] Fresh = { "UnityEngine", "Assembly-CSharp", "Player", "Game.Tests", "BradaNo.SwapDrop.Web.Contracts" };
+
+			protected override Assembly Load(AssemblyName name)
+			{
+				return Fresh.Contains(name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+			}
+		}
+
+		/// <summary>The server stand-in's address; starts it on first use (once for the test run, whichever load asks).</summary>
+		public static string ServerUrl
+		{
+			get
+			{
+				serverUrl = serverUrl ?? Environment.GetEnvironmentVariable("SWAPDROP_TEST_SERVER");
+				if (serverUrl == null)
+				{
+					var probe = new TcpListener(IPAddress.Loopback, 0);
+					probe.Start();
+					int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+					probe.Stop();
+					new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+					for (int i = 0; i < 100 && !Answers(port); i++)
+						Thread.Sleep(50);
+					serverUrl = "http://localhost:" + port + "/";
+					Environment.SetEnvironmentVariable("SWAPDROP_TEST_SERVER", serverUrl);
+				}
+				return serverUrl;
+			}
+		}
+
+		static bool Answers(int port)
+		{
+			try { using (new TcpClient("localhost", port)) return true; }
+			catch (SocketException) { return false; }
+		}
+
+		/// <summary>In a fresh game (see InFreshGame): the given PlayerPrefs file (a new one when null) and Facebook user, then the start from scene 0.</summary>
+		public static void Start(string prefsFile = null, string facebookUser = null, string facebookFriends = null)
+		{
+			Environment.SetEnvironmentVariable("SWAPDROP_SERVER_URL", ServerUrl);
+			Environment.SetEnvironmentVariable("SWAPDROP_PLAYERPREFS", prefsFile ?? NewPrefsFile());
+			Environment.SetEnvironmentVariable("SWAPDROP_FB_USER", facebookUser);
+			Environment.SetEnvironmentVariable("SWAPDROP_FB_NAME", facebookUser == null ? null : "Player " + facebookUser);
+			Environment.SetEnvironmentVariable("SWAPDROP_FB_FRIENDS", facebookFriends);
+			Program.RegisterScenes();
+			Engine.LoadScene(0);
+			Run(3f);
+		}
+
+		public static string NewPrefsFile()
+		{
+			return Path.Combine(Path.GetTempPath(), "swapdrop-test-" + Guid.NewGuid().ToString("N") + ".json");
+		}
+
+		/// <summary>Runs frames at the Player's step, paced a little so that web calls can answer within their timeout.</summary>
+		public static void Run(float seconds)
+		{
+			RunUntil(() => false, seconds);
+		}
+
+		/// <summary>Runs frames until the condition holds (true) or the seconds of game time have passed (false).</summary>
+		public static bool RunUntil(Func<bool> condition, float seconds)
+		{
+			for (float t = 0; t < seconds; t += Step)
+			{
+				if (condition())
+					return true;
+				Engine.RunFrames(1, Step);
+				Thread.Sleep(2);
+			}
+			return condition();
+		}
+
+		/// <summary>A typed line of the Player ("ComponentType Method [arg]"), as a wired button would call it.</summary>
+		public static void Press(string line)
+		{
+			Program.Send(line);
+		}
+	}
+}
