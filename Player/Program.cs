@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Newtonsoft.Json;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
@@ -35,20 +36,46 @@ static class Program
 	/// <summary>The popups and overlays the screens open.</summary>
 	static readonly string[] Popups = ("TimeupPopup KeepPlayingPopup AliasPopup ChallengeCompletePopup ChallengePopup CharacterPopup ChipPromoPopUp " +
 		"DisableAdsReminderPopup FirstTimePowerupPopup FriendUnlockPopup LevelUpPopup NewCardPopup NudgeConfirmationPopup OutOfLivesPopup " +
-		"PausePopup PowerupDetailsPopup PowerupDiscountPopup PowerupTitlePopup PowerupUnlockedPopup PurchaseChipsPopup RateUsPopup " +
-		"SingleplayerPopup TableWonPopup TableLostPopup TableNamePopup FacebookLoginPrompt HowToPlayPopup FakeAd ComboFlyoutText HotHand DigitalClock").Split(' ');
+		"PausePopup PowerupDetailsPopup PowerupDiscountPopup PowerupTitlePopup PowerupUnlockedPopup " +
+		"SingleplayerPopup TableWonPopup TableLostPopup TableNamePopup FacebookLoginPrompt FakeAd ComboFlyoutText HotHand").Split(' ');
+
+	/// <summary>
+	/// The store's rows, by tab and product number (1-6 chips, 9-11 lives, 7 removes ads); the ad removal row has a parent
+	/// of its own, which the popup hides once ads are off.
+	/// </summary>
+	static readonly string[] StoreRows = ("Coins/Product1 Coins/Product2 Coins/Product3 Coins/Product4 Coins/Product5 Coins/Product6 " +
+		"Lives/Product9 Lives/Product10 Lives/Product11 Other/DisableAds/Product7").Split(' ');
+
+	/// <summary>The sound cues the code plays, as blank clips of those names (there is no audio here).</summary>
+	const string Cues = "AutoMatchClear,BatteryBoost,BuyChips,CardDeal,CardDrop,CardFlip,CardIgnition,CardLand,CardOnFire,CardPowHigh,CardSelect," +
+		"CardStack,CardSwap,ChallengeCompleted,ChallengeFailed,ChallengeUnlocked,ChipCountResults,ChipExplosion,ChipScore,Clock,ClockCraze," +
+		"DeucesWild,FinalDrawCardExplosion,FinalDrawExtender,FinalDrawStart,HotHandFail,HotHandStart,HotHandSuccess,HotSuitFireballFly," +
+		"HotSuitFireballLand,HotterHand,LevelUpFireworks,LevelUpPopup,Lock,MovesCountdown,MultiplierDoubler,MultiplierGain,MultiplierLoss," +
+		"PowerMeterFreeze,PowerMeterFreezeIceBreak,PowerupDeselected,PowerupSelected,PureMultiplier,RankChange,RankUp,ReverseScoring," +
+		"ScoreBoardSlotStop,ScoreTally,SuitDestroyer,TableLost,TickTock,TimeFreeze,TimeUp,TimeWarning,WildParty,WildPartyExplode," +
+		"CardClear01,CardClear02,CardClear03,CardClear04,CardClear05,CardClear06,CardClear07,CardClear08,CardClear09,CardClear10";
 
 	/// <summary>
 	/// Scene 1 in the Awake order the code needs, one object a line: "path: components = field=value ...".
-	/// No ": components" means the one named like the object; a leading '-' makes the object start inactive;
-	/// a value "@path" is the object built at that path ("@" alone is none, "@a,@b" an array). Each root is filled and
+	/// No ": components" means the one named like the object; a leading '-' makes the object start inactive (a root so marked is a prefab);
+	/// a value "@path" is the object built at that path ("@" alone is none, "@a,@b" an array or List). Each root is filled and
 	/// activated in this order.
 	/// </summary>
 	static IEnumerable<string> Scene1()
 	{
 		// Presses that hit no collider (the board) reach TouchManager.
 		yield return "Camera: Camera UICamera = fallThrough=@TouchManager";
-		yield return "ReferenceManager";
+		yield return "ReferenceManager = prefabs.card=@Card objects.boardObject=@Board objects.majorEffectsPanel=@MajorEffectsPanel objects.gameplayPanel=@GameplayPanel " +
+			"prefabs.flyoutLabel_Bonus=@FlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel";
+		// The flying label prefab: one fade (TweenAlpha) waiting to be played.
+		yield return "-FlyoutLabel: UILabel TweenAlpha FlyoutLabel = TweenAlpha.enabled=false tweenAlphas=@FlyoutLabel";
+		// The card prefab: its animation components wait disabled until a card activates them.
+		yield return "-Card: CardPrefabData WiggleComponent FlipComponent CardDropComponent CardSwapComponent CardClearComponent SpecialCardConnectorScript = " +
+			"WiggleComponent.enabled=false FlipComponent.enabled=false CardSwapComponent.enabled=false CardClearComponent.enabled=false";
+		// The live parents of the cards and of the effects (the countdown among them).
+		yield return "Board:";
+		yield return "MajorEffectsPanel: UIPanel";
+		yield return "GameplayPanel: UIPanel";
 		yield return "LogManager";
 		yield return "ScenarioManager: ScenarioSettings ScenarioManager";
 		for (int i = 0; i < Levels.Length; i++)
@@ -59,8 +86,10 @@ static class Program
 		// Before MultiplierManager, whose Awake reaches ScreenManager.GameplayScreen (through CardManager.MultiplierChangedCB).
 		yield return "ScreenManager = startScreen=Home";
 		// The scene's two music tracks (0 in game, 1 in the menus); there is no audio here.
-		yield return "SoundManager = musicTracks=2";
-		foreach (string name in "MultiplierManager TouchManager HintManager StoreManager".Split(' '))
+		yield return "SoundManager = musicTracks=2 soundEffects=" + Cues;
+		// The meter's tuning curves, one segment each: a match fills at its full rate; the meter decays 0.05 a second.
+		yield return "MultiplierManager = meterFillFactor=[{\"x1\":1,\"x2\":10,\"y1\":1,\"y2\":1}] decayRatePerSec=[{\"x1\":1,\"x2\":10,\"y1\":0.05,\"y2\":0.05}]";
+		foreach (string name in "TouchManager HintManager StoreManager".Split(' '))
 			yield return name;
 		yield return "Combos: Combo_AceOfSpades Combo_Broke Combo_ColorMatch Combo_Consolation Combo_DeadmansHand Combo_Escalation " +
 			"Combo_Forethought Combo_LuckySevens Combo_Potential Combo_QuickMatch Combo_RedBalloons Combo_Royalty Combo_YouAgain";
@@ -81,7 +110,20 @@ static class Program
 		yield return "Screens:";
 		foreach (string name in Screens)
 			yield return "Screens/" + name + " = firstTimeVisitScenario=@" +
-				(name == "HomeScreen" ? "TeachTables" : name == "TableDetailsScreen" ? "TeachTableDetails" : "");
+				(name == "HomeScreen" ? "TeachTables" : name == "TableDetailsScreen" ? "TeachTableDetails" : "") +
+				(name == "MainMenuScreen" ? " musicToggle=@Screens/MainMenuScreen/Music sfxToggle=@Screens/MainMenuScreen/Sfx menuEntries=" +
+					string.Join(",", Enum.GetNames(typeof(MainMenuEntry.EntryType)).Select(e => "@Screens/MainMenuScreen/" + e)) : "") +
+				(name == "SettingsScreen" ? " sfxSlider=@Screens/SettingsScreen/Sfx MusicSlider=@Screens/SettingsScreen/Music" : "") +
+				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock" : "");
+		// The game's clock sits in the gameplay screen (the countdown places its effect by the clock's parent).
+		yield return "Screens/GameplayScreen/DigitalClock";
+		// The widgets that the menu and settings screens read, one of each kind a line.
+		foreach (string entry in Enum.GetNames(typeof(MainMenuEntry.EntryType)))
+			yield return "Screens/MainMenuScreen/" + entry + ": MainMenuEntry = entryType=" + entry;
+		yield return "Screens/MainMenuScreen/Music: UIToggle";
+		yield return "Screens/MainMenuScreen/Sfx: UIToggle";
+		yield return "Screens/SettingsScreen/Sfx: UISlider";
+		yield return "Screens/SettingsScreen/Music: UISlider";
 		// The map's sections, each with its six level buttons, pooled by its scrolling list.
 		int sections = (Levels.Length + 5) / 6;
 		yield return "Screens/MapScreen/Map: InfiniteScrollingList = positioningItems=" +
@@ -94,6 +136,18 @@ static class Program
 		}
 		foreach (string name in Popups)
 			yield return name;
+		yield return "PurchaseChipsPopup = coinsTabGrid=@PurchaseChipsPopup/Coins livesTabGrid=@PurchaseChipsPopup/Lives " +
+			"otherTabGrid=@PurchaseChipsPopup/Other MenuItemButtons=" + string.Join(",", StoreRows.Select(r => "@PurchaseChipsPopup/" + r));
+		foreach (string tab in "Coins Lives Other".Split(' '))
+			yield return "PurchaseChipsPopup/" + tab + ": UIGrid";
+		yield return "PurchaseChipsPopup/Other/DisableAds:";
+		foreach (string row in StoreRows)
+			yield return "PurchaseChipsPopup/" + row + ": InAppPurchaseMenuItemButton = itemId=com.belrolix.pokerpuzzle.product_" + row.Substring(row.LastIndexOf("Product") + 7);
+		// The rate-us popup plays its intro and outro on its own Animation; the outro's end calls DoneAnimating.
+		yield return "RateUsPopup: Animation RateUsPopup = clips=[{\"name\":\"RateUsPopupOuttro\",\"events\":[{\"functionName\":\"DoneAnimating\",\"time\":1}]}]";
+		yield return "HowToPlayPopup = pages=@HowToPlayPopup/Page1,@HowToPlayPopup/Page2,@HowToPlayPopup/Page3";
+		for (int i = 0; i < 3; i++)
+			yield return "HowToPlayPopup/Page" + (i + 1) + ": HowToPlayPage = pageNumber=" + i;
 		yield return "MatchOutlineManager";
 		yield return "AutomatedTester = enabled=false";
 	}
@@ -146,7 +200,11 @@ static class Program
 			if (slash < 0)
 			{
 				go.SetActive(false);
-				roots.Add(go);
+				// A prefab: kept out of the scene, its copies come alive (as the engine treats a placeholder prefab).
+				if (entry.StartsWith("-"))
+					go.isPlaceholder = true;
+				else
+					roots.Add(go);
 			}
 			else
 			{
@@ -181,28 +239,50 @@ static class Program
 			root.SetActive(true);
 	}
 
-	/// <summary>Sets the named field or property on the first component of the object that has it.</summary>
+	/// <summary>
+	/// Sets the named field or property on the first component of the object that has it; "a.b" is field b of field a,
+	/// and a leading component type ("CardSwapComponent.enabled") picks that component.
+	/// </summary>
 	static void Set(GameObject go, string name, string text, Dictionary<string, GameObject> made)
 	{
+		string[] path = name.Split('.');
+		Type only = path.Length > 1 ? FindType(path[0]) : null;
 		foreach (Component c in go.GetComponents<Component>())
 		{
-			MemberInfo member = c.GetType().GetMember(name, Members).FirstOrDefault();
-			for (Type t = c.GetType().BaseType; member == null && t != null; t = t.BaseType)
-				member = t.GetMember(name, Members).FirstOrDefault();
+			if (only != null && !only.IsInstanceOfType(c))
+				continue;
+			object target = c;
+			MemberInfo member = Member(c.GetType(), path[only != null ? 1 : 0]);
+			for (int i = only != null ? 2 : 1; i < path.Length && member != null; i++)
+			{
+				target = member is FieldInfo f ? f.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+				member = Member(target.GetType(), path[i]);
+			}
 			Type type = (member as FieldInfo)?.FieldType ?? (member as PropertyInfo)?.PropertyType;
 			if (type == null)
 				continue;
 			object value = Value(text, type, made);
 			if (member is FieldInfo field)
-				field.SetValue(c, value);
+				field.SetValue(target, value);
 			else
-				((PropertyInfo)member).SetValue(c, value);
+				((PropertyInfo)member).SetValue(target, value);
 			return;
 		}
 		Console.WriteLine("Player: " + go.name + " has no member " + name);
 	}
 
-	/// <summary>A line "ComponentType Method [arg]" calls that method on the live object carrying the component, as a wired button would.</summary>
+	static MemberInfo Member(Type type, string name)
+	{
+		MemberInfo member = type.GetMember(name, Members).FirstOrDefault();
+		for (Type t = type.BaseType; member == null && t != null; t = t.BaseType)
+			member = t.GetMember(name, Members).FirstOrDefault();
+		return member;
+	}
+
+	/// <summary>
+	/// A line "ComponentType Method [arg]" calls that method on the live object carrying the component, as a wired button would;
+	/// "ComponentType/ObjectName" names the object where several carry it.
+	/// </summary>
 	internal static void Send(string line)
 	{
 		if (line.Length == 0)
@@ -213,8 +293,11 @@ static class Program
 			return;
 		}
 		string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-		Type type = words.Length > 1 ? FindType(words[0]) : null;
-		Object target = type != null ? Object.FindObjectOfType(type) : null;
+		// "ComponentType/ObjectName" picks the one on that object where several are live.
+		string[] named = words[0].Split('/', 2);
+		Type type = words.Length > 1 ? FindType(named[0]) : null;
+		Object target = type == null ? null : named.Length > 1
+			? Object.FindObjectsOfType(type).FirstOrDefault(o => o.name == named[1]) : Object.FindObjectOfType(type);
 		int given = words.Length - 2;
 		MethodInfo method = target == null ? null : type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1]
 			&& m.GetParameters().Length >= given && m.GetParameters().Count(p => !p.IsOptional) <= given);
@@ -244,34 +327,52 @@ static class Program
 		}
 	}
 
-	/// <summary>"@path" is the object built there (or its component of that type), "@" none, "@a,@b" an array of them; else Parse.</summary>
+	/// <summary>"@path" is the object built there (or its component of that type), "@" none, "@a,@b" an array or List of them; else Parse.</summary>
 	static object Value(string text, Type type, Dictionary<string, GameObject> made)
 	{
 		if (!text.StartsWith("@"))
 			return Parse(text, type);
-		if (type.IsArray)
+		if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 		{
+			Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 			string[] items = text.Split(',');
-			Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+			Array array = Array.CreateInstance(element, items.Length);
 			for (int i = 0; i < items.Length; i++)
-				array.SetValue(Value(items[i], type.GetElementType(), made), i);
-			return array;
+				array.SetValue(Value(items[i], element, made), i);
+			return type.IsArray ? array : Activator.CreateInstance(type, array);
 		}
 		GameObject go = text.Length > 1 ? made[text.Substring(1)] : null;
 		return go == null || type == typeof(GameObject) ? go : go.GetComponent(type);
 	}
 
-	/// <summary>A value from text: an enum name, a number, a bool, or for an array its length (blank elements).</summary>
+	/// <summary>
+	/// A value from text: an enum name, a number, a bool; for an array its length (blank elements) or a list of names
+	/// "a,b" (one element a name: an asset so named, or a plain class whose asset fields hold one); or JSON ("[{...}]", "{...}").
+	/// </summary>
 	static object Parse(string text, Type type)
 	{
+		if (text.StartsWith("[{") || text.StartsWith("{"))
+			return JsonConvert.DeserializeObject(text, type);
 		if (type.IsArray)
 		{
-			Array array = Array.CreateInstance(type.GetElementType(), int.Parse(text, CultureInfo.InvariantCulture));
+			string[] names = int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int count) ? new string[count] : text.Split(',');
+			Array array = Array.CreateInstance(type.GetElementType(), names.Length);
 			for (int i = 0; i < array.Length; i++)
-				array.SetValue(Activator.CreateInstance(type.GetElementType()), i);
+				array.SetValue(Named(type.GetElementType(), names[i]), i);
 			return array;
 		}
 		return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	static object Named(Type type, string name)
+	{
+		object item = Activator.CreateInstance(type);
+		if (item is Object asset)
+			asset.name = name;
+		else if (name != null)
+			foreach (FieldInfo f in type.GetFields().Where(f => typeof(Object).IsAssignableFrom(f.FieldType)))
+				f.SetValue(item, Named(f.FieldType, name));
+		return item;
 	}
 
 	/// <summary>A component type by name, from the game or the engine stand-in (UnityEngine and NGUI).</summary>

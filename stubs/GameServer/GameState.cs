@@ -18,7 +18,7 @@ namespace GameServer
 		static readonly TimeSpan TableLife = TimeSpan.FromDays(7);
 		static readonly string[] PowerupNames = { "AutoMatchClear", "BatteryBoost", "CardgasmExtender", "ClockCraze", "DeucesWild", "HotSuit", "MultiplierDoubler", "PowerMeterFreeze", "PureMultiplier", "RapidFire", "HotterHand", "ReverseScoring", "SuitDestroyer", "TimeFreeze", "WildParty", "KeyBoost" };
 		static readonly int[] PowerupPrices = { 750, 450, 500, 450, 600, 500, 200, 450, 300, 500, 500, 500, 550, 400, 200, 100 };
-		static readonly decimal[] ProductPrices = { 0.99m, 2.99m, 4.99m, 9.99m, 19.99m, 49.99m, 1.99m, 2.99m, 0.99m, 1.99m, 4.99m };
+		static readonly decimal[] ProductPrices = { 0.99m, 2.99m, 4.99m, 9.99m, 19.99m, 49.99m, 2.99m, 2.99m, 0.99m, 1.99m, 4.99m };
 
 		/// <summary>A player, or a Facebook id that was invited or asked before it played (Registered false).</summary>
 		class User

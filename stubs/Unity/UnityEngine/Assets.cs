@@ -145,6 +145,16 @@ namespace UnityEngine
 	{
 		public float length { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
+		/// <summary>The calls the clip makes on its object's scripts as its play passes their time (scene data).</summary>
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	/// <summary>A call by name (with intParameter when the method takes one) at a time of its clip.</summary>
+	public class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
+		public int intParameter { get; set; }
 	}
 
 	/// <summary>One clip's play state in an Animation; it plays for length / speed unless it loops.</summary>
@@ -153,6 +163,8 @@ namespace UnityEngine
 	{
 		internal float startedAt;
 		internal bool playing;
+		/// <summary>The clip time up to which this play has sent its events (MaxValue: none to send).</summary>
+		internal float eventsSent = float.MaxValue;
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
 		public float speed { get; set; } = 1f;
@@ -173,10 +185,13 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Legacy animation: plays named clips for their length. The clips were scene data, so a name
-	/// it does not hold gets a blank 1 s clip.</summary>
+	/// <summary>Legacy animation: plays named clips for their length and sends their events once a play. The clips were
+	/// scene data, so a name it does not hold gets a blank 1 s clip.</summary>
 	public class Animation : Behaviour
 	{
+		static readonly List<Animation> withEvents = new List<Animation>();
+		/// <summary>The clips the scene gave this animation, found by name.</summary>
+		public AnimationClip[] clips = new AnimationClip[0];
 		readonly List<AnimationState> states = new List<AnimationState>();
 		readonly Queue<string> queued = new Queue<string>();
 		AnimationClip defaultClip;
@@ -189,7 +204,7 @@ namespace UnityEngine
 			AnimationState s = states.FirstOrDefault(x => x.name == name);
 			if (s == null)
 			{
-				s = new AnimationState { name = name, clip = c ?? new AnimationClip { name = name }, wrapMode = mode };
+				s = new AnimationState { name = name, clip = c ?? clips.FirstOrDefault(x => x.name == name) ?? new AnimationClip { name = name }, wrapMode = mode };
 				states.Add(s);
 			}
 			return s;
@@ -204,17 +219,42 @@ namespace UnityEngine
 		public bool Play(string name)
 		{
 			AnimationState s = State(name);
-			foreach (AnimationState o in states) if (o.layer == s.layer) o.playing = false;
+			foreach (AnimationState o in states) if (o.layer == s.layer) { o.playing = false; o.eventsSent = float.MaxValue; }
 			queued.Clear();
-			s.playing = true;
-			s.startedAt = Time.time;
+			Begin(s, Time.time);
 			return true;
+		}
+		void Begin(AnimationState s, float at)
+		{
+			s.playing = true;
+			s.startedAt = at;
+			s.eventsSent = -1f;
+			if (s.clip.events.Length > 0 && !withEvents.Contains(this)) withEvents.Add(this);
+		}
+		/// <summary>Each frame after Update: every playing clip on an active object sends the events its time has passed.</summary>
+		internal static void SendEvents()
+		{
+			foreach (Animation a in withEvents.ToArray())
+			{
+				if (a.destroyed) { withEvents.Remove(a); continue; }
+				if (!a.enabled || !a.gameObject.activeInHierarchy) continue;
+				a.AdvanceQueue();
+				foreach (AnimationState s in a.states.ToArray())
+				{
+					if (s.eventsSent >= s.length) continue;
+					float from = s.eventsSent, to = s.eventsSent = Math.Min((Time.time - s.startedAt) * Math.Abs(s.speed), s.length);
+					foreach (AnimationEvent e in s.clip.events)
+						if (e.time > from && e.time <= to && s.eventsSent == to)
+							a.gameObject.SendMessage(e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
+				}
+			}
 		}
 		/// <summary>Plays after what is playing now has ended.</summary>
 		public AnimationState PlayQueued(string name)
 		{
 			if (!isPlaying) Play(name);
 			else queued.Enqueue(name);
+			if (State(name).clip.events.Length > 0 && !withEvents.Contains(this)) withEvents.Add(this);
 			return State(name);
 		}
 		void AdvanceQueue()
@@ -222,12 +262,10 @@ namespace UnityEngine
 			while (queued.Count > 0 && !states.Any(s => s.Running))
 			{
 				float endedAt = states.Max(s => s.EndsAt);
-				AnimationState next = State(queued.Dequeue());
-				next.playing = true;
-				next.startedAt = Math.Min(endedAt, Time.time);
+				Begin(State(queued.Dequeue()), Math.Min(endedAt, Time.time));
 			}
 		}
-		public void Stop() { foreach (AnimationState s in states) s.playing = false; queued.Clear(); }
+		public void Stop() { foreach (AnimationState s in states) { s.playing = false; s.eventsSent = float.MaxValue; } queued.Clear(); }
 		public void Sample() { }
 	}
 

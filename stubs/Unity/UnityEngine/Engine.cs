@@ -26,7 +26,7 @@ namespace UnityEngine
 		/// <summary>True once the game called Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
-		/// <summary>Runs that many frames of dt seconds each: Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, pending Destroy.</summary>
+		/// <summary>Runs that many frames of dt seconds each: Start, FixedUpdate, Update, coroutines, Invoke, animation events, LateUpdate, end-of-frame coroutines, pending Destroy.</summary>
 		public static void RunFrames(int frames, float dt)
 		{
 			for (int i = 0; i < frames; i++) Frame(dt);
@@ -172,6 +172,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in batch) if (mb.enabledActive && mb.started) Call(mb, "Update");
 			RunCoroutines(false);
 			RunInvokes();
+			Animation.SendEvents();
 			foreach (MonoBehaviour mb in batch) if (mb.enabledActive && mb.started) Call(mb, "LateUpdate");
 			RunCoroutines(true);
 			for (int i = 0; i < pendingDestroy.Count; i++)

@@ -77,15 +77,18 @@ namespace UnityEngine
 
 		// ---- components ----
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type componentType)
+		public Component AddComponent(Type componentType) { return AddComponent(componentType, -1); }
+		/// <summary>With fillDepth >= 0 the new component's references are filled (Engine.FillReferences) before its Awake, as a prefab's are.</summary>
+		Component AddComponent(Type componentType, int fillDepth)
 		{
 			if (componentType == typeof(Transform)) return transform;
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponentRaw(req) == null && !req.IsAbstract) AddComponent(req);
+					if (req != null && GetComponentRaw(req) == null && !req.IsAbstract) AddComponent(req, fillDepth);
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.Attach(this);
 			components.Add(c);
+			if (fillDepth >= 0) Engine.FillReferences(c, fillDepth);
 			if (c is Behaviour b) b.RefreshState();
 			return c;
 		}
@@ -102,9 +105,7 @@ namespace UnityEngine
 		{
 			if (!isPlaceholder || destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
 				return null;
-			Component c = AddComponent(type);
-			Engine.FillReferences(c, placeholderDepth + 1);
-			return c;
+			return AddComponent(type, placeholderDepth + 1);
 		}
 
 		public Component GetComponent(Type type) { return GetComponentRaw(type) ?? PlaceholderComponent(type); }
