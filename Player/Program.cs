@@ -34,10 +34,10 @@ static class Program
 		"WelcomeScreen MapScreen TablesScreen").Split(' ');
 
 	/// <summary>The popups and overlays the screens open.</summary>
-	static readonly string[] Popups = ("TimeupPopup KeepPlayingPopup AliasPopup ChallengeCompletePopup ChallengePopup CharacterPopup ChipPromoPopUp " +
+	static readonly string[] Popups = ("TimeupPopup KeepPlayingPopup ChallengeCompletePopup ChallengePopup CharacterPopup ChipPromoPopUp " +
 		"DisableAdsReminderPopup FirstTimePowerupPopup FriendUnlockPopup LevelUpPopup NewCardPopup NudgeConfirmationPopup OutOfLivesPopup " +
 		"PausePopup PowerupDetailsPopup PowerupDiscountPopup PowerupTitlePopup PowerupUnlockedPopup " +
-		"SingleplayerPopup TableWonPopup TableLostPopup TableNamePopup FacebookLoginPrompt FakeAd ComboFlyoutText HotHand").Split(' ');
+		"SingleplayerPopup FacebookLoginPrompt FakeAd").Split(' ');
 
 	/// <summary>
 	/// The store's rows, by tab and product number (1-6 chips, 9-11 lives, 7 removes ads); the ad removal row has a parent
@@ -63,10 +63,16 @@ static class Program
 	/// </summary>
 	static IEnumerable<string> Scene1()
 	{
-		// Presses that hit no collider (the board) reach TouchManager.
-		yield return "Camera: Camera UICamera = fallThrough=@TouchManager";
+		// Presses that hit no collider (the board) reach TouchManager. One world unit is one pixel, as NGUI's UIRoot scales the UI,
+		// so the board's cell (c, r) is at screen (w/2 - 200 + 100c, h/2 - 200 + 100r).
+		yield return "Camera: Camera UICamera = fallThrough=@TouchManager orthographicSize=" + Screen.height / 2;
+		// A board of 100-pixel cells (one-cell swipes count as swipes, TouchManager.minSqrDistanceForDrag).
 		yield return "ReferenceManager = prefabs.card=@Card objects.boardObject=@Board objects.majorEffectsPanel=@MajorEffectsPanel objects.gameplayPanel=@GameplayPanel " +
-			"prefabs.flyoutLabel_Bonus=@FlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel";
+			"objects.gridSprite.width=500 objects.gridSprite.height=500 " +
+			"prefabs.flyoutLabel_Bonus=@FlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel " +
+			"prefabs.powerupActivationMeter=@PowerupActivationMeter";
+		// The hold meter on a powerup card fills only while pressed (its press enables it).
+		yield return "-PowerupActivationMeter: PowerupActivationMeter = enabled=false";
 		// The flying label prefab: one fade (TweenAlpha) waiting to be played.
 		yield return "-FlyoutLabel: UILabel TweenAlpha FlyoutLabel = TweenAlpha.enabled=false tweenAlphas=@FlyoutLabel";
 		// The card prefab: its animation components wait disabled until a card activates them.
@@ -74,12 +80,17 @@ static class Program
 			"WiggleComponent.enabled=false FlipComponent.enabled=false CardSwapComponent.enabled=false CardClearComponent.enabled=false";
 		// The live parents of the cards and of the effects (the countdown among them).
 		yield return "Board:";
+		// The markers on a tapped card, waiting hidden on the board; their clips are blank.
+		yield return "-Board/Selected: Animation CardSelectionIndicator = intro=Intro ready=Ready";
+		yield return "-Board/Denied: Animation CardSelectionIndicator = intro=Intro ready=Ready";
 		yield return "MajorEffectsPanel: UIPanel";
 		yield return "GameplayPanel: UIPanel";
 		yield return "LogManager";
 		yield return "ScenarioManager: ScenarioSettings ScenarioManager";
+		// Each level's goal is its first star's score (the stars' default goals are 1000, 2000, 3000); the generic level sells three start-of-game powerups.
 		for (int i = 0; i < Levels.Length; i++)
-			yield return "ScenarioManager/Level " + (i + 1) + ": ChallengeXScore " + Levels[i];
+			yield return "ScenarioManager/Level " + (i + 1) + ": ChallengeXScore " + Levels[i] + " = valueRequired=1000" +
+				(Levels[i] == "GenericScenario" ? " ScenarioSettings.Powerups.Allowed=ClockCraze,BatteryBoost,HotterHand" : "") + ExtraSettings(Levels[i]);
 		foreach (string name in "ProgressionManager AdManager AnalyticsManager CheatManager MessagePopup".Split(' '))
 			yield return name;
 		yield return "GameManager: CardManager ChipManager GameManager";
@@ -89,8 +100,11 @@ static class Program
 		yield return "SoundManager = musicTracks=2 soundEffects=" + Cues;
 		// The meter's tuning curves, one segment each: a match fills at its full rate; the meter decays 0.05 a second.
 		yield return "MultiplierManager = meterFillFactor=[{\"x1\":1,\"x2\":10,\"y1\":1,\"y2\":1}] decayRatePerSec=[{\"x1\":1,\"x2\":10,\"y1\":0.05,\"y2\":0.05}]";
-		foreach (string name in "TouchManager HintManager StoreManager".Split(' '))
+		yield return "TouchManager = selectionIndicator=@Board/Selected denialIndicator=@Board/Denied";
+		foreach (string name in "HintManager StoreManager".Split(' '))
 			yield return name;
+		// The pointing hand (of the hints and the tutorials) is placed in its parent's space, hidden until it shows.
+		yield return "-HintManager/Hand: Animation HandGraphic";
 		yield return "Combos: Combo_AceOfSpades Combo_Broke Combo_ColorMatch Combo_Consolation Combo_DeadmansHand Combo_Escalation " +
 			"Combo_Forethought Combo_LuckySevens Combo_Potential Combo_QuickMatch Combo_RedBalloons Combo_Royalty Combo_YouAgain";
 		yield return "AudioListener: AudioListener AudioListenerHelper";
@@ -100,9 +114,13 @@ static class Program
 			yield return name;
 		// UIManager holds several elements of one type, which the generic filling cannot tell apart.
 		yield return "UIManager = inputBlockerDark=@UIManager/Dark superInputBlockerDark=@UIManager/SuperDark adInputBlockerDark=@UIManager/AdDark " +
-			"compactHeader=@UIManager/CompactHeader expandedHeader=@UIManager/ExpandedHeader";
+			"compactHeader=@UIManager/CompactHeader expandedHeader=@UIManager/ExpandedHeader " +
+			"navButtons1x1=" + string.Join(",", Enumerable.Range(1, 6).Select(i => "@UIManager/NavButton" + i));
 		foreach (string name in "Dark SuperDark AdDark".Split(' '))
 			yield return "-UIManager/" + name + ": DarkInputBlocker";
+		// The nav bar's one-cell buttons, waiting hidden until a screen asks for them.
+		for (int i = 1; i <= 6; i++)
+			yield return "-UIManager/NavButton" + i + ": UIButton UIKeyBinding UIButtonScale NavButton";
 		yield return "UIManager/CompactHeader: Header";
 		yield return "UIManager/ExpandedHeader: Header";
 		yield return "TeachTables";
@@ -114,9 +132,25 @@ static class Program
 				(name == "MainMenuScreen" ? " musicToggle=@Screens/MainMenuScreen/Music sfxToggle=@Screens/MainMenuScreen/Sfx menuEntries=" +
 					string.Join(",", Enum.GetNames(typeof(MainMenuEntry.EntryType)).Select(e => "@Screens/MainMenuScreen/" + e)) : "") +
 				(name == "SettingsScreen" ? " sfxSlider=@Screens/SettingsScreen/Sfx MusicSlider=@Screens/SettingsScreen/Music" : "") +
-				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock" : "");
+				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock" : "") +
+				SocialValues(name) +
+				(name == "PowerupSelectionScreen" ? " rankPowerups=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@Screens/PowerupSelectionScreen/Powerup" + i)) : "") +
+				(name == "ResultsScreen" ? " scoreLabel=@Screens/ResultsScreen/Score/Label chipLabel=@Screens/ResultsScreen/Chips/Label starOffSprites=@,@,@ " +
+					"starOnSprites=@Screens/ResultsScreen/Star1,@Screens/ResultsScreen/Star2,@Screens/ResultsScreen/Star3 challengeTexts=@Screens/ResultsScreen/Challenge" : "");
 		// The game's clock sits in the gameplay screen (the countdown places its effect by the clock's parent).
 		yield return "Screens/GameplayScreen/DigitalClock";
+		// The results' tallies (each label pulses by its parent's Animation), three stars and the level's challenge line.
+		foreach (string tally in "Score Chips".Split(' '))
+		{
+			yield return "Screens/ResultsScreen/" + tally + ": Animation";
+			yield return "Screens/ResultsScreen/" + tally + "/Label: UILabel";
+		}
+		for (int i = 1; i <= 3; i++)
+			yield return "Screens/ResultsScreen/Star" + i + ": UISprite";
+		yield return "Screens/ResultsScreen/Challenge: ChallengeText";
+		// The powerup selection's three tiles.
+		for (int i = 1; i <= 3; i++)
+			yield return "Screens/PowerupSelectionScreen/Powerup" + i + ": PowerupSelectionItemSingleplayer";
 		// The widgets that the menu and settings screens read, one of each kind a line.
 		foreach (string entry in Enum.GetNames(typeof(MainMenuEntry.EntryType)))
 			yield return "Screens/MainMenuScreen/" + entry + ": MainMenuEntry = entryType=" + entry;
@@ -124,6 +158,8 @@ static class Program
 		yield return "Screens/MainMenuScreen/Sfx: UIToggle";
 		yield return "Screens/SettingsScreen/Sfx: UISlider";
 		yield return "Screens/SettingsScreen/Music: UISlider";
+		foreach (string row in SocialScene())
+			yield return row;
 		// The map's sections, each with its six level buttons, pooled by its scrolling list.
 		int sections = (Levels.Length + 5) / 6;
 		yield return "Screens/MapScreen/Map: InfiniteScrollingList = positioningItems=" +
@@ -148,8 +184,101 @@ static class Program
 		yield return "HowToPlayPopup = pages=@HowToPlayPopup/Page1,@HowToPlayPopup/Page2,@HowToPlayPopup/Page3";
 		for (int i = 0; i < 3; i++)
 			yield return "HowToPlayPopup/Page" + (i + 1) + ": HowToPlayPage = pageNumber=" + i;
+		// The combo flyout slides in on its tween, whose end shows the next queued combo or hides it.
+		yield return "ComboFlyoutText: TweenPosition ComboFlyoutText = TweenPosition.enabled=false TweenPosition.eventReceiver=@ComboFlyoutText " +
+			"TweenPosition.callWhenFinished=TweenPositionFinished";
+		// The hot hand banner: each intro clip ends in AnimationIntroComplete and each outro in AnimationOutroComplete,
+		// which move its states on; its cards are dealt under Cards, each card's intro ending in the call that deals the next.
+		yield return "HotHand: Animation HotHand = cardParent=@HotHand/Cards hotHandCardPrefab=@HotHandCard clips=[" +
+			string.Join(",", "HotHand_Intro RapidFire_Intro HotterHand_Replacement".Split(' ').Select(c => Clip(c, "AnimationIntroComplete"))
+				.Concat("HotHand_Outro_Success HotHand_Outro_Failure".Split(' ').Select(c => Clip(c, "AnimationOutroComplete")))) + "]";
+		yield return "HotHand/Cards:";
+		yield return "-HotHandCard: Animation HotHandCard = Animation.clip=" + Clip("Intro", "AnimationIntroComplete");
 		yield return "MatchOutlineManager";
 		yield return "AutomatedTester = enabled=false";
+	}
+
+	/// <summary>
+	/// Levels' settings for the extras: hints on the plain level; the activated-powerups tutorial sells the hold-to-fire
+	/// and final draw ones; the bomb boss deals bombs, the brick boss has bricks to lay.
+	/// </summary>
+	static string ExtraSettings(string level)
+	{
+		switch (level)
+		{
+			case "GenericScenario": return " ScenarioSettings.Game.AllowHints=true";
+			case "TeachActivatedPowerups": return " ScenarioSettings.Powerups.Allowed=PowerMeterFreeze,TimeFreeze,CardgasmExtender";
+			case "CharChal_ScoreDetonate": return " ScenarioSettings.Cards.NumBombPickups=2 ScenarioSettings.Cards.BombPickupWeightPerCard=1";
+			case "CharChal_BrickLayer": return " ScenarioSettings.Cards.NumBrickPickups=10";
+			default: return "";
+		}
+	}
+
+	/// <summary>A 1 s clip (JSON) whose end calls the named method on its object's scripts.</summary>
+	static string Clip(string name, string call)
+	{
+		return "{\"name\":\"" + name + "\",\"events\":[{\"functionName\":\"" + call + "\",\"time\":1}]}";
+	}
+
+	/// <summary>The screens' own values for the social screens: the nav buttons their code looks up by key, and their prefabs.</summary>
+	static string SocialValues(string screen)
+	{
+		switch (screen)
+		{
+			case "InviteScreen": return " createOrInviteButtonKey=CreateOrInvite UINavButtonsToShow=[{\"key\":\"CreateOrInvite\"}] friendsList=@Screens/InviteScreen/Friends";
+			case "TableDetailsScreen": return " invitePlayersButtonKey=Invite UINavButtonsToShow=[{\"key\":\"Invite\"}] tableDetailsListItem=@RankRow grid=@Screens/TableDetailsScreen/Grid";
+			case "RankScreen": return " rankScreenListItem=@RankRow animatedList=@Screens/RankScreen/List";
+			case "LeaderboardScreen": return " leaderboardItemPrefab=@LeaderboardRow grid=@Screens/LeaderboardScreen/Grid";
+			case "InboxScreen": return " notePrefab=@NoteRow grid=@Screens/InboxScreen/Grid";
+			case "AwardScreen": return " awardPrefab=@AwardRow grid=@Screens/AwardScreen/Grid";
+			default: return "";
+		}
+	}
+
+	/// <summary>The social screens' parts: the friend rows, the table list with its join button, the leaderboard's row prefab.</summary>
+	static IEnumerable<string> SocialScene()
+	{
+		// The friends list waits disabled until its screen initializes it.
+		yield return "Screens/InviteScreen/Friends: FacebookFriendsList = enabled=false usage=CreateNewTable friendItems=" +
+			string.Join(",", Enumerable.Range(0, 6).Select(i => "@Screens/InviteScreen/Friends/Row" + i));
+		for (int i = 0; i < 6; i++)
+			yield return "Screens/InviteScreen/Friends/Row" + i + ": UIToggle FacebookFriendsListItem";
+		yield return "Screens/HomeScreen/NewTable: NewTableButton";
+		yield return "Screens/MainMenuScreen/FacebookInfo: FacebookInfoItem";
+		// The naming popups: the text box and its helper, which submits only a name that is not empty.
+		// A round's result: the player's portrait, then one for each paid place; the first place sets off fireworks.
+		yield return "TableWonPopup = fireworks=@TableWonPopup/Fireworks tableUsersItems=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@TableWonPopup/Player" + i));
+		yield return "TableLostPopup = tableUsersItems=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@TableLostPopup/Player" + i));
+		yield return "-TableWonPopup/Fireworks: Animation";
+		for (int i = 0; i < 4; i++)
+		{
+			yield return "TableWonPopup/Player" + i + ": TableRankBarItem";
+			yield return "TableLostPopup/Player" + i + ": TableRankBarItem";
+		}
+		foreach (string popup in "Alias TableName".Split(' '))
+		{
+			yield return popup + "Popup = inputBox=@" + popup + "Popup/" + popup + "Input inputHelper=@" + popup + "Popup/" + popup + "Input";
+			yield return popup + "Popup/" + popup + "Input: UIInput InputHelper";
+		}
+		yield return "Screens/TablesScreen/TableList: TableList = tableListItemPrefab=@TableRow joinPublicGameButtonPrefab=@JoinPublicGame grid=@Screens/TablesScreen/TableList/Grid";
+		// The lists the screens fill with rows.
+		foreach (string list in "TablesScreen/TableList TableDetailsScreen InboxScreen LeaderboardScreen AwardScreen".Split(' '))
+			yield return "Screens/" + list + "/Grid: UIGrid";
+		yield return "Screens/RankScreen/List: AnimatedList";
+		yield return "Screens/TablesScreen/Refresh: RefreshTablesButton";
+		// The rows the screens make (a picture shows on its own texture; a player row shows up to three powerup icons).
+		yield return "-JoinPublicGame: JoinPublicGameButton";
+		yield return "-TableRow: TableListItem = profilePicture=@TableRow/Picture";
+		yield return "TableRow/Picture: UITexture ProfilePicture";
+		yield return "-RankRow: RankScreenListItem = profilePicture=@RankRow/Picture powerupSprites=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@RankRow/Powerup" + i));
+		yield return "RankRow/Picture: UITexture ProfilePicture";
+		for (int i = 1; i <= 3; i++)
+			yield return "RankRow/Powerup" + i + ": UISprite";
+		yield return "-NoteRow: Notification";
+		yield return "-AwardRow: AwardItem";
+		yield return "-LeaderboardRow: LeaderboardListItem = powerupSprites=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@LeaderboardRow/Powerup" + i));
+		for (int i = 1; i <= 3; i++)
+			yield return "LeaderboardRow/Powerup" + i + ": UISprite";
 	}
 
 	static readonly ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
@@ -298,9 +427,16 @@ static class Program
 		Type type = words.Length > 1 ? FindType(named[0]) : null;
 		Object target = type == null ? null : named.Length > 1
 			? Object.FindObjectsOfType(type).FirstOrDefault(o => o.name == named[1]) : Object.FindObjectOfType(type);
-		int given = words.Length - 2;
-		MethodInfo method = target == null ? null : type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1]
-			&& m.GetParameters().Length >= given && m.GetParameters().Count(p => !p.IsOptional) <= given);
+		// Arguments are separated by spaces ("UICamera SendSimulatedClick 320,568 true"); a one-argument method takes the whole rest.
+		string[] given = words.Length > 2 ? words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+		// A static method needs no live object (a plug-in's entry, such as "ParsePlugin Deliver note").
+		MethodInfo method = type == null ? null : type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic)
+			&& m.GetParameters().Length >= given.Length && m.GetParameters().Count(p => !p.IsOptional) <= given.Length);
+		if (method == null && target != null && given.Length > 1)
+		{
+			method = type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && m.GetParameters().Length == 1);
+			given = new[] { words[2] };
+		}
 		if (method == null)
 		{
 			Console.WriteLine("Player: no live " + (words.Length > 1 ? words[0] + " with a method " + words[1] : "object for \"" + line + "\"") + " (type: ComponentType Method [arg], or quit)");
@@ -309,7 +445,7 @@ static class Program
 		object[] args;
 		try
 		{
-			args = method.GetParameters().Select((p, i) => i < given ? Parse(words[2], p.ParameterType) : p.DefaultValue).ToArray();
+			args = method.GetParameters().Select((p, i) => i < given.Length ? Parse(given[i], p.ParameterType) : p.DefaultValue).ToArray();
 		}
 		catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException)
 		{
@@ -346,8 +482,9 @@ static class Program
 	}
 
 	/// <summary>
-	/// A value from text: an enum name, a number, a bool; for an array its length (blank elements) or a list of names
-	/// "a,b" (one element a name: an asset so named, or a plain class whose asset fields hold one); or JSON ("[{...}]", "{...}").
+	/// A value from text: an enum name, a number, a bool, a point "x,y[,z]"; for an array its length (blank elements) or a list of names
+	/// "a,b" (one element a name: an asset so named, or a plain class whose asset fields hold one); for an asset its name;
+	/// or JSON ("[{...}]", "{...}").
 	/// </summary>
 	static object Parse(string text, Type type)
 	{
@@ -358,8 +495,15 @@ static class Program
 			string[] names = int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int count) ? new string[count] : text.Split(',');
 			Array array = Array.CreateInstance(type.GetElementType(), names.Length);
 			for (int i = 0; i < array.Length; i++)
-				array.SetValue(Named(type.GetElementType(), names[i]), i);
+				array.SetValue(type.GetElementType().IsEnum ? Parse(names[i], type.GetElementType()) : Named(type.GetElementType(), names[i]), i);
 			return array;
+		}
+		if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+			return Named(type, text);
+		if (type == typeof(Vector3))
+		{
+			float[] xyz = text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+			return new Vector3(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0f);
 		}
 		return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}

@@ -23,6 +23,11 @@ public abstract class UITweener : MonoBehaviour
 	public float delay;
 	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
+	/// <summary>
+	/// The object that is sent callWhenFinished (with this tween) after onFinished, as a scene wires it.
+	/// </summary>
+	public GameObject eventReceiver;
+	public string callWhenFinished;
 
 	bool mStarted;
 	float mStartTime;
@@ -70,6 +75,8 @@ public abstract class UITweener : MonoBehaviour
 			UITweener before = current;
 			current = this;
 			EventDelegate.Execute(onFinished);
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 			current = before;
 		}
 		else Sample(mFactor, false);
