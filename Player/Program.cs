@@ -134,11 +134,14 @@ static class Program
 				(name == "SettingsScreen" ? " sfxSlider=@Screens/SettingsScreen/Sfx MusicSlider=@Screens/SettingsScreen/Music" : "") +
 				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock" : "") +
 				SocialValues(name) +
+				(name == "MapScreen" ? " lockExplosion.loop=false" : "") +
 				(name == "PowerupSelectionScreen" ? " rankPowerups=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@Screens/PowerupSelectionScreen/Powerup" + i)) : "") +
 				(name == "ResultsScreen" ? " scoreLabel=@Screens/ResultsScreen/Score/Label chipLabel=@Screens/ResultsScreen/Chips/Label starOffSprites=@,@,@ " +
 					"starOnSprites=@Screens/ResultsScreen/Star1,@Screens/ResultsScreen/Star2,@Screens/ResultsScreen/Star3 challengeTexts=@Screens/ResultsScreen/Challenge" : "");
 		// The game's clock sits in the gameplay screen (the countdown places its effect by the clock's parent).
 		yield return "Screens/GameplayScreen/DigitalClock";
+		// The level's challenge with its progress, shown over the board while a game is on.
+		yield return "Screens/GameplayScreen/ChallengeReminder";
 		// The results' tallies (each label pulses by its parent's Animation), three stars and the level's challenge line.
 		foreach (string tally in "Score Chips".Split(' '))
 		{
@@ -170,6 +173,9 @@ static class Program
 			for (int i = 0; i < 6; i++)
 				yield return "Screens/MapScreen/Map/Section" + n + "/Button" + i + ": ScenarioItemButton = orderNumber=" + i;
 		}
+		// The buttons where the automated tester taps (viewport points): Home's solo play, the level screen's play.
+		yield return "Screens/HomeScreen/Solo: BoxCollider SendMessage = messageRecipient=@Screens/HomeScreen message=SingleplayerButtonPressed" + At(0.5f, 0.76f);
+		yield return "Screens/PowerupSelectionScreen/Play: BoxCollider SendMessage = messageRecipient=@Screens/PowerupSelectionScreen message=StartGame" + At(0.675f, 0.327f);
 		foreach (string name in Popups)
 			yield return name;
 		yield return "PurchaseChipsPopup = coinsTabGrid=@PurchaseChipsPopup/Coins livesTabGrid=@PurchaseChipsPopup/Lives " +
@@ -199,19 +205,40 @@ static class Program
 	}
 
 	/// <summary>
-	/// Levels' settings for the extras: hints on the plain level; the activated-powerups tutorial sells the hold-to-fire
-	/// and final draw ones; the bomb boss deals bombs, the brick boss has bricks to lay.
+	/// Levels' settings for the extras: the first tutorial shows the rules popup as its last step, not at the deal; hints
+	/// on the plain level; the activated-powerups tutorial sells the hold-to-fire and final draw ones; the bomb boss deals
+	/// bombs, the brick boss has bricks to lay.
 	/// </summary>
 	static string ExtraSettings(string level)
 	{
 		switch (level)
 		{
+			case "TeachSwapAndSwipe": return " ScenarioSettings.Game.SkipChallengePopup=true ScenarioSettings.Cards.CustomBoardLayout=" + TutorialBoard();
 			case "GenericScenario": return " ScenarioSettings.Game.AllowHints=true";
 			case "TeachActivatedPowerups": return " ScenarioSettings.Powerups.Allowed=PowerMeterFreeze,TimeFreeze,CardgasmExtender";
 			case "CharChal_ScoreDetonate": return " ScenarioSettings.Cards.NumBombPickups=2 ScenarioSettings.Cards.BombPickupWeightPerCard=1";
 			case "CharChal_BrickLayer": return " ScenarioSettings.Cards.NumBrickPickups=10";
 			default: return "";
 		}
+	}
+
+	/// <summary>
+	/// The first tutorial's board (BoardLayoutData JSON), its cards as TeachSwapAndSwipe lists them in deal order (column
+	/// by column): tapping (2,2) and then (0,2) puts the 3 of spades beside the 3 of hearts at (3,2).
+	/// </summary>
+	static string TutorialBoard()
+	{
+		string[] deal = "S5 H11 S3 D7 S11 D4 H7 C8 H14 S8 H8 D12 C14 H4 S14 H9 C5 H3 D8 D14 S6 S4 C6 S13 S9".Split(' ');
+		var suits = new Dictionary<char, string> { { 'S', "Spade" }, { 'H', "Heart" }, { 'D', "Diamond" }, { 'C', "Club" } };
+		// The layout holds the cell (x, y) at x + 5y; the deal reaches it as card 5x + y.
+		return "{\"board\":[" + string.Join(",", Enumerable.Range(0, 25).Select(i => deal[i % 5 * 5 + i / 5]).Select(c =>
+			"{\"type\":\"" + suits[c[0]] + "\",\"cardValue\":" + c.Substring(1) + ",\"isRandom\":false}")) + "]}";
+	}
+
+	/// <summary>A button's box (120 by 80 pixels) centred on a viewport point, for the camera of one unit a pixel centred on the screen.</summary>
+	static string At(float x, float y)
+	{
+		return FormattableString.Invariant($" BoxCollider.center={{\"x\":{(x - 0.5f) * Screen.width},\"y\":{(y - 0.5f) * Screen.height},\"z\":0}} BoxCollider.size={{\"x\":120,\"y\":80,\"z\":1}}");
 	}
 
 	/// <summary>A 1 s clip (JSON) whose end calls the named method on its object's scripts.</summary>
@@ -276,7 +303,11 @@ static class Program
 			yield return "RankRow/Powerup" + i + ": UISprite";
 		yield return "-NoteRow: Notification";
 		yield return "-AwardRow: AwardItem";
-		yield return "-LeaderboardRow: LeaderboardListItem = powerupSprites=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@LeaderboardRow/Powerup" + i));
+		// A leaderboard row's own rank and score labels (a placeholder label would be one shared by every copy of the row).
+		yield return "-LeaderboardRow: LeaderboardListItem = rankLabel=@LeaderboardRow/Rank scoreLabel=@LeaderboardRow/Score powerupSprites=" +
+			string.Join(",", Enumerable.Range(1, 3).Select(i => "@LeaderboardRow/Powerup" + i));
+		yield return "LeaderboardRow/Rank: UILabel";
+		yield return "LeaderboardRow/Score: UILabel";
 		for (int i = 1; i <= 3; i++)
 			yield return "LeaderboardRow/Powerup" + i + ": UISprite";
 	}
@@ -432,9 +463,9 @@ static class Program
 		// A static method needs no live object (a plug-in's entry, such as "ParsePlugin Deliver note").
 		MethodInfo method = type == null ? null : type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic)
 			&& m.GetParameters().Length >= given.Length && m.GetParameters().Count(p => !p.IsOptional) <= given.Length);
-		if (method == null && target != null && given.Length > 1)
+		if (method == null && type != null && given.Length > 1)
 		{
-			method = type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && m.GetParameters().Length == 1);
+			method = type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic) && m.GetParameters().Length == 1);
 			given = new[] { words[2] };
 		}
 		if (method == null)
@@ -484,12 +515,12 @@ static class Program
 	/// <summary>
 	/// A value from text: an enum name, a number, a bool, a point "x,y[,z]"; for an array its length (blank elements) or a list of names
 	/// "a,b" (one element a name: an asset so named, or a plain class whose asset fields hold one); for an asset its name;
-	/// or JSON ("[{...}]", "{...}").
+	/// or JSON ("[{...}]", "{...}", read as Unity serializes: public members and [SerializeField] private fields).
 	/// </summary>
 	static object Parse(string text, Type type)
 	{
 		if (text.StartsWith("[{") || text.StartsWith("{"))
-			return JsonConvert.DeserializeObject(text, type);
+			return JsonConvert.DeserializeObject(text, type, new JsonSerializerSettings { ContractResolver = new SerializedFields() });
 		if (type.IsArray)
 		{
 			string[] names = int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int count) ? new string[count] : text.Split(',');
@@ -517,6 +548,22 @@ static class Program
 			foreach (FieldInfo f in type.GetFields().Where(f => typeof(Object).IsAssignableFrom(f.FieldType)))
 				f.SetValue(item, Named(f.FieldType, name));
 		return item;
+	}
+
+	/// <summary>Adds a type's [SerializeField] private fields to the members JSON sets.</summary>
+	sealed class SerializedFields : Newtonsoft.Json.Serialization.DefaultContractResolver
+	{
+		protected override IList<Newtonsoft.Json.Serialization.JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
+		{
+			IList<Newtonsoft.Json.Serialization.JsonProperty> properties = base.CreateProperties(type, memberSerialization);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.IsDefined(typeof(SerializeField), true)))
+			{
+				Newtonsoft.Json.Serialization.JsonProperty property = CreateProperty(field, memberSerialization);
+				property.Readable = property.Writable = true;
+				properties.Add(property);
+			}
+			return properties;
+		}
 	}
 
 	/// <summary>A component type by name, from the game or the engine stand-in (UnityEngine and NGUI).</summary>

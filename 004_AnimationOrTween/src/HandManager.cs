@@ -131,6 +131,9 @@ public class HandManager
                 // leading wilds of the next run; for example 7,W,9 gives both 7W and W9.
                 while (line[j - 1].IsWild && !line[j - 1].IsInvalidForMatch() && j != line.Count)
                     j--;
+
+                // j is the next run's first card; the loop's j++ follows, so step back one.
+                j--;
             }
         }
     }

@@ -37,11 +37,12 @@ namespace GameServer
 			public int Id, FromUserId, ItemId;
 			public string FromFacebookId, ToFacebookId;
 			public FriendRequestData.RequestTypes Type;
-			public FriendRequestData.RequestStates State;
+			/// <summary>The asked side's state (Sent, Seen, Granted); AskerState is the asking side's, moved only by its own client.</summary>
+			public FriendRequestData.RequestStates State, AskerState;
 			public DateTime Date;
 			public FriendRequestData View(bool sent)
 			{
-				return new FriendRequestData { requestId = Id, facebookId = sent ? ToFacebookId : FromFacebookId, requestType = Type, itemId = ItemId, state = State, date = Date };
+				return new FriendRequestData { requestId = Id, facebookId = sent ? ToFacebookId : FromFacebookId, requestType = Type, itemId = ItemId, state = sent ? AskerState : State, date = Date };
 			}
 		}
 
@@ -285,11 +286,13 @@ namespace GameServer
 					Request r = requests.FirstOrDefault(x => x.Id == c.requestId);
 					if (r == null)
 						throw new Refusal("No request " + c.requestId + ".");
-					// The asked side reads it (Sent to Seen); the asking side reads the grant, then uses it (Granted, Available, Consumed).
+					// The asked side reads it (Sent to Seen); the asking side reads the grant (a powerup is then held, a life
+					// taken at once) and uses the powerup later. Until then it sees its request as sent, as its client does.
 					if (c.facebookId == r.ToFacebookId && r.State == FriendRequestData.RequestStates.Sent)
 						r.State = FriendRequestData.RequestStates.Seen;
-					else if (c.facebookId == r.FromFacebookId && r.State >= FriendRequestData.RequestStates.Granted && r.State < FriendRequestData.RequestStates.Consumed)
-						r.State++;
+					else if (c.facebookId == r.FromFacebookId && r.State >= FriendRequestData.RequestStates.Granted && r.AskerState < FriendRequestData.RequestStates.Consumed)
+						r.AskerState = r.AskerState < FriendRequestData.RequestStates.Granted && r.Type == FriendRequestData.RequestTypes.Powerup
+							? FriendRequestData.RequestStates.Granted : FriendRequestData.RequestStates.Consumed;
 					return new DtoBase();
 				}
 				case DebugCheatCommand c:
