@@ -69,12 +69,14 @@ static class Program
 		// A board of 100-pixel cells (one-cell swipes count as swipes, TouchManager.minSqrDistanceForDrag).
 		yield return "ReferenceManager = prefabs.card=@Card objects.boardObject=@Board objects.majorEffectsPanel=@MajorEffectsPanel objects.gameplayPanel=@GameplayPanel " +
 			"objects.gridSprite.width=500 objects.gridSprite.height=500 " +
-			"prefabs.flyoutLabel_Bonus=@FlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel " +
+			"prefabs.flyoutLabel_Bonus=@BonusFlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel " +
 			"prefabs.powerupActivationMeter=@PowerupActivationMeter";
 		// The hold meter on a powerup card fills only while pressed (its press enables it).
 		yield return "-PowerupActivationMeter: PowerupActivationMeter = enabled=false";
 		// The flying label prefab: one fade (TweenAlpha) waiting to be played.
 		yield return "-FlyoutLabel: UILabel TweenAlpha FlyoutLabel = TweenAlpha.enabled=false tweenAlphas=@FlyoutLabel";
+		// The bonus text's copies are pooled (BonusPopupTextVFX), so it stays when done.
+		yield return "-BonusFlyoutLabel: UILabel TweenAlpha FlyoutLabel = TweenAlpha.enabled=false tweenAlphas=@BonusFlyoutLabel onEndDeleteObj=false";
 		// The card prefab: its animation components wait disabled until a card activates them.
 		yield return "-Card: CardPrefabData WiggleComponent FlipComponent CardDropComponent CardSwapComponent CardClearComponent SpecialCardConnectorScript = " +
 			"WiggleComponent.enabled=false FlipComponent.enabled=false CardSwapComponent.enabled=false CardClearComponent.enabled=false";
@@ -262,7 +264,7 @@ static class Program
 		}
 	}
 
-	/// <summary>The social screens' parts: the friend rows, the table list with its join button, the leaderboard's row prefab.</summary>
+	/// <summary>The social screens' parts: friend rows, menu items, the result and naming popups, the lists and the row prefabs they fill.</summary>
 	static IEnumerable<string> SocialScene()
 	{
 		// The friends list waits disabled until its screen initializes it.
@@ -272,7 +274,6 @@ static class Program
 			yield return "Screens/InviteScreen/Friends/Row" + i + ": UIToggle FacebookFriendsListItem";
 		yield return "Screens/HomeScreen/NewTable: NewTableButton";
 		yield return "Screens/MainMenuScreen/FacebookInfo: FacebookInfoItem";
-		// The naming popups: the text box and its helper, which submits only a name that is not empty.
 		// A round's result: the player's portrait, then one for each paid place; the first place sets off fireworks.
 		yield return "TableWonPopup = fireworks=@TableWonPopup/Fireworks tableUsersItems=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@TableWonPopup/Player" + i));
 		yield return "TableLostPopup = tableUsersItems=" + string.Join(",", Enumerable.Range(0, 4).Select(i => "@TableLostPopup/Player" + i));
@@ -282,6 +283,7 @@ static class Program
 			yield return "TableWonPopup/Player" + i + ": TableRankBarItem";
 			yield return "TableLostPopup/Player" + i + ": TableRankBarItem";
 		}
+		// The naming popups: the text box and its helper, which submits only a name that is not empty.
 		foreach (string popup in "Alias TableName".Split(' '))
 		{
 			yield return popup + "Popup = inputBox=@" + popup + "Popup/" + popup + "Input inputHelper=@" + popup + "Popup/" + popup + "Input";
@@ -460,12 +462,12 @@ static class Program
 			? Object.FindObjectsOfType(type).FirstOrDefault(o => o.name == named[1]) : Object.FindObjectOfType(type);
 		// Arguments are separated by spaces ("UICamera SendSimulatedClick 320,568 true"); a one-argument method takes the whole rest.
 		string[] given = words.Length > 2 ? words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
-		// A static method needs no live object (a plug-in's entry, such as "ParsePlugin Deliver note").
-		MethodInfo method = type == null ? null : type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic)
+		// A public static method needs no live object (a plug-in's entry, such as "ParsePlugin Deliver note").
+		MethodInfo method = type == null ? null : type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic && m.IsPublic)
 			&& m.GetParameters().Length >= given.Length && m.GetParameters().Count(p => !p.IsOptional) <= given.Length);
 		if (method == null && type != null && given.Length > 1)
 		{
-			method = type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic) && m.GetParameters().Length == 1);
+			method = type.GetMethods(Members).FirstOrDefault(m => m.Name == words[1] && (target != null || m.IsStatic && m.IsPublic) && m.GetParameters().Length == 1);
 			given = new[] { words[2] };
 		}
 		if (method == null)

@@ -104,7 +104,7 @@ public static class Unibiller
 	/// For tests only, never called by the game or the start: the next initiatePurchase of itemId
 	/// succeeds as if paid.
 	/// </summary>
-	public static void SucceedNextPurchaseForTest(string itemId)
+	internal static void SucceedNextPurchaseForTest(string itemId)
 	{
 		succeedNext = itemId;
 	}
