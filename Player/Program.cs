@@ -36,7 +36,7 @@ static class Program
 	/// <summary>The popups and overlays the screens open.</summary>
 	static readonly string[] Popups = ("TimeupPopup KeepPlayingPopup ChallengeCompletePopup ChallengePopup CharacterPopup ChipPromoPopUp " +
 		"DisableAdsReminderPopup FirstTimePowerupPopup FriendUnlockPopup LevelUpPopup NewCardPopup NudgeConfirmationPopup OutOfLivesPopup " +
-		"PausePopup PowerupDetailsPopup PowerupDiscountPopup PowerupTitlePopup PowerupUnlockedPopup " +
+		"PausePopup PowerupDetailsPopup PowerupDiscountPopup PowerupUnlockedPopup " +
 		"SingleplayerPopup FacebookLoginPrompt FakeAd").Split(' ');
 
 	/// <summary>
@@ -70,7 +70,14 @@ static class Program
 		yield return "ReferenceManager = prefabs.card=@Card objects.boardObject=@Board objects.majorEffectsPanel=@MajorEffectsPanel objects.gameplayPanel=@GameplayPanel " +
 			"objects.gridSprite.width=500 objects.gridSprite.height=500 " +
 			"prefabs.flyoutLabel_Bonus=@BonusFlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel " +
-			"prefabs.powerupActivationMeter=@PowerupActivationMeter";
+			"prefabs.powerupActivationMeter=@PowerupActivationMeter prefabs.batteryBoost_Battery=@BatteryBoost prefabs.finalDrawExtender_Extender=@FinalDrawExtender";
+		// Two powerups' sprite animations: a token halfway calls the effect's step, and the end its OnAnimEnd.
+		yield return "-BatteryBoost: UISprite SpriteAnimation BatteryBoostScript = eventReciever=@BatteryBoost " +
+			"tokens=[{\"time\":0.5,\"function\":\"StartIntake\"}] onAnimOver={\"function\":\"OnAnimEnd\"}";
+		yield return "-FinalDrawExtender: UISprite SpriteAnimation CardgasmExtenderScript = eventReciever=@FinalDrawExtender " +
+			"tokens=[{\"time\":0.5,\"function\":\"TokenHandler\"}] onAnimOver={\"function\":\"OnAnimEnd\"} intake=@FinalDrawBurst expel=@FinalDrawBurst";
+		// Its intake and expel bursts play once.
+		yield return "-FinalDrawBurst: ParticleSystem = loop=false duration=1";
 		// The hold meter on a powerup card fills only while pressed (its press enables it).
 		yield return "-PowerupActivationMeter: PowerupActivationMeter = enabled=false";
 		// The flying label prefab: one fade (TweenAlpha) waiting to be played.
@@ -192,6 +199,9 @@ static class Program
 		yield return "HowToPlayPopup = pages=@HowToPlayPopup/Page1,@HowToPlayPopup/Page2,@HowToPlayPopup/Page3";
 		for (int i = 0; i < 3; i++)
 			yield return "HowToPlayPopup/Page" + (i + 1) + ": HowToPlayPage = pageNumber=" + i;
+		// A powerup's title banner: its clip calls OnAnimationHitCenter halfway (the powerup takes effect) and OnAnimationEnd at its end.
+		yield return "PowerupTitlePopup: Animation PowerupTitlePopup = Animation.clip={\"name\":\"Title\",\"events\":[" +
+			"{\"functionName\":\"OnAnimationHitCenter\",\"time\":0.5},{\"functionName\":\"OnAnimationEnd\",\"time\":1}]}";
 		// The combo flyout slides in on its tween, whose end shows the next queued combo or hides it.
 		yield return "ComboFlyoutText: TweenPosition ComboFlyoutText = TweenPosition.enabled=false TweenPosition.eventReceiver=@ComboFlyoutText " +
 			"TweenPosition.callWhenFinished=TweenPositionFinished";

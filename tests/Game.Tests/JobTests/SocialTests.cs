@@ -148,7 +148,7 @@ namespace Game.Tests
 			GoTo(GameScreenType.Award);
 			Assert.Single(Object.FindObjectsOfType<AwardItem>(), a => a.name.StartsWith("award_A_"));
 		}
-	
+
 		[Fact]
 		public void SignInWithTheServerDownFailsAndLeavesThePlayerOffline()
 		{

@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Jobs 3-8, 21 and 23: challenges, combos, special cards, powerups, hot hand, hints, tutorials and the automated
+	/// tester, in levels started as the Player starts them and played by presses through UICamera.
+	/// </summary>
+	public class GameplayExtrasTests
+	{
+		/// <summary>The plain level (GenericScenario): goal 1000 points, hints on, start-of-game powerups for sale.</summary>
+		const int PlainLevel = 13;
+
+		/// <summary>The activated-powerups tutorial (TeachActivatedPowerups), which sells PowerMeterFreeze, TimeFreeze and CardgasmExtender.</summary>
+		const int PowerupsLevel = 10;
+
+		/// <summary>The bomb boss level (CharChal_ScoreDetonate), whose deck holds bombs.</summary>
+		const int BombLevel = 26;
+
+		static GameBoard Board { get { return GameManager.GameBoard; } }
+
+		/// <summary>From the map to interactive play of a level: its powerup screen (buying the named ones), play, the rules popup.</summary>
+		static void PlayLevel(int level, params string[] buy)
+		{
+			GameHarness.Press("ScenarioManager PlayScenario " + level);
+			GameHarness.Run(1);
+			foreach (string powerup in buy)
+				GameHarness.Press("PowerupManager BuyPowerup " + powerup);
+			GameHarness.Press("PowerupSelectionScreen StartGame");
+			Assert.True(GameHarness.RunUntil(() => ChallengePopup.IsShowing, 10));
+			GameHarness.Press("ChallengePopup WaitDoneButtonPressed");
+			Assert.True(GameHarness.RunUntil(() => GameplayScreen.IsInGamePlayState && GameManager.CardManager.IsClearingDone, 30));
+		}
+
+		static void Touch(Vector3 world, bool down)
+		{
+			UICamera.SendSimulatedClick(UICamera.mainCamera.WorldToScreenPoint(world), down);
+		}
+
+		static void Tap(Card card)
+		{
+			Touch(card.WorldPosition, true);
+			GameHarness.Run(0.1f);
+			Touch(card.WorldPosition, false);
+			GameHarness.Run(0.1f);
+		}
+
+		/// <summary>A finger dragged from card a to card b in a few frames, then lifted.</summary>
+		static void Swipe(Card a, Card b)
+		{
+			Vector3 from = a.WorldPosition, to = b.WorldPosition;
+			Touch(from, true);
+			for (int i = 1; i <= 4; i++)
+			{
+				UICamera.SendSimulatedDrag(UICamera.mainCamera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 4f)));
+				GameHarness.Run(GameHarness.Step);
+			}
+			Touch(to, false);
+		}
+
+		/// <summary>Moves a card to a board cell by a tap-tap swap, and waits for the swap to land.</summary>
+		static void Place(Card card, Vector2 cell)
+		{
+			Card there = Board.BoardEntities[cell];
+			if (there == card)
+				return;
+			Tap(card);
+			Tap(there);
+			GameHarness.RunUntil(() => Board.BoardEntities[cell] == card && !card.IsMoving && !there.IsMoving, 3);
+		}
+
+		/// <summary>
+		/// Lays two swappable poker cards of one value at the left end of the first of the rows (top row 4) where both cells
+		/// hold swappable cards and the third none of that value; alone: the fourth holds another value again, so the row
+		/// makes that pair and no larger hand. The given cards stay where they are.
+		/// </summary>
+		static Card[] LayPair(int[] rows, bool alone, params Card[] not)
+		{
+			Func<Vector2, bool> free = p => Board.BoardEntities[p] is PokerCard c && !c.IsInvalidForSwapping() && !not.Contains(c);
+			Func<int, int, int> value = (x, y) => Board.BoardEntities[new Vector2(x, y)].CardValue;
+			var pairs = Board.BoardEntities.Where(e => free(e.Key)).Select(e => e.Value).GroupBy(c => c.CardValue).Where(g => g.Count() >= 2);
+			int row = rows.First(r => free(new Vector2(0, r)) && free(new Vector2(1, r)) && pairs.Any(g => g.Key != value(2, r)) && (!alone || value(2, r) != value(3, r)));
+			Card[] pair = pairs.First(g => g.Key != value(2, row)).Take(2).ToArray();
+			Place(pair[0], new Vector2(0, row));
+			Place(pair[1], new Vector2(1, row));
+			return pair;
+		}
+
+		[Fact]
+		public void ChallengeCompletesWithItsBannerAndReminderThenEarnsItsStar()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(ChallengeBody));
+		}
+
+		static void ChallengeBody()
+		{
+			GameHarness.Start();
+			PlayLevel(PlainLevel);
+			Challenge challenge = ScenarioManager.activeChallenges.Single();
+			ChallengeReminder reminder = UnityEngine.Object.FindObjectOfType<ChallengeReminder>();
+			Assert.True(Field<GameObject>(reminder, "root").activeSelf);
+			Assert.False(challenge.Completed);
+
+			GameHarness.Press("CheatManager AddBonusScore 1000");
+			GameHarness.Run(0.5f);
+
+			Assert.True(challenge.Completed);
+			Assert.Equal(100, challenge.GetPercentageComplete());
+			Assert.Equal(challenge.Text, Field<UILabel>(UnityEngine.Object.FindObjectOfType<ChallengeCompletePopup>(), "challengeLabel").text);
+			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 200));
+			Assert.False(Field<GameObject>(reminder, "root").activeSelf);
+			Assert.Equal(1, ScenarioManager.ComputeStars());
+		}
+
+		/// <summary>A serialized private field of a component, as the scene wired it.</summary>
+		static T Field<T>(object component, string name)
+		{
+			return (T)component.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component);
+		}
+
+		[Fact]
+		public void TwoQuickClearsFireTheQuickMatchComboAndItsFlyout()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(ComboBody));
+		}
+
+		static void ComboBody()
+		{
+			GameHarness.Start();
+			PlayLevel(PlainLevel);
+			// Cards fall into a cleared cell from above, so the lower pair stays in place when the upper one clears.
+			Card[] first = LayPair(new[] { 4, 3, 2 }, false);
+			Card[] second = LayPair(Enumerable.Range(0, (int)first[0].Position.y).ToArray(), false, first);
+
+			Swipe(first[0], first[1]);
+			Swipe(second[0], second[1]);
+
+			ComboFlyoutText flyout = UnityEngine.Object.FindObjectOfType<ComboFlyoutText>();
+			// Each queued flyout shows until its tween ends; the last one hides it.
+			Assert.True(GameHarness.RunUntil(() => flyout.root.activeSelf && flyout.titleLabel.text == "QUICK MATCH", 3));
+			Assert.True(GameHarness.RunUntil(() => !flyout.root.activeSelf, 3));
+		}
+
+		[Theory]
+		[InlineData(PlainLevel, SpecialCardValues.Gold)]
+		[InlineData(PlainLevel, SpecialCardValues.Battery)]
+		[InlineData(PlainLevel, SpecialCardValues.Clock)]
+		[InlineData(PlainLevel, SpecialCardValues.Lock)]
+		[InlineData(BombLevel, SpecialCardValues.Bomb)]
+		public void ASpecialCardNextToAClearedHandIsTriggeredAndCleared(int level, SpecialCardValues kind)
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(SpecialCardBody), level, (int)kind);
+		}
+
+		static void SpecialCardBody(int level, int kind)
+		{
+			GameHarness.Start();
+			PlayLevel(level);
+			Card dealt = Board.BoardEntities.Values.FirstOrDefault(c => c.Type == CardType.SpecialCard && c.CardValue == kind);
+			if (dealt != null)
+			{
+				// Dealt already: a deck card takes its place, which returns it to the level's special deck.
+				Card stand = GameManager.CardManager.DeckCards.First();
+				GameManager.CardManager.DeckCards.Remove(stand);
+				GameManager.CardManager.ReplaceActiveCard(dealt, stand, false);
+			}
+			// The special card takes the place of the card below a laid pair.
+			Card[] pair = LayPair(new[] { 3, 2, 1, 4 }, true);
+			Card special = GameManager.CardManager.SpecialDeck.First(c => c.CardValue == kind);
+			GameManager.CardManager.SpecialDeck.Remove(special);
+			GameManager.CardManager.ReplaceActiveCard(Board.BoardEntities[pair[0].Position - Vector2.up], special, false);
+			bool triggered = false;
+			Card.SpecialCardTriggeredEvent += c => triggered |= c == special;
+			int chips = StatManager.ChipsEarnedInGame;
+			float time = GameManager.TimeManager.TimeRemaining, start = Time.time;
+
+			Swipe(pair[0], pair[1]);
+			GameHarness.Run(2);
+
+			Assert.True(triggered);
+			Assert.DoesNotContain(special, Board.BoardEntities.Values);
+			if (kind == (int)SpecialCardValues.Gold)
+				Assert.Equal(chips + 1, StatManager.ChipsEarnedInGame);
+			if (kind == (int)SpecialCardValues.Clock)
+				Assert.True(GameManager.TimeManager.TimeRemaining >= time - (Time.time - start) + 0.9f);
+		}
+
+		[Fact]
+		public void ABoughtPowerupIsRefundedAtItsPrice()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(RefundBody));
+		}
+
+		static void RefundBody()
+		{
+			GameHarness.Start();
+			GameHarness.Press("ScenarioManager PlayScenario " + PlainLevel);
+			GameHarness.Run(1);
+			int chips = UserData.Chips, price = PowerupManager.PowerupCost(PowerupType.ClockCraze);
+			Assert.True(price > 0);
+
+			GameHarness.Press("PowerupManager BuyPowerup ClockCraze");
+			Assert.Equal(chips - price, UserData.Chips);
+			Assert.Equal(new[] { PowerupType.ClockCraze }, PowerupManager.PowerupInventory);
+
+			GameHarness.Press("PowerupManager RefundPowerup ClockCraze");
+			Assert.Equal(chips, UserData.Chips);
+			Assert.Empty(PowerupManager.PowerupInventory);
+		}
+
+		[Fact]
+		public void ABoughtManualPowerupIsDealtAsACardAndFiresWhenHeld()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(ManualPowerupBody));
+		}
+
+		static void ManualPowerupBody()
+		{
+			GameHarness.Start();
+			PowerupType fired = PowerupType.Num;
+			Powerup.PowerupActivated += type => fired = type;
+			PlayLevel(PowerupsLevel, "PowerMeterFreeze");
+			PowerupCard card = Board.BoardEntities.Values.OfType<PowerupCard>().Single();
+			Assert.Equal(PowerupType.PowerMeterFreeze, card.powerupType);
+			GameHarness.Run(1);
+			Assert.Equal(PowerupType.Num, fired);
+
+			Touch(card.WorldPosition, true);
+			GameHarness.Run(0.2f);
+			Assert.Equal(PowerupType.Num, fired);
+			GameHarness.Run(0.5f);
+			Touch(card.WorldPosition, false);
+
+			Assert.True(GameHarness.RunUntil(() => fired == PowerupType.PowerMeterFreeze, 3));
+		}
+
+		[Fact]
+		public void TheFinalDrawPowerupSpendsTheMultiplierLeftAtTimeUpBeforeTheResults()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(FinalDrawBody));
+		}
+
+		static void FinalDrawBody()
+		{
+			GameHarness.Start();
+			bool finalDraw = false;
+			GameplayScreen.FinalDrawStarted += () => finalDraw = true;
+			PlayLevel(PowerupsLevel, "PowerMeterFreeze", "CardgasmExtender");
+			// The level's tutorial holds the clock until its powerup card has fired.
+			PowerupCard card = Board.BoardEntities.Values.OfType<PowerupCard>().Single();
+			Touch(card.WorldPosition, true);
+			GameHarness.Run(0.7f);
+			Touch(card.WorldPosition, false);
+			Assert.True(GameHarness.RunUntil(() => GameManager.TimeManager.TimeRemaining < 2, 120));
+			GameHarness.Press("CheatManager AddMultiplier 2");
+
+			Assert.True(GameHarness.RunUntil(() => finalDraw, 30));
+			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 60));
+			Assert.Equal(1, GameManager.MultiplierManager.Multiplier);
+		}
+
+		[Fact]
+		public void AHotHandClearedInTimeAddsItsMultiplierToTheHandsScore()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(HotHandBody));
+		}
+
+		static void HotHandBody()
+		{
+			GameHarness.Start();
+			PlayLevel(PlainLevel);
+			Card[] pair = LayPair(new[] { 4, 3, 2, 1, 0 }, true);
+			Assert.True(ScreenManager.GameplayScreen.HotHand.TriggerHotHand(MatchType.Pair));
+			Assert.True(GameHarness.RunUntil(() => HotHand.IsActive, 10));
+			Assert.Equal(MatchType.Pair, HotHand.ActiveHand);
+			int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
+
+			Swipe(pair[0], pair[1]);
+
+			Assert.Equal(score + 50 * (multiplier + HotHand.Multiplier), GameManager.GameScore);
+			Assert.Equal(1, StatManager.HotHandsCleared);
+		}
+
+		[Fact]
+		public void AfterIdlingTheHintHandPointsAtAHandOnTheBoard()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(HintBody));
+		}
+
+		static void HintBody()
+		{
+			GameHarness.Start();
+			PlayLevel(PlainLevel);
+			HandGraphic hand = UnityEngine.Object.FindObjectOfType<HintManager>().hand;
+			GameHarness.Run(4);
+			Assert.False(hand.gameObject.activeSelf);
+
+			Assert.True(GameHarness.RunUntil(() => hand.gameObject.activeSelf, 2));
+			// It shows a swipe over a hand on the board, or with none there, the first card of a swap that makes one.
+			Card shown = Board.BoardEntities.Values.Single(c => Vector3.Distance(Board.GlobalBoardSlotPositions[c.Position], hand.transform.position) < 0.01f);
+			Assert.True(GameManager.CardManager.Matches.Count == 0 || GameManager.CardManager.Matches.Any(m => m.MatchedCards.Contains(shown)));
+		}
+
+		[Fact]
+		public void TheFirstLevelTutorialGuidesASwapAndAClearThenStartsTheClock()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(TutorialBody));
+		}
+
+		static void TutorialBody()
+		{
+			GameHarness.Start();
+			// A new player's first level is the swap-and-swipe tutorial.
+			GameHarness.Press("WelcomeScreen OKButtonPressed");
+			GameHarness.Run(2);
+			GameHarness.Press("PowerupSelectionScreen StartGame");
+			Assert.True(GameHarness.RunUntil(() => TutorialPopup.IsAnInstanceActive && GameplayScreen.IsInGamePlayState, 20));
+			Assert.False(GameManager.TimeManager.IsTimerRunning);
+			GameHarness.Press("TutorialPopup ButtonPressed");
+
+			HandGraphic hand = UnityEngine.Object.FindObjectOfType<HintManager>().hand;
+			Vector2 first = new Vector2(2, 2), second = new Vector2(0, 2);
+			Assert.True(GameHarness.RunUntil(() => hand.gameObject.activeSelf, 3));
+			Assert.Equal((Vector2)Board.GlobalBoardSlotPositions[first], (Vector2)hand.transform.position);
+			Card tapped = Board.BoardEntities[first];
+			Tap(tapped);
+			Tap(Board.BoardEntities[second]);
+			Assert.True(GameHarness.RunUntil(() => Board.BoardEntities[second] == tapped && !tapped.IsMoving, 3));
+			// The swap laid the lesson's pair, which the swipe clears.
+			Swipe(Board.BoardEntities[first], Board.BoardEntities[first + Vector2.right]);
+			Assert.True(GameManager.GameScore > 0);
+			GameHarness.Run(2);
+			GameHarness.Press("MessagePopup CancelButtonCallback");
+			Assert.True(GameHarness.RunUntil(() => TutorialPopup.IsAnInstanceActive, 3));
+			Assert.False(GameManager.TimeManager.IsTimerRunning);
+			GameHarness.Press("TutorialPopup ButtonPressed");
+			Assert.True(GameHarness.RunUntil(() => ChallengePopup.IsShowing, 3));
+			GameHarness.Press("ChallengePopup WaitDoneButtonPressed");
+
+			Assert.True(GameHarness.RunUntil(() => GameManager.TimeManager.IsTimerRunning, 3));
+		}
+
+		[Fact]
+		public void TheAutomatedTesterTapsFromHomeThroughALevelToItsResults()
+		{
+			string prefs = GameHarness.NewPrefsFile();
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(PassAllLevelsBody), prefs);
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(TesterBody), prefs);
+		}
+
+		/// <summary>A player past the tutorials, who starts on Home.</summary>
+		static void PassAllLevelsBody(string prefs)
+		{
+			GameHarness.Start(prefs);
+			GameHarness.Press("CheatManager FillProgress");
+			UserData.SaveUserData();
+		}
+
+		static void TesterBody(string prefs)
+		{
+			GameHarness.Start(prefs);
+			Assert.Equal(GameScreenType.Home, ScreenManager.CurrentScreen);
+			var screens = new List<GameScreenType>();
+			ScreenManager.ScreenChanged += screen => screens.Add(screen);
+
+			GameHarness.Press("AutomatedTester set_enabled true");
+
+			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 200));
+			Assert.Equal(new[] { GameScreenType.Map, GameScreenType.PowerupSelection, GameScreenType.Gameplay, GameScreenType.Results }, screens);
+		}
+	}
+}
