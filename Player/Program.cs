@@ -99,7 +99,9 @@ static class Program
 		// Each level's goal is its first star's score (the stars' default goals are 1000, 2000, 3000); the generic level sells three start-of-game powerups.
 		for (int i = 0; i < Levels.Length; i++)
 			yield return "ScenarioManager/Level " + (i + 1) + ": ChallengeXScore " + Levels[i] + " = valueRequired=1000" +
-				(Levels[i] == "GenericScenario" ? " ScenarioSettings.Powerups.Allowed=ClockCraze,BatteryBoost,HotterHand" : "") + ExtraSettings(Levels[i]);
+				(Levels[i] == "GenericScenario" ? " ScenarioSettings.Powerups.Allowed=ClockCraze,BatteryBoost,HotterHand" : "") + ExtraSettings(Levels[i]) +
+				// A boss speaks its quotes (Localization keys, CharacterPopup); the texts are not here, so they are blank.
+				(Levels[i].StartsWith("CharChal_") ? " character={\"qoutes\":[\"\",\"\",\"\",\"\",\"\",\"\"]}" : "");
 		foreach (string name in "ProgressionManager AdManager AnalyticsManager CheatManager MessagePopup".Split(' '))
 			yield return name;
 		yield return "GameManager: CardManager ChipManager GameManager";

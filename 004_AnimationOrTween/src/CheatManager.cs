@@ -279,7 +279,7 @@ public class CheatManager : MonoBehaviour
 	{
 		// The handler is private on HotHand, so reflection calls it with an empty card list and a
 		// fake match of the active hand type to count as completing it.
-		MethodInfo method = typeof(HotHand).GetMethod("CardsAboutToBeClearedHandler", BindingFlags.NonPublic | BindingFlags.Instance);
+		MethodInfo method = typeof(HotHand).GetMethod("ScoreHasBeenAppliedHandler", BindingFlags.NonPublic | BindingFlags.Instance);
 		method.Invoke(ScreenManager.GameplayScreen.HotHand, new object[2]
 		{
 			new List<Card>(),

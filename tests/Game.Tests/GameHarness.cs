@@ -49,17 +49,22 @@ namespace Game.Tests
 			get
 			{
 				serverUrl = serverUrl ?? Environment.GetEnvironmentVariable("SWAPDROP_TEST_SERVER");
-				if (serverUrl == null)
+				// A port that turns out to be taken (the listener fails to start) is given up for another.
+				for (int attempt = 0; serverUrl == null && attempt < 5; attempt++)
 				{
 					var probe = new TcpListener(IPAddress.Loopback, 0);
 					probe.Start();
 					int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 					probe.Stop();
-					new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
-					for (int i = 0; i < 100 && !Answers(port); i++)
+					bool failed = false;
+					new Thread(() => { try { GameServer.Program.Main(new[] { port.ToString() }); } catch (Exception) { failed = true; } }) { IsBackground = true }.Start();
+					for (int i = 0; i < 100 && !failed && !Answers(port); i++)
 						Thread.Sleep(50);
-					serverUrl = "http://localhost:" + port + "/";
-					Environment.SetEnvironmentVariable("SWAPDROP_TEST_SERVER", serverUrl);
+					if (!failed)
+					{
+						serverUrl = "http://localhost:" + port + "/";
+						Environment.SetEnvironmentVariable("SWAPDROP_TEST_SERVER", serverUrl);
+					}
 				}
 				return serverUrl;
 			}
