@@ -113,6 +113,32 @@ namespace Game.Tests
 			return condition();
 		}
 
+		/// <summary>A finger pressed or lifted at a world point, through NGUI's simulated touch.</summary>
+		public static void Touch(Vector3 world, bool down)
+		{
+			UICamera.SendSimulatedClick(UICamera.mainCamera.WorldToScreenPoint(world), down);
+		}
+
+		public static void Tap(Vector3 world)
+		{
+			Touch(world, true);
+			Run(0.1f);
+			Touch(world, false);
+			Run(0.1f);
+		}
+
+		/// <summary>A finger dragged from one world point to another in that many frames, then lifted.</summary>
+		public static void Swipe(Vector3 from, Vector3 to, int frames)
+		{
+			Touch(from, true);
+			for (int i = 1; i <= frames; i++)
+			{
+				UICamera.SendSimulatedDrag(UICamera.mainCamera.WorldToScreenPoint(Vector3.Lerp(from, to, i / (float)frames)));
+				Run(Step);
+			}
+			Touch(to, false);
+		}
+
 		/// <summary>A typed line of the Player ("ComponentType Method [arg]"), as a wired button would call it.</summary>
 		public static void Press(string line)
 		{

@@ -36,30 +36,14 @@ namespace Game.Tests
 			Assert.True(GameHarness.RunUntil(() => GameplayScreen.IsInGamePlayState && GameManager.CardManager.IsClearingDone, 30));
 		}
 
-		static void Touch(Vector3 world, bool down)
-		{
-			UICamera.SendSimulatedClick(UICamera.mainCamera.WorldToScreenPoint(world), down);
-		}
-
 		static void Tap(Card card)
 		{
-			Touch(card.WorldPosition, true);
-			GameHarness.Run(0.1f);
-			Touch(card.WorldPosition, false);
-			GameHarness.Run(0.1f);
+			GameHarness.Tap(card.WorldPosition);
 		}
 
-		/// <summary>A finger dragged from card a to card b in a few frames, then lifted.</summary>
 		static void Swipe(Card a, Card b)
 		{
-			Vector3 from = a.WorldPosition, to = b.WorldPosition;
-			Touch(from, true);
-			for (int i = 1; i <= 4; i++)
-			{
-				UICamera.SendSimulatedDrag(UICamera.mainCamera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 4f)));
-				GameHarness.Run(GameHarness.Step);
-			}
-			Touch(to, false);
+			GameHarness.Swipe(a.WorldPosition, b.WorldPosition, 4);
 		}
 
 		/// <summary>Moves a card to a board cell by a tap-tap swap, and waits for the swap to land.</summary>
@@ -132,6 +116,14 @@ namespace Game.Tests
 		{
 			GameHarness.Start();
 			PlayLevel(PlainLevel);
+			// Special cards (a lock locks its neighbours) could leave no row for the pairs: deck cards take their places.
+			foreach (Card special in Board.BoardEntities.Values.Where(c => !(c is PokerCard)).ToArray())
+			{
+				Card stand = GameManager.CardManager.DeckCards.First(c => c is PokerCard);
+				GameManager.CardManager.DeckCards.Remove(stand);
+				GameManager.CardManager.ReplaceActiveCard(special, stand, false);
+			}
+			GameHarness.Run(0.5f);
 			// Cards fall into a cleared cell from above, so the lower pair stays in place when the upper one clears.
 			Card[] first = LayPair(new[] { 4, 3, 2 }, false);
 			Card[] second = LayPair(Enumerable.Range(0, (int)first[0].Position.y).ToArray(), false, first);
@@ -229,11 +221,11 @@ namespace Game.Tests
 			GameHarness.Run(1);
 			Assert.Equal(PowerupType.Num, fired);
 
-			Touch(card.WorldPosition, true);
+			GameHarness.Touch(card.WorldPosition, true);
 			GameHarness.Run(0.2f);
 			Assert.Equal(PowerupType.Num, fired);
 			GameHarness.Run(0.5f);
-			Touch(card.WorldPosition, false);
+			GameHarness.Touch(card.WorldPosition, false);
 
 			Assert.True(GameHarness.RunUntil(() => fired == PowerupType.PowerMeterFreeze, 3));
 		}
@@ -252,9 +244,9 @@ namespace Game.Tests
 			PlayLevel(PowerupsLevel, "PowerMeterFreeze", "CardgasmExtender");
 			// The level's tutorial holds the clock until its powerup card has fired.
 			PowerupCard card = Board.BoardEntities.Values.OfType<PowerupCard>().Single();
-			Touch(card.WorldPosition, true);
+			GameHarness.Touch(card.WorldPosition, true);
 			GameHarness.Run(0.7f);
-			Touch(card.WorldPosition, false);
+			GameHarness.Touch(card.WorldPosition, false);
 			Assert.True(GameHarness.RunUntil(() => GameManager.TimeManager.TimeRemaining < 2, 120));
 			GameHarness.Press("CheatManager AddMultiplier 2");
 

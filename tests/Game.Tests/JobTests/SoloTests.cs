@@ -198,28 +198,14 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectsOfType<ScenarioItemButton>().First(button => button.ScenarioNumber == level);
 		}
 
-		static void Touch(Vector3 world, bool down)
-		{
-			UICamera.SendSimulatedClick(UICamera.mainCamera.WorldToScreenPoint(world), down);
-		}
-
 		static void Tap(Card card)
 		{
-			Touch(card.WorldPosition, true);
-			GameHarness.Run(0.1f);
-			Touch(card.WorldPosition, false);
-			GameHarness.Run(0.1f);
+			GameHarness.Tap(card.WorldPosition);
 		}
 
 		static void Swipe(Vector3 from, Vector3 to)
 		{
-			Touch(from, true);
-			for (int i = 1; i <= 5; i++)
-			{
-				UICamera.SendSimulatedDrag(UICamera.mainCamera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 5f)));
-				GameHarness.Run(GameHarness.Step);
-			}
-			Touch(to, false);
+			GameHarness.Swipe(from, to, 5);
 		}
 
 		/// <summary>
