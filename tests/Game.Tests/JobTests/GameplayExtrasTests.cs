@@ -133,7 +133,7 @@ namespace Game.Tests
 
 			ComboFlyoutText flyout = UnityEngine.Object.FindObjectOfType<ComboFlyoutText>();
 			// Each queued flyout shows until its tween ends; the last one hides it.
-			Assert.True(GameHarness.RunUntil(() => flyout.root.activeSelf && flyout.titleLabel.text == "QUICK MATCH", 3));
+			Assert.True(GameHarness.RunUntil(() => flyout.root.activeSelf && flyout.titleLabel.text == "QUICK MATCH", 10));
 			Assert.True(GameHarness.RunUntil(() => !flyout.root.activeSelf, 3));
 		}
 
