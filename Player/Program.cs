@@ -70,14 +70,21 @@ static class Program
 		yield return "ReferenceManager = prefabs.card=@Card objects.boardObject=@Board objects.majorEffectsPanel=@MajorEffectsPanel objects.gameplayPanel=@GameplayPanel " +
 			"objects.gridSprite.width=500 objects.gridSprite.height=500 " +
 			"prefabs.flyoutLabel_Bonus=@BonusFlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel " +
-			"prefabs.powerupActivationMeter=@PowerupActivationMeter prefabs.batteryBoost_Battery=@BatteryBoost prefabs.finalDrawExtender_Extender=@FinalDrawExtender";
-		// Two powerups' sprite animations: a token halfway calls the effect's step, and the end its OnAnimEnd.
-		yield return "-BatteryBoost: UISprite SpriteAnimation BatteryBoostScript = eventReciever=@BatteryBoost " +
+			"prefabs.powerupActivationMeter=@PowerupActivationMeter prefabs.batteryBoost_Battery=@BatteryBoost prefabs.finalDrawExtender_Extender=@FinalDrawExtender " +
+			"prefabs.powerupReminderLabel=@FlyoutLabel prefabs.suitDestroyer_Hammer=@SpriteAnimation prefabs.boltStrike=@SpriteAnimation prefabs.electricity=@SpriteAnimation " +
+			// The particle effects that the effects wait on are one-shot bursts.
+			string.Join(" ", ("autoMatchClear_Nuke multiplierDoubler_SparkleExplosion powerMeterFreeze_Explode bombDetonate explode05 explosion_Ice " +
+				"explosion_Sparkle_Powerup hothand_Clear_Particles nuke_Small starExplosion_Light starExplosion_LightMedium starExplosion_Medium starExplosion_Large")
+				.Split(' ').Select(p => "prefabs." + p + "=@Burst"));
+		// Two powerups' sprite animations (one blank frame): a token halfway calls the effect's step, and the end its OnAnimEnd.
+		yield return "-BatteryBoost: UISprite SpriteAnimation BatteryBoostScript = eventReciever=@BatteryBoost frames=[\"\"] " +
 			"tokens=[{\"time\":0.5,\"function\":\"StartIntake\"}] onAnimOver={\"function\":\"OnAnimEnd\"}";
-		yield return "-FinalDrawExtender: UISprite SpriteAnimation CardgasmExtenderScript = eventReciever=@FinalDrawExtender " +
-			"tokens=[{\"time\":0.5,\"function\":\"TokenHandler\"}] onAnimOver={\"function\":\"OnAnimEnd\"} intake=@FinalDrawBurst expel=@FinalDrawBurst";
-		// Its intake and expel bursts play once.
-		yield return "-FinalDrawBurst: ParticleSystem = loop=false duration=1";
+		yield return "-FinalDrawExtender: UISprite SpriteAnimation CardgasmExtenderScript = eventReciever=@FinalDrawExtender frames=[\"\"] " +
+			"tokens=[{\"time\":0.5,\"function\":\"TokenHandler\"}] onAnimOver={\"function\":\"OnAnimEnd\"} intake=@Burst expel=@Burst";
+		// The effects' sprite animations, of one blank frame.
+		yield return "-SpriteAnimation: UISprite SpriteAnimation = frames=[\"\"]";
+		// A particle burst that plays once and is gone within a second (its intake and expel among them).
+		yield return "-Burst: ParticleSystem = loop=false duration=0.5 startLifetime=0.5";
 		// The hold meter on a powerup card fills only while pressed (its press enables it).
 		yield return "-PowerupActivationMeter: PowerupActivationMeter = enabled=false";
 		// The flying label prefab: one fade (TweenAlpha) waiting to be played.
@@ -86,7 +93,9 @@ static class Program
 		yield return "-BonusFlyoutLabel: UILabel TweenAlpha FlyoutLabel = TweenAlpha.enabled=false tweenAlphas=@BonusFlyoutLabel onEndDeleteObj=false";
 		// The card prefab: its animation components wait disabled until a card activates them.
 		yield return "-Card: CardPrefabData WiggleComponent FlipComponent CardDropComponent CardSwapComponent CardClearComponent SpecialCardConnectorScript = " +
-			"WiggleComponent.enabled=false FlipComponent.enabled=false CardSwapComponent.enabled=false CardClearComponent.enabled=false";
+			"WiggleComponent.enabled=false FlipComponent.enabled=false CardSwapComponent.enabled=false CardClearComponent.enabled=false " +
+			// A dropped card falls and bounces in the board's pixels; the special cards' sprite animations have one blank frame.
+			"CardDropComponent.gravity=-9800 CardPrefabData.boltAnimator.frames=[\"\"] CardPrefabData.clockAnimator.frames=[\"\"] CardPrefabData.coinAnimator.frames=[\"\"]";
 		// The live parents of the cards and of the effects (the countdown among them).
 		yield return "Board:";
 		// The markers on a tapped card, waiting hidden on the board; their clips are blank.
@@ -110,7 +119,8 @@ static class Program
 		// The scene's two music tracks (0 in game, 1 in the menus); there is no audio here.
 		yield return "SoundManager = musicTracks=2 soundEffects=" + Cues;
 		// The meter's tuning curves, one segment each: a match fills at its full rate; the meter decays 0.05 a second.
-		yield return "MultiplierManager = meterFillFactor=[{\"x1\":1,\"x2\":10,\"y1\":1,\"y2\":1}] decayRatePerSec=[{\"x1\":1,\"x2\":10,\"y1\":0.05,\"y2\":0.05}]";
+		yield return "MultiplierManager = meterFillFactor=[{\"x1\":1,\"x2\":10,\"y1\":1,\"y2\":1}] decayRatePerSec=[{\"x1\":1,\"x2\":10,\"y1\":0.05,\"y2\":0.05}] " +
+			"freezeShineAnimation.frames=[\"\"] freezeShakeAnimation.frames=[\"\"]";
 		yield return "TouchManager = selectionIndicator=@Board/Selected denialIndicator=@Board/Denied";
 		foreach (string name in "HintManager StoreManager".Split(' '))
 			yield return name;
@@ -143,14 +153,15 @@ static class Program
 				(name == "MainMenuScreen" ? " musicToggle=@Screens/MainMenuScreen/Music sfxToggle=@Screens/MainMenuScreen/Sfx menuEntries=" +
 					string.Join(",", Enum.GetNames(typeof(MainMenuEntry.EntryType)).Select(e => "@Screens/MainMenuScreen/" + e)) : "") +
 				(name == "SettingsScreen" ? " sfxSlider=@Screens/SettingsScreen/Sfx MusicSlider=@Screens/SettingsScreen/Music" : "") +
-				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock" : "") +
+				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock pauseButtonKey=Pause UINavButtonsToShow=[{\"key\":\"Pause\"}]" : "") +
 				SocialValues(name) +
 				(name == "MapScreen" ? " lockExplosion.loop=false" : "") +
-				(name == "PowerupSelectionScreen" ? " rankPowerups=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@Screens/PowerupSelectionScreen/Powerup" + i)) : "") +
+				(name == "PowerupSelectionScreen" ? " rankPowerups=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@Screens/PowerupSelectionScreen/Powerup" + i)) +
+					" prevScreenNavButtonKey=Back nextScreenNavButtonKey=Play UINavButtonsToShow=[{\"key\":\"Back\"},{\"key\":\"Play\",\"startCell\":5}]" : "") +
 				(name == "ResultsScreen" ? " scoreLabel=@Screens/ResultsScreen/Score/Label chipLabel=@Screens/ResultsScreen/Chips/Label starOffSprites=@,@,@ " +
 					"starOnSprites=@Screens/ResultsScreen/Star1,@Screens/ResultsScreen/Star2,@Screens/ResultsScreen/Star3 challengeTexts=@Screens/ResultsScreen/Challenge" : "");
-		// The game's clock sits in the gameplay screen (the countdown places its effect by the clock's parent).
-		yield return "Screens/GameplayScreen/DigitalClock";
+		// The game's clock sits in the gameplay screen (the countdown places its effect by the clock's parent); its animations have one blank frame.
+		yield return "Screens/GameplayScreen/DigitalClock = warningAnimator.frames=[\"\"] freezeShineAnimation.frames=[\"\"] freezeShakeAnimation.frames=[\"\"]";
 		// The level's challenge with its progress, shown over the board while a game is on.
 		yield return "Screens/GameplayScreen/ChallengeReminder";
 		// The results' tallies (each label pulses by its parent's Animation), three stars and the level's challenge line.
@@ -529,11 +540,11 @@ static class Program
 	/// <summary>
 	/// A value from text: an enum name, a number, a bool, a point "x,y[,z]"; for an array its length (blank elements) or a list of names
 	/// "a,b" (one element a name: an asset so named, or a plain class whose asset fields hold one); for an asset its name;
-	/// or JSON ("[{...}]", "{...}", read as Unity serializes: public members and [SerializeField] private fields).
+	/// or JSON ("[...]", "{...}", read as Unity serializes: public members and [SerializeField] private fields).
 	/// </summary>
 	static object Parse(string text, Type type)
 	{
-		if (text.StartsWith("[{") || text.StartsWith("{"))
+		if (text.StartsWith("[") || text.StartsWith("{"))
 			return JsonConvert.DeserializeObject(text, type, new JsonSerializerSettings { ContractResolver = new SerializedFields() });
 		if (type.IsArray)
 		{

@@ -23,7 +23,7 @@ public class FacebookLoginPrompt : ScalingPopup
     public void Show(Action onLoggedIn = null)
     {
         this.onLoggedIn = onLoggedIn;
-        Show();
+        base.Show();
     }
 
     /// <summary>

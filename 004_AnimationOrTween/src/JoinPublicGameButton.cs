@@ -7,11 +7,6 @@ public class JoinPublicGameButton : MonoBehaviour {
     [SerializeField]
     private GameObject button;
 
-    private void OnDestroy() {
-        TableManager.UpdateUserTablesSuccess -= TableUpdateCallback;
-        TableManager.UpdateUserTablesFailure -= TableUpdateCallback;
-    }
-
     private static void JoinPublicGame(Action<string> failAction) {
         UIManager.ToggleUIElement(UIElement.LoadingScreen, true);
 

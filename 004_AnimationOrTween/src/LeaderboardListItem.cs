@@ -27,7 +27,7 @@ public class LeaderboardListItem : MonoBehaviour
             nameLabel.text = UserData.Name;
             levelLabel.text = string.Format(Localization.Get("318"), UserData.OverallScenarioProgress);
         }
-        else if (SocialMediaManager.FacebookUserCache.ContainsKey(user.FacebookID) && SocialMediaManager.FriendsList.Any(fr => fr.Id == user.FacebookID))
+        else if (SocialMediaManager.FacebookUserCache.ContainsKey(user.FacebookID) && SocialMediaManager.FriendsList != null && SocialMediaManager.FriendsList.Any(fr => fr.Id == user.FacebookID))
         {
             nameLabel.text = SocialMediaManager.FacebookUserCache[user.FacebookID].FullName;
         }

@@ -87,7 +87,7 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public bool enableEmission { get; set; } = true;
 		public float playbackSpeed { get; set; } = 1f;
-		const float startLifetime = 5f;
+		public float startLifetime { get; set; } = 5f;
 		public bool isPlaying { get { return playing && !paused && (loop || Time.time < stopAt); } }
 		public bool isStopped { get { return !isPlaying && !paused; } }
 		ParticleSystem[] Tree(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }

@@ -78,7 +78,7 @@ namespace UnityEngine
 		/// a component reference takes that type on c's own GameObject, else the scene's one object of that type (an exact type match
 		/// before a subtype, on each step), else a new inactive GameObject (isPlaceholder) carrying it, filled the same way up to
 		/// PlaceholderDepth; a tween (TweenScale for the abstract UITweener) is added disabled to c's own GameObject, one per field, as
-		/// a scene tween waiting to be played; a Transform or GameObject gets a blank inactive placeholder; an AnimationClip a blank 1 s clip named as the field; a string gets "";
+		/// a scene tween waiting to be played; a Transform or GameObject gets a blank inactive placeholder; an AnimationClip a blank 1 s clip named as the field, a Material a blank one; a string gets "";
 		/// a [Serializable] class gets a new instance, filled the same way; a null array or List becomes empty.</summary>
 		public static void FillReferences(Component c) { FillReferences(c, 0); }
 
@@ -96,6 +96,7 @@ namespace UnityEngine
 				object value = null;
 				if (t == typeof(string)) value = "";
 				else if (t == typeof(AnimationClip)) value = new AnimationClip { name = f.Name };
+				else if (t == typeof(Material)) value = new Material((Shader)null) { name = f.Name };
 				else if (t == typeof(GameObject)) value = NewPlaceholder(f.Name, depth);
 				else if (t == typeof(Transform)) value = NewPlaceholder(f.Name, depth).transform;
 				else if (typeof(UITweener).IsAssignableFrom(t))

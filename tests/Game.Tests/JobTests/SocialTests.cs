@@ -216,28 +216,73 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void JoinedRandomTableIsListedAndOpensWithItsPayout()
+		public void JoinedRandomTableOpensAndIsListedWithItsPayout()
 		{
 			GameHarness.InFreshGame(typeof(SocialTests), nameof(JoinRandomAndOpen));
 		}
 
-		static void JoinRandomAndOpen()
+		/// <summary>Signs in and joins a random public table from the Tables screen, which opens its details.</summary>
+		static void JoinRandom(string user, string friends)
 		{
-			SignIn(null, "7100051");
+			SignIn(null, user, friends);
 			GameHarness.Press("HomeScreen MultiplayerButtonPressed");
 			WaitFor(GameScreenType.Tables);
 			GameHarness.Press("JoinPublicGameButton ButtonPressedCallback");
-			Assert.True(GameHarness.RunUntil(() => TableManager.IsOnAPublicTable() && !TableManager.UserTablesBeingUpdated, 5));
+			WaitFor(GameScreenType.TableDetails);
+			Assert.True(GameManager.CurrentTable.IsPublic);
+			Assert.Contains(GameManager.CurrentTable.Users, u => u.UserId == UserData.UserID);
+		}
+
+		static void JoinRandomAndOpen()
+		{
+			JoinRandom("7100051", null);
+			string payout = Rewards.GetTotalPayout(GameManager.CurrentTable).ToString();
+			Assert.Equal(payout, Field<UILabel>(ScreenManager.TableDetailsScreen, "payoutLabel").text);
 			// The list shows the table instead of the join button.
+			GoTo(GameScreenType.Tables);
+			Assert.True(GameHarness.RunUntil(() => !TableManager.UserTablesBeingUpdated, 5));
 			Assert.Null(Object.FindObjectOfType<JoinPublicGameButton>());
 			TableListItem row = Object.FindObjectsOfType<TableListItem>().Single();
-			Assert.True(row.Table.IsPublic);
-			string payout = Rewards.GetTotalPayout(row.Table).ToString();
 			Assert.Equal(payout, Field<UILabel>(row, "payoutLabel").text);
 			GameHarness.Press("TableListItem PlayTable");
 			WaitFor(GameScreenType.TableDetails);
-			Assert.Equal(payout, Field<UILabel>(ScreenManager.TableDetailsScreen, "payoutLabel").text);
-			Assert.Contains(GameManager.CurrentTable.Users, u => u.UserId == UserData.UserID);
+			Assert.Equal(row.Table.TableId, GameManager.CurrentTable.TableId);
+		}
+
+		[Fact]
+		public void LeaderboardOpensForAPlayerWhoOpenedATableWithAnotherPlayer()
+		{
+			GameHarness.InFreshGame(typeof(SocialTests), nameof(JoinRandom), "7100181", null);
+			GameHarness.InFreshGame(typeof(SocialTests), nameof(LeaderboardAfterATable));
+		}
+
+		static void LeaderboardAfterATable()
+		{
+			JoinRandom("7100182", "7100181:Ann Joiner");
+			Assert.Contains(GameManager.CurrentTable.Users, u => u.UserId != UserData.UserID && SocialMediaManager.FacebookUserCache.ContainsKey(u.FacebookId));
+			GoTo(GameScreenType.Leaderboard);
+			GameHarness.Press("AliasPopup CancelButtonClicked");
+			Assert.True(GameHarness.RunUntil(() => Object.FindObjectsOfType<LeaderboardListItem>().Length >= 2, 5));
+		}
+
+		[Fact]
+		public void OfflinePlayerAskingForLivesSignsInThroughThePromptAndTheRequestIsSent()
+		{
+			GameHarness.InFreshGame(typeof(SocialTests), nameof(AskForLivesThroughThePrompt));
+		}
+
+		static void AskForLivesThroughThePrompt()
+		{
+			GameHarness.Start(null, "7100191", "7100192:Bob Friend");
+			Assert.False(UserData.IsOnlinePlayer);
+			GameHarness.Press("OutOfLivesPopup AskFriendsForLives");
+			GameHarness.Run(1);
+			Assert.True(Object.FindObjectOfType<FacebookLoginPrompt>().IsPopupActive);
+			GameHarness.Press("FacebookLoginPrompt LoginButtonClicked");
+			// Signed in, the prompt's callback asks the friend (the Facebook dialog sends to all), and the server takes the request.
+			System.Reflection.PropertyInfo profile = typeof(UserData).GetProperty("profile", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			Assert.True(GameHarness.RunUntil(() => UserData.IsOnlinePlayer && ((ProfileData)profile.GetValue(null)).SentFriendRequests.Count == 1, 10));
+			Assert.Equal("7100192", ((ProfileData)profile.GetValue(null)).SentFriendRequests[0].facebookId);
 		}
 
 		[Fact]

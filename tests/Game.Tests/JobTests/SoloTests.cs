@@ -41,11 +41,46 @@ namespace Game.Tests
 			GameManager.MultiplierManager.AddMultiplier(2);
 			int multiplier = GameManager.MultiplierManager.Multiplier;
 			int before = GameManager.GameScore;
+			Vector2 cell = a.Position;
 			Swipe(a.WorldPosition, b.WorldPosition);
 
 			Assert.Equal(3, multiplier);
 			Assert.Equal(before + ScenarioManager.GameplaySettings.GetMatchData(MatchType.Pair).PointValue * multiplier, GameManager.GameScore);
 			Assert.True(GameHarness.RunUntil(() => GameManager.CardManager.IsClearingDone && GameManager.GameBoard.BoardEntities.Count == 25, 5f));
+
+			// The card that fell into the pair's place lands on its slot with the rest, and swaps like any other.
+			Func<Card, bool> atRest = c => !c.IsMoving && (c.LocalPosition - GameManager.GameBoard.BoardSlotPositions[c.Position]).magnitude < 1f;
+			Assert.True(GameHarness.RunUntil(() => GameManager.GameBoard.BoardEntities.Values.All(atRest), 2f), "the refilled cards landed");
+			Card refilled = GameManager.GameBoard.BoardEntities[cell];
+			Card other = GameManager.GameBoard.BoardEntities.Values.First(c => c is PokerCard && c != refilled && !c.CheckFlag(CardFlags.Unmovable));
+			Vector2 otherCell = other.Position;
+			Tap(refilled);
+			Tap(other);
+			Assert.Equal(otherCell, refilled.Position);
+		}
+
+		[Fact]
+		public void PauseStopsTheClockAndTheResumedGameRunsOutToResults()
+		{
+			GameHarness.InFreshGame(typeof(SoloTests), nameof(PauseBody));
+		}
+
+		static void PauseBody()
+		{
+			GameHarness.Start();
+			GameHarness.Press("ScenarioManager PlayScenario " + GenericLevel);
+			GameHarness.Run(1f);
+			StartGameplay();
+			GameHarness.Press("GameplayScreen PauseButtonClicked");
+			GameHarness.Run(1f);
+			Assert.True(UnityEngine.Object.FindObjectOfType<PausePopup>().IsPopupActive);
+			float left = GameManager.TimeManager.TimeRemaining;
+			GameHarness.Run(2f);
+			Assert.Equal(left, GameManager.TimeManager.TimeRemaining);
+
+			GameHarness.Press("PausePopup Hide");
+			Assert.True(GameHarness.RunUntil(() => GameManager.TimeManager.TimeRemaining < left, 2f));
+			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 150f));
 		}
 
 		[Theory]
