@@ -231,8 +231,9 @@ static class Program
 
 	/// <summary>
 	/// Levels' settings for the extras: the first tutorial shows the rules popup as its last step, not at the deal; hints
-	/// on the plain level; the activated-powerups tutorial sells the hold-to-fire and final draw ones; the bomb boss deals
-	/// bombs, the brick boss has bricks to lay.
+	/// on the plain level; a tutorial that teaches a powerup sells it (the activated-powerups one also the final draw);
+	/// each boss plays by the rule its name states, the bomb boss deals bombs, the brick boss has bricks to lay, the
+	/// 60-second boss deals keys (CardManager slows them there); bosses sell the powerups no tutorial teaches.
 	/// </summary>
 	static string ExtraSettings(string level)
 	{
@@ -240,11 +241,31 @@ static class Program
 		{
 			case "TeachSwapAndSwipe": return " ScenarioSettings.Game.SkipChallengePopup=true ScenarioSettings.Cards.CustomBoardLayout=" + TutorialBoard();
 			case "GenericScenario": return " ScenarioSettings.Game.AllowHints=true";
+			case "TeachPowerupsAndHotHand": return " ScenarioSettings.Powerups.Allowed=SuitDestroyer";
+			case "TeachMultiplierAndBatteryCard": return " ScenarioSettings.Powerups.Allowed=HotterHand";
+			case "TeachAutomaticPowerups": return " ScenarioSettings.Powerups.Allowed=WildParty";
 			case "TeachActivatedPowerups": return " ScenarioSettings.Powerups.Allowed=PowerMeterFreeze,TimeFreeze,CardgasmExtender";
+			case "CharChal_DoubleLockRate": return " ScenarioSettings.Cards.LockPickupWeightPerCard=2";
+			case "CharChal_Only60SecToPlay": return " ScenarioSettings.Game.GameTime=60 ScenarioSettings.KeySystem.enable=true ScenarioSettings.KeySystem.numNeeded=3 " +
+				"ScenarioSettings.Cards.NumKeyPickups=3 ScenarioSettings.Powerups.Allowed=KeyBoost,RapidFire,HotSuit";
+			case "CharChal_PairsScoreZero": return " ScenarioSettings.Game.MatchHeuristicData=" + ScoringNothing(MatchType.Pair) +
+				" ScenarioSettings.Powerups.Allowed=DeucesWild,AutoMatchClear,MultiplierDoubler";
+			case "CharChal_Only5CardMatchesScore": return " ScenarioSettings.Game.MatchHeuristicData=" +
+				ScoringNothing(MatchType.Pair, MatchType.TwoPair, MatchType.ThreeOfAKind, MatchType.FourOfAKind) + " ScenarioSettings.Powerups.Allowed=PureMultiplier,ReverseScoring";
+			case "CharChal_NegativePickups": return " ScenarioSettings.Cards.NegativeBattery=true ScenarioSettings.Cards.NegativeClock=true";
 			case "CharChal_ScoreDetonate": return " ScenarioSettings.Cards.NumBombPickups=2 ScenarioSettings.Cards.BombPickupWeightPerCard=1";
 			case "CharChal_BrickLayer": return " ScenarioSettings.Cards.NumBrickPickups=10";
 			default: return "";
 		}
+	}
+
+	/// <summary>The hands' scores (MatchHeuristicData JSON) as the settings default them, the hands named scoring nothing.</summary>
+	static string ScoringNothing(params MatchType[] hands)
+	{
+		MatchHeuristicsData[] data = new ScenarioSettings.GameplaySettings().MatchHeuristicData;
+		foreach (MatchHeuristicsData hand in data.Where(d => hands.Contains(d.Type)))
+			hand.PointValue = 0;
+		return JsonConvert.SerializeObject(data);
 	}
 
 	/// <summary>
