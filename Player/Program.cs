@@ -126,11 +126,13 @@ static class Program
 			yield return name;
 		// The pointing hand (of the hints and the tutorials) is placed in its parent's space, hidden until it shows.
 		yield return "-HintManager/Hand: Animation HandGraphic";
+		// The bonuses the code gives three combos (Combo_Broke's comment, the others' debug Reset values).
 		yield return "Combos: Combo_AceOfSpades Combo_Broke Combo_ColorMatch Combo_Consolation Combo_DeadmansHand Combo_Escalation " +
-			"Combo_Forethought Combo_LuckySevens Combo_Potential Combo_QuickMatch Combo_RedBalloons Combo_Royalty Combo_YouAgain";
+			"Combo_Forethought Combo_LuckySevens Combo_Potential Combo_QuickMatch Combo_RedBalloons Combo_Royalty Combo_YouAgain = " +
+			"comboValue=50 scoreAddition=1000 scoreBonus=10";
 		yield return "AudioListener: AudioListener AudioListenerHelper";
 		foreach (string incentive in Enum.GetNames(typeof(FirstPressIncentiveScript.IncentiveType)))
-			yield return "FirstPress " + incentive + ": FirstPressIncentiveScript = incentiveType=" + incentive;
+			yield return "FirstPress" + incentive + ": FirstPressIncentiveScript = incentiveType=" + incentive;
 		foreach (string name in "PowerupManager InAppPurchaseManager KiipAdManager ChartboostManager SocialMediaManager GameScaler BuildInformation".Split(' '))
 			yield return name;
 		// UIManager holds several elements of one type, which the generic filling cannot tell apart.
@@ -198,8 +200,9 @@ static class Program
 		// The buttons where the automated tester taps (viewport points): Home's solo play, the level screen's play.
 		yield return "Screens/HomeScreen/Solo: BoxCollider SendMessage = messageRecipient=@Screens/HomeScreen message=SingleplayerButtonPressed" + At(0.5f, 0.76f);
 		yield return "Screens/PowerupSelectionScreen/Play: BoxCollider SendMessage = messageRecipient=@Screens/PowerupSelectionScreen message=StartGame" + At(0.675f, 0.327f);
+		// A boss's quote stays up as long as a message without buttons (MessagePopup.waitTimeInSeconds); keep playing offers a video too.
 		foreach (string name in Popups)
-			yield return name;
+			yield return name + (name == "CharacterPopup" ? " = activeTimeInSec=3" : name == "KeepPlayingPopup" ? " = allowAdWatch=true" : "");
 		yield return "PurchaseChipsPopup = coinsTabGrid=@PurchaseChipsPopup/Coins livesTabGrid=@PurchaseChipsPopup/Lives " +
 			"otherTabGrid=@PurchaseChipsPopup/Other MenuItemButtons=" + string.Join(",", StoreRows.Select(r => "@PurchaseChipsPopup/" + r));
 		foreach (string tab in "Coins Lives Other".Split(' '))
