@@ -146,17 +146,23 @@ static class Program
 			yield return "-UIManager/NavButton" + i + ": UIButton UIKeyBinding UIButtonScale NavButton";
 		yield return "UIManager/CompactHeader: Header";
 		yield return "UIManager/ExpandedHeader: Header";
-		yield return "TeachTables";
+		// The tables screen's tutorial: the tables, then for a player not signed in the Facebook step.
+		yield return "TeachTables = explainSequenceWithFacebook=@TeachTables/Tables,@TeachTables/Facebook explainSequenceWithoutFacebook=@TeachTables/Tables";
+		yield return "-TeachTables/Tables: TutorialPopup";
+		yield return "-TeachTables/Facebook: TutorialPopup";
 		yield return "TeachTableDetails";
 		yield return "Screens:";
 		foreach (string name in Screens)
 			yield return "Screens/" + name + " = firstTimeVisitScenario=@" +
-				(name == "HomeScreen" ? "TeachTables" : name == "TableDetailsScreen" ? "TeachTableDetails" : "") +
+				(name == "TablesScreen" ? "TeachTables" : name == "TableDetailsScreen" ? "TeachTableDetails" : "") +
 				(name == "MainMenuScreen" ? " musicToggle=@Screens/MainMenuScreen/Music sfxToggle=@Screens/MainMenuScreen/Sfx menuEntries=" +
 					string.Join(",", Enum.GetNames(typeof(MainMenuEntry.EntryType)).Select(e => "@Screens/MainMenuScreen/" + e)) : "") +
 				(name == "SettingsScreen" ? " sfxSlider=@Screens/SettingsScreen/Sfx MusicSlider=@Screens/SettingsScreen/Music" : "") +
 				(name == "GameplayScreen" ? " digitalClockObject=@Screens/GameplayScreen/DigitalClock pauseButtonKey=Pause UINavButtonsToShow=[{\"key\":\"Pause\"}]" : "") +
 				SocialValues(name) +
+				// The screens that make room for a banner (their CreateSpaceForBannerAds) show one.
+				(("HomeScreen LeaderboardScreen AwardScreen InviteScreen TableDetailsScreen PowerupSelectionScreen MultiplayerPowerupSelectionScreen " +
+					"RankScreen InboxScreen MapScreen TablesScreen").Split(' ').Contains(name) ? " showBannerAds=true" : "") +
 				(name == "MapScreen" ? " lockExplosion.loop=false" : "") +
 				(name == "PowerupSelectionScreen" ? " rankPowerups=" + string.Join(",", Enumerable.Range(1, 3).Select(i => "@Screens/PowerupSelectionScreen/Powerup" + i)) +
 					" prevScreenNavButtonKey=Back nextScreenNavButtonKey=Play UINavButtonsToShow=[{\"key\":\"Back\"},{\"key\":\"Play\",\"startCell\":5}]" : "") +
@@ -543,7 +549,7 @@ static class Program
 		}
 	}
 
-	/// <summary>"@path" is the object built there (or its component of that type), "@" none, "@a,@b" an array or List of them; else Parse.</summary>
+	/// <summary>"@path" is the object built there (or its component of that type, or a plain class holding that component), "@" none, "@a,@b" an array or List of them; else Parse.</summary>
 	static object Value(string text, Type type, Dictionary<string, GameObject> made)
 	{
 		if (!text.StartsWith("@"))
@@ -558,6 +564,13 @@ static class Program
 			return type.IsArray ? array : Activator.CreateInstance(type, array);
 		}
 		GameObject go = text.Length > 1 ? made[text.Substring(1)] : null;
+		if (go != null && !typeof(Object).IsAssignableFrom(type))
+		{
+			object item = Activator.CreateInstance(type);
+			foreach (FieldInfo f in type.GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
+				f.SetValue(item, go.GetComponent(f.FieldType));
+			return item;
+		}
 		return go == null || type == typeof(GameObject) ? go : go.GetComponent(type);
 	}
 
