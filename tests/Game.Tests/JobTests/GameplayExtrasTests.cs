@@ -21,6 +21,9 @@ namespace Game.Tests
 		/// <summary>The bomb boss level (CharChal_ScoreDetonate), whose deck holds bombs.</summary>
 		const int BombLevel = 26;
 
+		/// <summary>The bosses whose rules are in their settings: the 60-second one (CharChal_Only60SecToPlay), the pairs one (CharChal_PairsScoreZero).</summary>
+		const int MinuteBoss = 16, PairsBoss = 18;
+
 		static GameBoard Board { get { return GameManager.GameBoard; } }
 
 		/// <summary>From the map to interactive play of a level: its powerup screen (buying the named ones), play, the rules popup.</summary>
@@ -135,6 +138,71 @@ namespace Game.Tests
 			// Each queued flyout shows until its tween ends; the last one hides it.
 			Assert.True(GameHarness.RunUntil(() => flyout.root.activeSelf && flyout.titleLabel.text == "QUICK MATCH", 10));
 			Assert.True(GameHarness.RunUntil(() => !flyout.root.activeSelf, 3));
+		}
+
+		/// <summary>Puts a card on a board cell in place of the one there, which goes back to its deck.</summary>
+		static void Deal(Card card, Vector2 cell)
+		{
+			GameManager.CardManager.DeckCards.Remove(card);
+			GameManager.CardManager.ReplaceActiveCard(Board.BoardEntities[cell], card, false);
+		}
+
+		[Fact]
+		public void RedNinesAndACardMatchedAgainPayTheirComboBonuses()
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(ComboBonusBody));
+		}
+
+		static void ComboBonusBody()
+		{
+			GameHarness.Start();
+			PlayLevel(PlainLevel);
+			CardManager cards = GameManager.CardManager;
+			// No nine and no special card is left on the board: poker cards of other values take their places.
+			foreach (Card card in Board.BoardEntities.Values.Where(c => !(c is PokerCard) || c.CardValue == 9).ToArray())
+				Deal(cards.DeckCards.First(c => c is PokerCard && c.CardValue != 9), card.Position);
+			// The rest of the top row: three other values, which make no hand with a pair of nines.
+			Card[] others = cards.DeckCards.Where(c => c is PokerCard && c.CardValue != 9).GroupBy(c => c.CardValue).Select(g => g.First()).Take(3).ToArray();
+			for (int x = 2; x < 5; x++)
+				Deal(others[x - 2], new Vector2(x, 4));
+			Func<CardType, Card> nine = suit => cards.DeckCards.Single(c => c.Type == suit && c.CardValue == 9);
+			Card hearts = nine(CardType.Heart), diamonds = nine(CardType.Diamond), spades = nine(CardType.Spade);
+			Vector2 left = new Vector2(0, 4), right = new Vector2(1, 4);
+
+			foreach (Card[] pair in new[] { new[] { hearts, diamonds }, new[] { hearts, spades } })
+			{
+				Assert.True(GameHarness.RunUntil(() => cards.IsClearingDone, 3));
+				GameHarness.Run(1);
+				Deal(pair[0], left);
+				Deal(pair[1], right);
+				int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
+
+				Swipe(pair[0], pair[1]);
+
+				// Red balloons (a nine of hearts with a nine of diamonds) pays 1000; you again (a card of the last hand) 10.
+				Assert.Equal(score + 50 * multiplier + (pair[1] == diamonds ? 1000 : 10), GameManager.GameScore);
+			}
+		}
+
+		[Theory]
+		[InlineData(PairsBoss, 90, 0)]
+		[InlineData(MinuteBoss, 60, 50)]
+		public void ABossPlaysByTheRuleItsNameStates(int level, int seconds, int pairPoints)
+		{
+			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(BossBody), level, seconds, pairPoints);
+		}
+
+		static void BossBody(int level, int seconds, int pairPoints)
+		{
+			GameHarness.Start();
+			PlayLevel(level);
+			Assert.InRange(GameManager.TimeManager.TimeRemaining, seconds - 5, seconds);
+			Card[] pair = LayPair(new[] { 4, 3, 2, 1, 0 }, true);
+			int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
+
+			Swipe(pair[0], pair[1]);
+
+			Assert.Equal(score + pairPoints * multiplier, GameManager.GameScore);
 		}
 
 		[Theory]
