@@ -63,9 +63,10 @@ static class Program
 	/// </summary>
 	static IEnumerable<string> Scene1()
 	{
-		// Presses that hit no collider (the board) reach TouchManager. One world unit is one pixel, as NGUI's UIRoot scales the UI,
-		// so the board's cell (c, r) is at screen (w/2 - 200 + 100c, h/2 - 200 + 100r).
-		yield return "Camera: Camera UICamera = fallThrough=@TouchManager orthographicSize=" + Screen.height / 2;
+		// Presses that hit no collider (the board) reach TouchManager. The screen is 2 world units high and the UI's roots are scaled
+		// to it (UIRoot), as under NGUI, so their children's local units are pixels: the board's cell (c, r) is at screen
+		// (w/2 - 200 + 100c, h/2 - 200 + 100r).
+		yield return "Camera: Camera UICamera = fallThrough=@TouchManager orthographicSize=1";
 		// A board of 100-pixel cells (one-cell swipes count as swipes, TouchManager.minSqrDistanceForDrag).
 		yield return "ReferenceManager = prefabs.card=@Card objects.boardObject=@Board objects.majorEffectsPanel=@MajorEffectsPanel objects.gameplayPanel=@GameplayPanel " +
 			"objects.gridSprite.width=500 objects.gridSprite.height=500 " +
@@ -97,12 +98,12 @@ static class Program
 			// A dropped card falls and bounces in the board's pixels; the special cards' sprite animations have one blank frame.
 			"CardDropComponent.gravity=-9800 CardPrefabData.boltAnimator.frames=[\"\"] CardPrefabData.clockAnimator.frames=[\"\"] CardPrefabData.coinAnimator.frames=[\"\"]";
 		// The live parents of the cards and of the effects (the countdown among them).
-		yield return "Board:";
+		yield return "Board: =" + UIRoot();
 		// The markers on a tapped card, waiting hidden on the board; their clips are blank.
 		yield return "-Board/Selected: Animation CardSelectionIndicator = intro=Intro ready=Ready";
 		yield return "-Board/Denied: Animation CardSelectionIndicator = intro=Intro ready=Ready";
-		yield return "MajorEffectsPanel: UIPanel";
-		yield return "GameplayPanel: UIPanel";
+		yield return "MajorEffectsPanel: UIPanel =" + UIRoot();
+		yield return "GameplayPanel: UIPanel =" + UIRoot();
 		yield return "LogManager";
 		yield return "ScenarioManager: ScenarioSettings ScenarioManager";
 		// Each level's goal is its first star's score (the stars' default goals are 1000, 2000, 3000); the generic level sells three start-of-game powerups.
@@ -151,7 +152,7 @@ static class Program
 		yield return "-TeachTables/Tables: TutorialPopup";
 		yield return "-TeachTables/Facebook: TutorialPopup";
 		yield return "TeachTableDetails";
-		yield return "Screens:";
+		yield return "Screens: =" + UIRoot();
 		foreach (string name in Screens)
 			yield return "Screens/" + name + " = firstTimeVisitScenario=@" +
 				(name == "TablesScreen" ? "TeachTables" : name == "TableDetailsScreen" ? "TeachTableDetails" : "") +
@@ -290,10 +291,16 @@ static class Program
 			"{\"type\":\"" + suits[c[0]] + "\",\"cardValue\":" + c.Substring(1) + ",\"isRandom\":false}")) + "]}";
 	}
 
-	/// <summary>A button's box (120 by 80 pixels) centred on a viewport point, for the camera of one unit a pixel centred on the screen.</summary>
+	/// <summary>A button's box (120 by 80 pixels) centred on a viewport point, in the pixels of a UI root centred on the screen.</summary>
 	static string At(float x, float y)
 	{
 		return FormattableString.Invariant($" BoxCollider.center={{\"x\":{(x - 0.5f) * Screen.width},\"y\":{(y - 0.5f) * Screen.height},\"z\":0}} BoxCollider.size={{\"x\":120,\"y\":80,\"z\":1}}");
+	}
+
+	/// <summary>NGUI's UIRoot scale, 2 / screen height: a UI root's children keep pixel coordinates on a screen 2 world units high.</summary>
+	static string UIRoot()
+	{
+		return FormattableString.Invariant($" Transform.localScale={2f / Screen.height},{2f / Screen.height},{2f / Screen.height}");
 	}
 
 	/// <summary>A 1 s clip (JSON) whose end calls the named method on its object's scripts.</summary>
