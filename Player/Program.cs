@@ -204,12 +204,14 @@ static class Program
 			for (int i = 0; i < 6; i++)
 				yield return "Screens/MapScreen/Map/Section" + n + "/Button" + i + ": ScenarioItemButton = orderNumber=" + i;
 		}
-		// The buttons where the automated tester taps (viewport points): Home's solo play, the level screen's play.
+		// The buttons where the automated tester taps (viewport points): Home's solo play, the level screen's play, the rules popup's done.
 		yield return "Screens/HomeScreen/Solo: BoxCollider SendMessage = messageRecipient=@Screens/HomeScreen message=SingleplayerButtonPressed" + At(0.5f, 0.76f);
-		yield return "Screens/PowerupSelectionScreen/Play: BoxCollider SendMessage = messageRecipient=@Screens/PowerupSelectionScreen message=StartGame" + At(0.675f, 0.327f);
+		yield return "Screens/PowerupSelectionScreen/Play: BoxCollider SendMessage = messageRecipient=@Screens/PowerupSelectionScreen message=StartGame" + At(0.828f, 0.054f);
 		// A boss's quote stays up as long as a message without buttons (MessagePopup.waitTimeInSeconds); keep playing offers a video too.
 		foreach (string name in Popups)
-			yield return name + (name == "CharacterPopup" ? " = activeTimeInSec=3" : name == "KeepPlayingPopup" ? " = allowAdWatch=true" : "");
+			yield return name + " =" + UIRoot() + (name == "ChallengePopup" ? " waitDoneButton=@ChallengePopup/Done" :
+				name == "CharacterPopup" ? " activeTimeInSec=3" : name == "KeepPlayingPopup" ? " allowAdWatch=true" : "");
+		yield return "-ChallengePopup/Done: UIButton BoxCollider SendMessage = messageRecipient=@ChallengePopup message=WaitDoneButtonPressed" + At(0.675f, 0.327f);
 		yield return "PurchaseChipsPopup = coinsTabGrid=@PurchaseChipsPopup/Coins livesTabGrid=@PurchaseChipsPopup/Lives " +
 			"otherTabGrid=@PurchaseChipsPopup/Other MenuItemButtons=" + string.Join(",", StoreRows.Select(r => "@PurchaseChipsPopup/" + r));
 		foreach (string tab in "Coins Lives Other".Split(' '))
@@ -236,7 +238,8 @@ static class Program
 		yield return "HotHand/Cards:";
 		yield return "-HotHandCard: Animation HotHandCard = Animation.clip=" + Clip("Intro", "AnimationIntroComplete");
 		yield return "MatchOutlineManager";
-		yield return "AutomatedTester = enabled=false";
+		// The automated tester plays the plain level, which sells the three powerups it picks.
+		yield return "AutomatedTester = enabled=false scenarioIndex=13";
 	}
 
 	/// <summary>

@@ -344,7 +344,7 @@ public class AutomatedTester : MonoBehaviour
         yield return new WaitForSeconds(1f);
         ScenarioManager.PlayScenario(scenarioIndex, false);
 
-        GotoState(States.WaitForInput);
+        GotoState(States.ChoosePowerups);
     }
 
     private IEnumerator GetToMapScreenCoroutine()
@@ -382,18 +382,18 @@ public class AutomatedTester : MonoBehaviour
 
         int temp = 0;
 
-        // Loops until three powerups are owned. It depends on ItemSelected raising the inventory
-        // count; if it does not, or the list is empty, this never finishes.
+        // Buys the level's powerups at random until three are owned; a level that sells fewer never
+        // finishes this.
         while (PowerupManager.PowerupInventoryCount < 3)
         {
-            temp = UnityEngine.Random.Range(0, ScreenManager.MultPowerupSelectionScreen.powerupSelectionList.ItemList.Count);
-            ScreenManager.MultPowerupSelectionScreen.powerupSelectionList.ItemList[temp].ItemSelected();
+            temp = UnityEngine.Random.Range(0, ScenarioManager.GameplaySettings.Powerups.Allowed.Length);
+            PowerupManager.BuyPowerup(ScenarioManager.GameplaySettings.Powerups.Allowed[temp]);
             yield return new WaitForSeconds(0.75f);
         }
 
         StartCoroutine(TapCoroutine(new Vector3(0.828f, 0.054f, 0), (int) States.Uninit, CoordsType.Viewport, 0f));
 
-        GotoState(States.WaitForInput);
+        GotoState(States.GetToGameplay);
     }
 
     private IEnumerator GetToGameplayCoroutine()
