@@ -405,7 +405,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheAutomatedTesterTapsFromHomeThroughALevelToItsResults()
+		public void TheAutomatedTesterPlaysALevelWithItsOwnMovesGameAfterGame()
 		{
 			string prefs = GameHarness.NewPrefsFile();
 			GameHarness.InFreshGame(typeof(GameplayExtrasTests), nameof(PassAllLevelsBody), prefs);
@@ -429,8 +429,12 @@ namespace Game.Tests
 
 			GameHarness.Press("AutomatedTester set_enabled true");
 
-			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 200));
-			Assert.Equal(new[] { GameScreenType.Map, GameScreenType.PowerupSelection, GameScreenType.Gameplay, GameScreenType.Results }, screens);
+			// Its own swipes clear hands; the game reaches its results and the next game is played.
+			Assert.True(GameHarness.RunUntil(() => GameManager.GameScore > 0, 100));
+			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 100));
+			Assert.True(GameHarness.RunUntil(() => GameplayScreen.IsInGamePlayState, 60));
+			Assert.Equal(new[] { GameScreenType.Map, GameScreenType.PowerupSelection, GameScreenType.Gameplay, GameScreenType.Results,
+				GameScreenType.PowerupSelection, GameScreenType.Gameplay }, screens);
 		}
 	}
 }
