@@ -139,6 +139,18 @@ namespace Game.Tests
 			Touch(to, false);
 		}
 
+		/// <summary>Deck poker cards take the places of the board's special cards (a lock locks its neighbours), then the board settles.</summary>
+		public static void ReplaceSpecialCards()
+		{
+			foreach (Card special in GameManager.GameBoard.BoardEntities.Values.Where(c => !(c is PokerCard)).ToArray())
+			{
+				Card stand = GameManager.CardManager.DeckCards.First(c => c is PokerCard);
+				GameManager.CardManager.DeckCards.Remove(stand);
+				GameManager.CardManager.ReplaceActiveCard(special, stand, false);
+			}
+			Run(0.5f);
+		}
+
 		/// <summary>A typed line of the Player ("ComponentType Method [arg]"), as a wired button would call it.</summary>
 		public static void Press(string line)
 		{

@@ -119,14 +119,8 @@ namespace Game.Tests
 		{
 			GameHarness.Start();
 			PlayLevel(PlainLevel);
-			// Special cards (a lock locks its neighbours) could leave no row for the pairs: deck cards take their places.
-			foreach (Card special in Board.BoardEntities.Values.Where(c => !(c is PokerCard)).ToArray())
-			{
-				Card stand = GameManager.CardManager.DeckCards.First(c => c is PokerCard);
-				GameManager.CardManager.DeckCards.Remove(stand);
-				GameManager.CardManager.ReplaceActiveCard(special, stand, false);
-			}
-			GameHarness.Run(0.5f);
+			// Special cards could leave no row for the pairs.
+			GameHarness.ReplaceSpecialCards();
 			// Cards fall into a cleared cell from above, so the lower pair stays in place when the upper one clears.
 			Card[] first = LayPair(new[] { 4, 3, 2 }, false);
 			Card[] second = LayPair(Enumerable.Range(0, (int)first[0].Position.y).ToArray(), false, first);

@@ -30,14 +30,8 @@ namespace Game.Tests
 			// Only the hand's own score: no combo bonuses in this level.
 			ScenarioManager.GameplaySettings.Game.AllowCombos = false;
 			Assert.Equal(25, GameManager.GameBoard.BoardEntities.Count);
-			// Special cards (a lock locks its neighbours) could leave no lone pair to make: deck cards take their places.
-			foreach (Card special in GameManager.GameBoard.BoardEntities.Values.Where(c => !(c is PokerCard)).ToArray())
-			{
-				Card stand = GameManager.CardManager.DeckCards.First(c => c is PokerCard);
-				GameManager.CardManager.DeckCards.Remove(stand);
-				GameManager.CardManager.ReplaceActiveCard(special, stand, false);
-			}
-			GameHarness.Run(0.5f);
+			// Special cards could leave no lone pair to make.
+			GameHarness.ReplaceSpecialCards();
 
 			FindPairSwap(out Card a, out Card b, out Card q);
 			Tap(b);
