@@ -73,6 +73,7 @@ static class Program
 			"prefabs.flyoutLabel_Bonus=@BonusFlyoutLabel prefabs.clockCard_Flyout=@FlyoutLabel prefabs.batteryCard_Flyout=@FlyoutLabel " +
 			"prefabs.powerupActivationMeter=@PowerupActivationMeter prefabs.batteryBoost_Battery=@BatteryBoost prefabs.finalDrawExtender_Extender=@FinalDrawExtender " +
 			"prefabs.powerupReminderLabel=@FlyoutLabel prefabs.suitDestroyer_Hammer=@SpriteAnimation prefabs.boltStrike=@SpriteAnimation prefabs.electricity=@SpriteAnimation " +
+			"prefabs.reverseScoring_Effect=@ReverseScoringEffect " +
 			// The particle effects that the effects wait on are one-shot bursts.
 			string.Join(" ", ("autoMatchClear_Nuke multiplierDoubler_SparkleExplosion powerMeterFreeze_Explode bombDetonate explode05 explosion_Ice " +
 				"explosion_Sparkle_Powerup hothand_Clear_Particles nuke_Small starExplosion_Light starExplosion_LightMedium starExplosion_Medium starExplosion_Large")
@@ -82,6 +83,8 @@ static class Program
 			"tokens=[{\"time\":0.5,\"function\":\"StartIntake\"}] onAnimOver={\"function\":\"OnAnimEnd\"}";
 		yield return "-FinalDrawExtender: UISprite SpriteAnimation CardgasmExtenderScript = eventReciever=@FinalDrawExtender frames=[\"\"] " +
 			"tokens=[{\"time\":0.5,\"function\":\"TokenHandler\"}] onAnimOver={\"function\":\"OnAnimEnd\"} intake=@Burst expel=@Burst";
+		// The reverse-scoring fuse: its controller plays the fuse's clip (blank) on the Animation beside it.
+		yield return "-ReverseScoringEffect: Animation ReverseScoringController = Animation.clip={\"name\":\"Fuse\"}";
 		// The effects' sprite animations, of one blank frame.
 		yield return "-SpriteAnimation: UISprite SpriteAnimation = frames=[\"\"]";
 		// A particle burst that plays once and is gone within a second (its intake and expel among them).
