@@ -98,8 +98,9 @@ static class Program
 		// The card prefab: its animation components wait disabled until a card activates them.
 		yield return "-Card: CardPrefabData WiggleComponent FlipComponent CardDropComponent CardSwapComponent CardClearComponent SpecialCardConnectorScript = " +
 			"WiggleComponent.enabled=false FlipComponent.enabled=false CardSwapComponent.enabled=false CardClearComponent.enabled=false " +
-			// A dropped card falls and bounces in the board's pixels; the special cards' sprite animations have one blank frame.
-			"CardDropComponent.gravity=-9800 CardPrefabData.boltAnimator.frames=[\"\"] CardPrefabData.clockAnimator.frames=[\"\"] CardPrefabData.coinAnimator.frames=[\"\"]";
+			// A dropped card falls and bounces in the board's pixels and is at rest within 0.7 s (the final draw waits 1 s for the board
+			// to settle before it spends the next level); the special cards' sprite animations have one blank frame.
+			"CardDropComponent.gravity=-20000 CardDropComponent.restitution=0.25 CardPrefabData.boltAnimator.frames=[\"\"] CardPrefabData.clockAnimator.frames=[\"\"] CardPrefabData.coinAnimator.frames=[\"\"]";
 		// The live parents of the cards and of the effects (the countdown among them).
 		yield return "Board: =" + UIRoot();
 		// The markers on a tapped card, waiting hidden on the board; their clips are blank.

@@ -62,16 +62,19 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Lays two swappable poker cards of one value at the left end of the first of the rows (top row 4) where both cells
-		/// hold swappable cards and the third none of that value; alone: the fourth holds another value again, so the row
-		/// makes that pair and no larger hand. The given cards stay where they are.
+		/// hold swappable cards and the third none of that value; alone: the other three hold other values, each a different
+		/// one, so the row (a five-card hand) makes that pair and no larger hand. The given cards and the row's other three stay
+		/// where they are.
 		/// </summary>
 		static Card[] LayPair(int[] rows, bool alone, params Card[] not)
 		{
 			Func<Vector2, bool> free = p => Board.BoardEntities[p] is PokerCard c && !c.IsInvalidForSwapping() && !not.Contains(c);
-			Func<int, int, int> value = (x, y) => Board.BoardEntities[new Vector2(x, y)].CardValue;
-			var pairs = Board.BoardEntities.Where(e => free(e.Key)).Select(e => e.Value).GroupBy(c => c.CardValue).Where(g => g.Count() >= 2);
-			int row = rows.First(r => free(new Vector2(0, r)) && free(new Vector2(1, r)) && pairs.Any(g => g.Key != value(2, r)) && (!alone || value(2, r) != value(3, r)));
-			Card[] pair = pairs.First(g => g.Key != value(2, row)).Take(2).ToArray();
+			Func<int, int[]> rest = r => Enumerable.Range(2, 3).Select(x => Board.BoardEntities[new Vector2(x, r)].CardValue).ToArray();
+			Func<int, IEnumerable<IGrouping<int, Card>>> pairs = r => Board.BoardEntities.Where(e => free(e.Key) && (e.Key.y != r || e.Key.x < 2))
+				.Select(e => e.Value).GroupBy(c => c.CardValue)
+				.Where(g => g.Count() >= 2 && g.Key != rest(r)[0] && (!alone || !rest(r).Contains(g.Key) && rest(r).Distinct().Count() == 3));
+			int row = rows.First(r => free(new Vector2(0, r)) && free(new Vector2(1, r)) && pairs(r).Any());
+			Card[] pair = pairs(row).First().Take(2).ToArray();
 			Place(pair[0], new Vector2(0, row));
 			Place(pair[1], new Vector2(1, row));
 			return pair;
@@ -129,8 +132,8 @@ namespace Game.Tests
 			Swipe(second[0], second[1]);
 
 			ComboFlyoutText flyout = UnityEngine.Object.FindObjectOfType<ComboFlyoutText>();
-			// Each queued flyout shows until its tween ends; the last one hides it.
-			Assert.True(GameHarness.RunUntil(() => flyout.root.activeSelf && flyout.titleLabel.text == "QUICK MATCH", 10));
+			// Each queued flyout shows until its tween ends; the last one hides it. The combos of one hand share its title ("ACE OF SPADES + QUICK MATCH").
+			Assert.True(GameHarness.RunUntil(() => flyout.root.activeSelf && flyout.titleLabel.text.Contains("QUICK MATCH"), 10));
 			Assert.True(GameHarness.RunUntil(() => !flyout.root.activeSelf, 3));
 		}
 
@@ -167,6 +170,9 @@ namespace Game.Tests
 			{
 				Assert.True(GameHarness.RunUntil(() => cards.IsClearingDone, 3));
 				GameHarness.Run(1);
+				// The refill may have dealt a nine of this pair again (the cleared hearts): a card of another value takes its place.
+				foreach (Card dealt in pair.Where(c => Board.BoardEntities.ContainsValue(c)).ToArray())
+					Deal(cards.DeckCards.First(c => c is PokerCard && c.CardValue != 9), dealt.Position);
 				Deal(pair[0], left);
 				Deal(pair[1], right);
 				int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
@@ -191,6 +197,9 @@ namespace Game.Tests
 			GameHarness.Start();
 			PlayLevel(level);
 			Assert.InRange(GameManager.TimeManager.TimeRemaining, seconds - 5, seconds);
+			// Only the hand's own score: no combo bonus (red nines pay 1000), no special card (a wild next to the pair makes a larger hand).
+			ScenarioManager.GameplaySettings.Game.AllowCombos = false;
+			GameHarness.ReplaceSpecialCards();
 			Card[] pair = LayPair(new[] { 4, 3, 2, 1, 0 }, true);
 			int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
 
@@ -327,6 +336,8 @@ namespace Game.Tests
 		{
 			GameHarness.Start();
 			PlayLevel(PlainLevel);
+			ScenarioManager.GameplaySettings.Game.AllowCombos = false;
+			GameHarness.ReplaceSpecialCards();
 			Card[] pair = LayPair(new[] { 4, 3, 2, 1, 0 }, true);
 			Assert.True(ScreenManager.GameplayScreen.HotHand.TriggerHotHand(MatchType.Pair));
 			Assert.True(GameHarness.RunUntil(() => HotHand.IsActive, 10));

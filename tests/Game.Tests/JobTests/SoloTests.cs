@@ -30,8 +30,9 @@ namespace Game.Tests
 			// Only the hand's own score: no combo bonuses in this level.
 			ScenarioManager.GameplaySettings.Game.AllowCombos = false;
 			Assert.Equal(25, GameManager.GameBoard.BoardEntities.Count);
-			// Special cards could leave no lone pair to make.
+			// Special cards could leave no lone pair to make, and one dealt into the pair's place would not swap.
 			GameHarness.ReplaceSpecialCards();
+			GameManager.CardManager.SpecialDeck.Clear();
 
 			FindPairSwap(out Card a, out Card b, out Card q);
 			Tap(b);
