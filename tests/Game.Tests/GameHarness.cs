@@ -156,5 +156,25 @@ namespace Game.Tests
 		{
 			Program.Send(line);
 		}
+
+		/// <summary>
+		/// Presses a line that sends the server stand-in a command (a cheat) whose effect the game's next request reads back, and
+		/// holds the frames until the server has logged its answer to that command (10 s at most): the game's next request would
+		/// otherwise race it to the server.
+		/// </summary>
+		public static void PressAndAwaitServer(string line, string command)
+		{
+			var log = new StringWriter();
+			TextWriter console = Console.Out, logging = TextWriter.Synchronized(log);
+			Console.SetOut(logging);
+			try
+			{
+				Press(line);
+				// The synchronized writer locks itself while writing.
+				SpinWait.SpinUntil(() => { lock (logging) return log.ToString().Contains("/" + command + " -> "); }, 10000);
+			}
+			finally { Console.SetOut(console); }
+			Console.Write(log.ToString());
+		}
 	}
 }

@@ -140,7 +140,7 @@ namespace Game.Tests
 			Assert.True(GameHarness.RunUntil(() => !TableManager.UserTablesBeingUpdated, 5));
 			int chips = UserData.Chips;
 			int reward = Rewards.GetReward(table, 1);
-			GameHarness.Press("CheatManager ForceCurrentTableToExpire");
+			GameHarness.PressAndAwaitServer("CheatManager ForceCurrentTableToExpire", "DebugCheatCommand");
 			Assert.True(GameHarness.RunUntil(() => UserData.Chips == chips + reward, 15), "chips " + UserData.Chips + ", expected " + (chips + reward));
 			TableHistory history = UserData.TableHistories.Single(h => h.id == table.TableId);
 			Assert.Equal(1, history.results[0].Place);
@@ -337,7 +337,7 @@ namespace Game.Tests
 			SignIn(null, "7100091", "7100092:Bob Friend");
 			PokerTableResponse table = NewTable("Refresh Me");
 			// The server gets a score for the friend that this device has not seen.
-			GameHarness.Press("CheatManager GenerateRandomScoresForEditorUsersAtCurrentTable");
+			GameHarness.PressAndAwaitServer("CheatManager GenerateRandomScoresForEditorUsersAtCurrentTable", "SaveTableUserCommand");
 			GameHarness.Run(1);
 			GoTo(GameScreenType.Tables);
 			Assert.Equal(0, TableManager.GetTableByID(table.TableId).Users.Single(u => u.FacebookId == "7100092").HighScore);
@@ -423,7 +423,7 @@ namespace Game.Tests
 			GameHarness.Run(1);
 			Assert.Equal(0, InboxScreen.UnreadMessageCount);
 			// The server writes a note to the player, then its push arrives.
-			GameHarness.Press("CheatManager SendSelfDebugCommand");
+			GameHarness.PressAndAwaitServer("CheatManager SendSelfDebugCommand", "DebugCheatCommand");
 			GameHarness.Run(1);
 			Assert.Equal(0, InboxScreen.UnreadMessageCount);
 			GameHarness.Press("ParsePlugin Deliver " + NotificationParser.CreateDebuggingNote("hello"));

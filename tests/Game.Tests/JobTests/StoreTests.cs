@@ -194,7 +194,7 @@ namespace Game.Tests
 			Assert.True(GameHarness.RunUntil(() => UserData.IsOnlinePlayer, 10f));
 			GameHarness.Run(2f);
 			Assert.Equal(0, InboxScreen.UnreadMessageCount);
-			GameHarness.Press("CheatManager SendSelfDebugCommand");
+			GameHarness.PressAndAwaitServer("CheatManager SendSelfDebugCommand", "DebugCheatCommand");
 			GameHarness.Run(1f);
 			GameHarness.Press("CheatManager SimulatePushNotification");
 			Assert.True(GameHarness.RunUntil(() => InboxScreen.UnreadMessageCount == 1, 5f));
