@@ -49,34 +49,17 @@ namespace Game.Tests
 			GameHarness.Swipe(a.WorldPosition, b.WorldPosition, 4);
 		}
 
-		/// <summary>Moves a card to a board cell by a tap-tap swap, and waits for the swap to land.</summary>
-		static void Place(Card card, Vector2 cell)
-		{
-			Card there = Board.BoardEntities[cell];
-			if (there == card)
-				return;
-			Tap(card);
-			Tap(there);
-			GameHarness.RunUntil(() => Board.BoardEntities[cell] == card && !card.IsMoving && !there.IsMoving, 3);
-		}
-
 		/// <summary>
-		/// Lays two swappable poker cards of one value at the left end of the first of the rows (top row 4) where both cells
-		/// hold swappable cards and the third none of that value; alone: the other three hold other values, each a different
-		/// one, so the row (a five-card hand) makes that pair and no larger hand. The given cards and the row's other three stay
-		/// where they are.
+		/// Deals a row of the board from the deck: a pair of one value at its left end, then three cards of other values, each a
+		/// different one, so that the row (a five-card hand) makes that pair and no larger hand.
 		/// </summary>
-		static Card[] LayPair(int[] rows, bool alone, params Card[] not)
+		static Card[] LayPair(int row)
 		{
-			Func<Vector2, bool> free = p => Board.BoardEntities[p] is PokerCard c && !c.IsInvalidForSwapping() && !not.Contains(c);
-			Func<int, int[]> rest = r => Enumerable.Range(2, 3).Select(x => Board.BoardEntities[new Vector2(x, r)].CardValue).ToArray();
-			Func<int, IEnumerable<IGrouping<int, Card>>> pairs = r => Board.BoardEntities.Where(e => free(e.Key) && (e.Key.y != r || e.Key.x < 2))
-				.Select(e => e.Value).GroupBy(c => c.CardValue)
-				.Where(g => g.Count() >= 2 && g.Key != rest(r)[0] && (!alone || !rest(r).Contains(g.Key) && rest(r).Distinct().Count() == 3));
-			int row = rows.First(r => free(new Vector2(0, r)) && free(new Vector2(1, r)) && pairs(r).Any());
-			Card[] pair = pairs(row).First().Take(2).ToArray();
-			Place(pair[0], new Vector2(0, row));
-			Place(pair[1], new Vector2(1, row));
+			IGrouping<int, Card>[] values = GameManager.CardManager.DeckCards.Where(c => c is PokerCard).GroupBy(c => c.CardValue).ToArray();
+			Card[] pair = values.First(g => g.Count() >= 2).Take(2).ToArray();
+			Card[] line = pair.Concat(values.Where(g => g.Key != pair[0].CardValue).Take(3).Select(g => g.First())).ToArray();
+			for (int x = 0; x < 5; x++)
+				Deal(line[x], new Vector2(x, row));
 			return pair;
 		}
 
@@ -122,11 +105,9 @@ namespace Game.Tests
 		{
 			GameHarness.Start();
 			PlayLevel(PlainLevel);
-			// Special cards could leave no row for the pairs.
-			GameHarness.ReplaceSpecialCards();
 			// Cards fall into a cleared cell from above, so the lower pair stays in place when the upper one clears.
-			Card[] first = LayPair(new[] { 4, 3, 2 }, false);
-			Card[] second = LayPair(Enumerable.Range(0, (int)first[0].Position.y).ToArray(), false, first);
+			Card[] first = LayPair(4);
+			Card[] second = LayPair(2);
 
 			Swipe(first[0], first[1]);
 			Swipe(second[0], second[1]);
@@ -197,10 +178,9 @@ namespace Game.Tests
 			GameHarness.Start();
 			PlayLevel(level);
 			Assert.InRange(GameManager.TimeManager.TimeRemaining, seconds - 5, seconds);
-			// Only the hand's own score: no combo bonus (red nines pay 1000), no special card (a wild next to the pair makes a larger hand).
+			// Only the hand's own score: no combo bonus (red nines pay 1000).
 			ScenarioManager.GameplaySettings.Game.AllowCombos = false;
-			GameHarness.ReplaceSpecialCards();
-			Card[] pair = LayPair(new[] { 4, 3, 2, 1, 0 }, true);
+			Card[] pair = LayPair(4);
 			int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
 
 			Swipe(pair[0], pair[1]);
@@ -232,7 +212,7 @@ namespace Game.Tests
 				GameManager.CardManager.ReplaceActiveCard(dealt, stand, false);
 			}
 			// The special card takes the place of the card below a laid pair.
-			Card[] pair = LayPair(new[] { 3, 2, 1, 4 }, true);
+			Card[] pair = LayPair(3);
 			Card special = GameManager.CardManager.SpecialDeck.First(c => c.CardValue == kind);
 			GameManager.CardManager.SpecialDeck.Remove(special);
 			GameManager.CardManager.ReplaceActiveCard(Board.BoardEntities[pair[0].Position - Vector2.up], special, false);
@@ -337,8 +317,7 @@ namespace Game.Tests
 			GameHarness.Start();
 			PlayLevel(PlainLevel);
 			ScenarioManager.GameplaySettings.Game.AllowCombos = false;
-			GameHarness.ReplaceSpecialCards();
-			Card[] pair = LayPair(new[] { 4, 3, 2, 1, 0 }, true);
+			Card[] pair = LayPair(4);
 			Assert.True(ScreenManager.GameplayScreen.HotHand.TriggerHotHand(MatchType.Pair));
 			Assert.True(GameHarness.RunUntil(() => HotHand.IsActive, 10));
 			Assert.Equal(MatchType.Pair, HotHand.ActiveHand);
@@ -436,7 +415,8 @@ namespace Game.Tests
 
 			// Its own swipes clear hands; the game reaches its results and the next game is played.
 			Assert.True(GameHarness.RunUntil(() => GameManager.GameScore > 0, 100));
-			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 100));
+			// From its first score the rest of the level's 90 s, the keep-playing offer and the time-up take about 100 s; clock cards add more.
+			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 300));
 			Assert.True(GameHarness.RunUntil(() => GameplayScreen.IsInGamePlayState, 60));
 			Assert.Equal(new[] { GameScreenType.Map, GameScreenType.PowerupSelection, GameScreenType.Gameplay, GameScreenType.Results,
 				GameScreenType.PowerupSelection, GameScreenType.Gameplay }, screens);
