@@ -136,9 +136,11 @@ namespace Game.Tests
 			GameHarness.Start();
 			PlayLevel(PlainLevel);
 			CardManager cards = GameManager.CardManager;
-			// No nine and no special card is left on the board: poker cards of other values take their places.
+			// A poker card of another value than nine takes a card's place.
+			Action<Card> replace = card => Deal(cards.DeckCards.First(c => c is PokerCard && c.CardValue != 9), card.Position);
+			// No nine and no special card is left on the board.
 			foreach (Card card in Board.BoardEntities.Values.Where(c => !(c is PokerCard) || c.CardValue == 9).ToArray())
-				Deal(cards.DeckCards.First(c => c is PokerCard && c.CardValue != 9), card.Position);
+				replace(card);
 			// The rest of the top row: three other values, which make no hand with a pair of nines.
 			Card[] others = cards.DeckCards.Where(c => c is PokerCard && c.CardValue != 9).GroupBy(c => c.CardValue).Select(g => g.First()).Take(3).ToArray();
 			for (int x = 2; x < 5; x++)
@@ -151,9 +153,9 @@ namespace Game.Tests
 			{
 				Assert.True(GameHarness.RunUntil(() => cards.IsClearingDone, 3));
 				GameHarness.Run(1);
-				// The refill may have dealt a nine of this pair again (the cleared hearts): a card of another value takes its place.
+				// The refill may have dealt a nine of this pair from the deck (the spades, or the hearts cleared before): it is taken off again.
 				foreach (Card dealt in pair.Where(c => Board.BoardEntities.ContainsValue(c)).ToArray())
-					Deal(cards.DeckCards.First(c => c is PokerCard && c.CardValue != 9), dealt.Position);
+					replace(dealt);
 				Deal(pair[0], left);
 				Deal(pair[1], right);
 				int score = GameManager.GameScore, multiplier = GameManager.MultiplierManager.Multiplier;
