@@ -55,12 +55,19 @@ namespace Game.Tests
 		/// </summary>
 		static Card[] LayPair(int row)
 		{
-			IGrouping<int, Card>[] values = GameManager.CardManager.DeckCards.Where(c => c is PokerCard).GroupBy(c => c.CardValue).ToArray();
-			Card[] pair = values.First(g => g.Count() >= 2).Take(2).ToArray();
-			Card[] line = pair.Concat(values.Where(g => g.Key != pair[0].CardValue).Take(3).Select(g => g.First())).ToArray();
-			for (int x = 0; x < 5; x++)
-				Deal(line[x], new Vector2(x, row));
+			Card[] pair = GameManager.CardManager.DeckCards.Where(c => c is PokerCard).GroupBy(c => c.CardValue).First(g => g.Count() >= 2).Take(2).ToArray();
+			Deal(pair[0], new Vector2(0, row));
+			Deal(pair[1], new Vector2(1, row));
+			DealOtherValues(row, pair[0].CardValue);
 			return pair;
+		}
+
+		/// <summary>Deals the last three cells of a row from the deck: poker cards of values other than the given one, each a different one.</summary>
+		static void DealOtherValues(int row, int value)
+		{
+			Card[] others = GameManager.CardManager.DeckCards.Where(c => c is PokerCard && c.CardValue != value).GroupBy(c => c.CardValue).Select(g => g.First()).Take(3).ToArray();
+			for (int x = 2; x < 5; x++)
+				Deal(others[x - 2], new Vector2(x, row));
 		}
 
 		[Fact]
@@ -142,9 +149,7 @@ namespace Game.Tests
 			foreach (Card card in Board.BoardEntities.Values.Where(c => !(c is PokerCard) || c.CardValue == 9).ToArray())
 				replace(card);
 			// The rest of the top row: three other values, which make no hand with a pair of nines.
-			Card[] others = cards.DeckCards.Where(c => c is PokerCard && c.CardValue != 9).GroupBy(c => c.CardValue).Select(g => g.First()).Take(3).ToArray();
-			for (int x = 2; x < 5; x++)
-				Deal(others[x - 2], new Vector2(x, 4));
+			DealOtherValues(4, 9);
 			Func<CardType, Card> nine = suit => cards.DeckCards.Single(c => c.Type == suit && c.CardValue == 9);
 			Card hearts = nine(CardType.Heart), diamonds = nine(CardType.Diamond), spades = nine(CardType.Spade);
 			Vector2 left = new Vector2(0, 4), right = new Vector2(1, 4);
@@ -209,9 +214,7 @@ namespace Game.Tests
 			if (dealt != null)
 			{
 				// Dealt already: a deck card takes its place, which returns it to the level's special deck.
-				Card stand = GameManager.CardManager.DeckCards.First();
-				GameManager.CardManager.DeckCards.Remove(stand);
-				GameManager.CardManager.ReplaceActiveCard(dealt, stand, false);
+				Deal(GameManager.CardManager.DeckCards.First(), dealt.Position);
 			}
 			// The special card takes the place of the card below a laid pair.
 			Card[] pair = LayPair(3);
