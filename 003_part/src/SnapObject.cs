@@ -76,9 +76,9 @@ public class SnapObject : MonoBehaviour
 			}
 		}
 
-		// Takes the lowest vertex height at the local x and z origin and converts it to world
-		// space, so the object's scale and rotation apply.
-		snapPoint = transform.TransformPoint(new Vector3(0f, bottom, 0f));
+		// Takes the lowest vertex height at the mesh's local x and z origin and converts it to world
+		// space, so the mesh object's scale and rotation apply.
+		snapPoint = meshFilters[0].transform.TransformPoint(new Vector3(0f, bottom, 0f));
 		return true;
 	}
 
