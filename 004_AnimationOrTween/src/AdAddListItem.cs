@@ -10,7 +10,8 @@ public class AdAddListItem : MonoBehaviour
 	
     void Awake()
     {
-        AddAdItem();
+        if (autoAddAtAwake)
+            AddAdItem();
     }
 	
 	public void AddAdItem()
