@@ -335,15 +335,17 @@ public class AnimatedList : MonoBehaviour
 		float finalScrollPosition = CalculateScrollPosition(itemIndex);
 
 		// Create CAC for the ease in out
-		scrollAnimationCurve = AnimationCurve.EaseInOut(Time.time, mainPanel.cachedTransform.localPosition.y, Time.time + duration, finalScrollPosition);
+		float scrollEndTime = Time.time + duration;
+		AnimationCurve curve = AnimationCurve.EaseInOut(Time.time, mainPanel.cachedTransform.localPosition.y, scrollEndTime, finalScrollPosition);
+		scrollAnimationCurve = curve;
 
-		// Ends once the curve reaches its end value, which Evaluate returns exactly after the last
-		// key.
-		while(mainPanel.cachedTransform.localPosition.y != finalScrollPosition)
+		// Ends once the curve's end time has passed, then settles exactly on the end value.
+		while(Time.time < scrollEndTime)
 		{
-			SetScrollPosition(scrollAnimationCurve.Evaluate(Time.time));
+			SetScrollPosition(curve.Evaluate(Time.time));
 			yield return null;
 		}
+		SetScrollPosition(finalScrollPosition);
 
 		// The shared scroll callback is also read when MoveItemCoroutine runs its scrolls, so a
 		// move can consume a callback passed to ScrollToItem.
