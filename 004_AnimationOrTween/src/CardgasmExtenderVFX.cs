@@ -24,9 +24,9 @@ public class CardgasmExtenderVFX : VFXManager.VFX
 
 	protected override void Start()
 	{
-		// Converts the meter's world position into the extender's local space; z is zeroed to stay
+		// Converts the meter's world position into the effects panel's local space; z is zeroed to stay
 		// on the UI plane.
-		var position = extender.transform.InverseTransformPoint( UIManager.MultiplierMeterLocation );
+		var position = extender.transform.parent.InverseTransformPoint( UIManager.MultiplierMeterLocation );
 		position.z = 0;
 
 		extender.transform.localPosition = position;
