@@ -12,7 +12,7 @@ public abstract class ChallengeCheckValueAtEndGame : Challenge
 	
 	int currentValue
 	{
-		get { return valueToWatch(); }
+		get { return (valueToWatch ?? valuesToWatch[0])(); }
 	}
 	
 	protected override void InitializeInternal()
@@ -28,7 +28,7 @@ public abstract class ChallengeCheckValueAtEndGame : Challenge
 
 	public override int GetProgress()
 	{
-		// Reads whichever getter CheckComplete selected last.
+		// Reads whichever getter CheckComplete selected last, or the first one before that.
 		return currentValue;
 	}
 	
