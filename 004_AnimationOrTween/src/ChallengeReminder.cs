@@ -20,6 +20,12 @@ public class ChallengeReminder : MonoBehaviour
 		GameplayScreen.GameplayEnded += GameplayEnded;
 	}
 	
+	private void OnDestroy()
+	{
+		GameplayScreen.GameplayStarted -= GameplayStarted;
+		GameplayScreen.GameplayEnded -= GameplayEnded;
+	}
+	
 	private void GameplayStarted()
 	{
 		// Shows the challenge at this slot only if that many challenges are active; otherwise the
