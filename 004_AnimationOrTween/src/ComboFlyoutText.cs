@@ -118,6 +118,14 @@ public class ComboFlyoutText : MonoBehaviour
         tweens = gameObject.GetComponentsInChildren<UITweener>(true);
     }
     
+    private void OnDestroy()
+    {
+        if(instance == this && queue.Count > 0 && queue[0].IsShowing)
+        {
+            queue.RemoveAt(0);
+        }
+    }
+    
     private static QueuedData GetDataByMatch(MatchBase match)
     {
         for(int i = 0; i < queue.Count; i++)
@@ -169,9 +177,9 @@ public class ComboFlyoutText : MonoBehaviour
             queue.Add(new QueuedData(match, title, award));
         }
         
-        // Starts showing only when this is the sole queued entry. Otherwise TweenPositionFinished
+        // Starts showing only when no entry is on screen. Otherwise TweenPositionFinished
         // advances the queue.
-        if(queue.Count == 1 && !queue[0].IsShowing)
+        if(queue.Count > 0 && !queue[0].IsShowing)
         {
             instance.DisplayInternal();
         }
