@@ -60,6 +60,6 @@ public class Combo_QuickMatch : ComboWatcher
 	/// </summary>
 	protected override void Score()
 	{
-		GameManager.GameScore += (int)((combo - 1) * scoreBoost);
+		GameManager.GameScore += (int)(combo * scoreBoost);
 	}
 }
