@@ -41,10 +41,10 @@ public class Countdown : MonoBehaviour
 		}
  
 		position = ScreenManager.GameplayScreen.digitalClockObject.transform.position;
-		// Adds the clock parent's world point for yOffset to the clock's world position, placing
+		// Adds yOffset, taken in the clock parent's space, to the clock's world position, placing
 		// the effect relative to the clock.
-		position += 
-			ScreenManager.GameplayScreen.digitalClockObject.transform.parent.TransformPoint(0, yOffset, 0);
+		Transform clockParent = ScreenManager.GameplayScreen.digitalClockObject.transform.parent;
+		position += clockParent.TransformPoint(0, yOffset, 0) - clockParent.position;
 		StartCoroutine(CountdownCoroutine());	
 	}
  
