@@ -22,6 +22,7 @@ public class FacebookFriendsList : MonoBehaviour
     private List<FacebookUser> unfilteredFriends;
     private List<FacebookUser> filteredFriends;
     private List<FacebookUser> friendsToUse;
+    private FriendsListFilter currentFilter;
     /// <summary>
     /// startFriendIndex and endFriendIndex are the range of friendsToUse now shown by the row pool,
     /// from firstItem to lastItem.
@@ -146,6 +147,7 @@ public class FacebookFriendsList : MonoBehaviour
 
     public void SetFilter(FriendsListFilter filter)
     {
+        currentFilter = filter;
         switch (filter)
         {
             case FriendsListFilter.All:
@@ -159,9 +161,9 @@ public class FacebookFriendsList : MonoBehaviour
 
     public void AddNewUsers(List<FacebookUser> newUsersToShow, bool autoSelectNewUsers)
     {
-        // Keeps the filter in use by checking which list is shown, since PopulateList keeps a
+        // Keeps the filter in use by reading the one last set, since PopulateList keeps a
         // sorted copy rather than the list itself.
-        var prevFilter = unfilteredFriends == friendsToUse ? FriendsListFilter.All : FriendsListFilter.PlayersOnly;
+        var prevFilter = currentFilter;
         var addedUser = false;
 
         // New users go into both lists whether or not they have played.
