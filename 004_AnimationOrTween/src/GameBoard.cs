@@ -229,6 +229,7 @@ public class GameBoard
                         else
                         {
                             Debug.LogError("GameBoard::BuildBoardMap - Unable to find card from layout: " + desired.Type.ToString() + ", " + desired.CardValue);
+                            card = GameManager.CardManager.GetNextCard();
                         }
                     }
                 }
