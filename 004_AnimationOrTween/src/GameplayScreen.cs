@@ -82,6 +82,8 @@ public sealed class GameplayScreen : GameScreen
 	// Flow control variables
 	private State currentState = State.None;
 	private bool clearing = false;
+	private bool pausedFromCardgasm = false;
+	private bool cardgasmWasActive = false;
 	
 	public static bool IsInMajorEffectState
 	{
@@ -459,6 +461,7 @@ public sealed class GameplayScreen : GameScreen
 		// Stops the dealing, final-draw, meter-press and postgame coroutines so none of them calls
 		// GoToState after the quit.
 		StopAllCoroutines();
+		clearing = false;
 		StatManager.ClearStats();
 
 		if (CharacterPopup.isVisible())
@@ -584,7 +587,7 @@ public sealed class GameplayScreen : GameScreen
 	{
 		AnalyticsManager.LogPauseClicked();
 		// The pause button is disabled while paused, so a second press cannot re-enter Paused;
-		// Unpause always returns to Gameplay, even when paused from Cardgasm.
+		// Unpause returns to Cardgasm when paused from it, otherwise to Gameplay.
 		PauseNavButton.IsClickable = false;
 		pauseWindow.Show();
 	}
@@ -912,6 +915,8 @@ public sealed class GameplayScreen : GameScreen
 			if ( !ScenarioManager.GameplaySettings.ScreenTraversal.DisablePauseButton && 
 				 !(keepPlayingPopup.IsActive) )
 			{
+				pausedFromCardgasm = currentState == State.Cardgasm;
+				cardgasmWasActive = StatManager.CardgasmActive;
 				GoToState(State.Paused);
 			}
 		}
@@ -921,6 +926,15 @@ public sealed class GameplayScreen : GameScreen
 	//
 	public void Unpause()
 	{
+		if (pausedFromCardgasm && currentState == State.Paused)
+		{
+			pausedFromCardgasm = false;
+			StateEnd();
+			currentState = State.Cardgasm;
+			shouldPowerupsUpdate = true;
+			StatManager.CardgasmActive = cardgasmWasActive;
+			return;
+		}
 		GoToState(State.Gameplay);
 	}
 

@@ -307,6 +307,11 @@ namespace Game.Tests
 			GameHarness.Press("CheatManager AddMultiplier 2");
 
 			Assert.True(GameHarness.RunUntil(() => finalDraw, 30));
+			// Paused and resumed, the final draw goes on.
+			GameHarness.Press("GameplayScreen PauseButtonClicked");
+			GameHarness.Run(1);
+			GameHarness.Press("PausePopup Hide");
+			Assert.True(GameHarness.RunUntil(() => GameplayScreen.IsInFinalDrawState, 3));
 			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 60));
 			Assert.Equal(1, GameManager.MultiplierManager.Multiplier);
 		}

@@ -86,6 +86,29 @@ namespace Game.Tests
 			Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Results, 150f));
 		}
 
+		[Fact]
+		public void AMeterPressSpendsAMultiplierLevelAlsoAfterAGameQuitWhileItCleared()
+		{
+			GameHarness.InFreshGame(typeof(SoloTests), nameof(MeterPressBody));
+		}
+
+		static void MeterPressBody()
+		{
+			GameHarness.Start();
+			for (int game = 0; game < 2; game++)
+			{
+				GameHarness.Press("ScenarioManager PlayScenario " + GenericLevel);
+				GameHarness.Run(1f);
+				StartGameplay();
+				GameManager.MultiplierManager.AddMultiplier(2);
+				GameHarness.Press("GameplayScreen MultiplierMeterPress");
+				Assert.Equal(2, GameManager.MultiplierManager.Multiplier);
+				// The first game is quit while the press is still clearing its cards.
+				GameHarness.Press("GameplayScreen QuitGame");
+				Assert.True(GameHarness.RunUntil(() => ScreenManager.CurrentScreen == GameScreenType.Home, 10f));
+			}
+		}
+
 		[Theory]
 		[InlineData(0, 10, GameScreenType.PowerupSelection)]
 		[InlineData(3, 10, GameScreenType.Map)]
