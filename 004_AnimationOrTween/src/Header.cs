@@ -21,6 +21,8 @@ public class Header : MonoBehaviour
         }
         else
         {
+            EventDelegate.Remove(tweener.onFinished, TransitionOutComplete);
+            tweener.enabled = false;
             tweener.value = tweener.to;
         }
     }
