@@ -444,9 +444,9 @@ public class HintManager : MonoBehaviour
             if (timer >= maxWatchTimeInSec)
             {
                 // The idle timer only counts up while play is live, the game is not paused and no
-                // tutorial is showing. An existing match gets a swipe hint, and a swap hint is
-                // shown only when there is none.
-                if (GameManager.CardManager.Matches.Count > 0)
+                // tutorial is showing. An existing non-hidden match gets a swipe hint, and a swap
+                // hint is shown only when there is none.
+                if (GameManager.CardManager.Matches.Any(m => !m.IsHidden))
                     GotoState(States.DescribeSwipe);
                 else
                     GotoState(States.DescribeSwap);
