@@ -237,9 +237,10 @@ public class HotHand : MonoBehaviour
 		base.enabled = this.stateInfo.allowNewHotHands;
 		if (this.readyForNextTriggerCallback != null)
 		{
-			// The callback is cleared after the call, so it fires at most once per trigger.
-			this.readyForNextTriggerCallback();
+			// The callback is cleared before the call, so it fires at most once per trigger.
+			Action readyCallback = this.readyForNextTriggerCallback;
 			this.readyForNextTriggerCallback = null;
+			readyCallback();
 		}
 	}
 
