@@ -245,7 +245,7 @@ public class InboxScreen : GameScreen
 
     void GrantFriendRequestReceived(string facebookId, int requestId, FriendRequestData.RequestTypes requestType, int itemId)
     {
-        FriendRequestData request = UserData.GetSentFriendRequest(facebookId, requestId, FriendRequestData.RequestTypes.Lives, requestId);
+        FriendRequestData request = UserData.GetSentFriendRequest(facebookId, requestId, requestType, itemId);
         
         // Make sure a request was found and that it's new (to prevent multiple messages from the same character)
         if (request.state == FriendRequestData.RequestStates.Sent || request.state == FriendRequestData.RequestStates.Seen)
