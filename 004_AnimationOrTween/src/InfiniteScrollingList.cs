@@ -65,7 +65,7 @@ public class InfiniteScrollingList : MonoBehaviour
   private void Update()
   {
     // If we've got nothing to fill this object or the panel is too small to need it exit early.
-    if (getItemCount == null || fillObject == null || !CanScroll)
+    if (getItemCount == null || fillObject == null || firstItem == null || !CanScroll)
     {
       return;
     }
@@ -178,7 +178,7 @@ public class InfiniteScrollingList : MonoBehaviour
       fillObject(listItems[endIndex].Obj, endIndex);
       listItems[endIndex].Obj.transform.localPosition = gridStart - (endIndex * new Vector3(0, cellHeight, 0));
 
-      if (endIndex + 1 < listItems.Length)
+      if (endIndex + 1 < listItems.Length && endIndex + 1 < getItemCount())
       {
         listItems[endIndex].next = listItems[endIndex + 1];
       }
@@ -195,7 +195,7 @@ public class InfiniteScrollingList : MonoBehaviour
         listItems[endIndex].prev = null;
       }
 
-      if (endIndex + 1 >= listItems.Length)
+      if (endIndex + 1 >= listItems.Length || endIndex + 1 >= getItemCount())
       {
         break;
       }
