@@ -49,9 +49,9 @@ public class JoinPublicGameButton : MonoBehaviour {
         UserData.UserDataLoadFailure -= UserDataLoadedFailure;
 
         if (UserData.IsOnlinePlayer) {
-            // Passes no fail action, so the button stays hidden state untouched and only OnSuccess
-            // hides the loading screen.
-            JoinPublicGame(null);
+            // Passes a fail action that only hides the loading screen, so the button's hidden state
+            // stays untouched.
+            JoinPublicGame(msg => UIManager.ToggleUIElement(UIElement.LoadingScreen, false));
         }
     }
 
