@@ -48,6 +48,7 @@ public class LeaderboardScreen : GameScreen
     private bool shouldFriendsFilterActive;
     private List<LeaderboardListItem> itemList = new List<LeaderboardListItem>();
     private FacebookLoginPrompt facebookLoginPrompt;
+    private bool isFirstVisitLoginPending;
 
     protected override void Awake()
     {
@@ -96,11 +97,12 @@ public class LeaderboardScreen : GameScreen
         }
         else if (!UserData.HasBeenToLeaderboard)
         {
+            isFirstVisitLoginPending = true;
             FacebookLoginPrompt.PromptComplete += LoginPromptCompleteHandler;
             facebookLoginPrompt.Show();
         }
 
-        // The first-visit flag is set after the prompts are started so their checks still see it
+        // The first-visit flag is set after the prompts are started so the checks above still see it
         // as unset.
         if (!UserData.HasBeenToLeaderboard)
         {
@@ -206,11 +208,13 @@ public class LeaderboardScreen : GameScreen
     private void LoginPromptCompleteHandler(FacebookLoginPrompt.Result result)
     {
         FacebookLoginPrompt.PromptComplete -= LoginPromptCompleteHandler;
+        bool wasFirstVisitLogin = isFirstVisitLoginPending;
+        isFirstVisitLoginPending = false;
 
         if (result == FacebookLoginPrompt.Result.LoggedIn)
         {
             // Show alias dialog if the user has not set one.
-            if (!UserData.HasBeenToLeaderboard && !UserData.HasEnteredAlias)
+            if (wasFirstVisitLogin && !UserData.HasEnteredAlias)
             {
                 aliasWindow.PromptComplete += AliasPromptCompleteHandler;
                 aliasWindow.Show();
