@@ -41,9 +41,8 @@ public class MainMenuEntry : MonoBehaviour {
 		}
 		
 		if(entryType == EntryType.Inbox) {
-			// The lambda is added to a static event and is never removed. It stays subscribed for
-			// the lifetime of the event source.
-			InboxScreen.MessageCountChanged += () => statusNumber.text = InboxScreen.UnreadMessageCount.ToString();
+			// The handler is added to a static event and is removed again in OnDestroy.
+			InboxScreen.MessageCountChanged += OnMessageCountChanged;
 		}
 
 		// Help and About have no case, so their titles fall to the default text.
@@ -69,6 +68,16 @@ public class MainMenuEntry : MonoBehaviour {
 			default:
 				title.text = "Add case for " + entryType.ToString();
 				break;
+		}
+	}
+
+	private void OnMessageCountChanged() {
+		statusNumber.text = InboxScreen.UnreadMessageCount.ToString();
+	}
+
+	private void OnDestroy() {
+		if(entryType == EntryType.Inbox) {
+			InboxScreen.MessageCountChanged -= OnMessageCountChanged;
 		}
 	}
 
