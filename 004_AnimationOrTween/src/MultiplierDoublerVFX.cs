@@ -41,7 +41,7 @@ public class MultiplierDoublerVFX : VFXManager.VFX
 		projectileObject.SetActive(true);
 
 		// Move to the meter
-		Vector3 startPosition = card.WorldPosition;
+		Vector3 startPosition = card != null ? card.WorldPosition : projectileObject.transform.position;
 		startPosition.z = projectileObject.transform.position.z;
 		projectileObject.transform.position = startPosition;
 		projectileParticleSystem.Play();
