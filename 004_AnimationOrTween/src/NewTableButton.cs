@@ -40,9 +40,9 @@ public class NewTableButton : MonoBehaviour {
         // subscribe to TableManager data refresh events
 		TableManager.UpdatingUserTables += TablesUpdatingHandler;
 		// Both success and failure of a table refresh end in Online, because a refresh only starts
-		// once the player is logged in.
-		TableManager.UpdateUserTablesSuccess += UserDataLoadSuccessHandler; // recalculate button state
-		TableManager.UpdateUserTablesFailure += UserDataLoadSuccessHandler;
+		// once the player is logged in; a login still in progress keeps its own state.
+		TableManager.UpdateUserTablesSuccess += TablesUpdatedHandler; // recalculate button state
+		TableManager.UpdateUserTablesFailure += TablesUpdatedHandler;
 		
 		if (UserData.IsUserDataDownloading) {
 			state = State.LoggingIn;
@@ -68,8 +68,8 @@ public class NewTableButton : MonoBehaviour {
 		
         // unsubscribe from TableManager data refresh events
 		TableManager.UpdatingUserTables -= TablesUpdatingHandler;
-		TableManager.UpdateUserTablesSuccess -= UserDataLoadSuccessHandler; // recalculate button state
-		TableManager.UpdateUserTablesFailure -= UserDataLoadSuccessHandler;
+		TableManager.UpdateUserTablesSuccess -= TablesUpdatedHandler; // recalculate button state
+		TableManager.UpdateUserTablesFailure -= TablesUpdatedHandler;
 	}
 	
 	private void OnClick() {
@@ -127,8 +127,7 @@ public class NewTableButton : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Also the handler for table refresh success and failure, so it must stay safe to run when no
-	/// login is pending.
+	/// Must stay safe to run when no login is pending.
 	/// </summary>
 	private void UserDataLoadSuccessHandler() {
 		state = State.Online;
@@ -152,6 +151,13 @@ public class NewTableButton : MonoBehaviour {
 		
 		// stop waiting for the user data to load
 		goToInviteScreen = false;
+	}
+	
+	private void TablesUpdatedHandler() {
+		if (state != State.LoggingIn) {
+			state = State.Online;
+			UpdateDisplay();
+		}
 	}
 	
 	private void TablesUpdatingHandler() {
