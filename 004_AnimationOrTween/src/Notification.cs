@@ -140,6 +140,7 @@ public class Notification : MonoBehaviour
         {
             friendRequestLabel.text = Localization.Get("801");
             friendRequestButton.enabled = true;
+            friendRequestButtonObject.GetComponent<UISprite>().enabled = true;
         }
         else
         {
@@ -255,8 +256,9 @@ public class Notification : MonoBehaviour
                     UserData.UpdateReceivedFriendRequests(response.request);
 
                     friendRequestLabel.text = Localization.Get("312");
-                    // Only the sprite is turned off here, while the button component stays
-                    // enabled, unlike the already-granted branch when the note is built.
+                    // The button and its sprite are turned off here, as in the already-granted
+                    // branch when the note is built.
+                    friendRequestButton.enabled = false;
                     friendRequestButtonObject.GetComponent<UISprite>().enabled = false;
 
 	                UserData.SaveUserData(true);
