@@ -101,7 +101,7 @@ public class NudgeConfirmationPopup : ScalingPopup
         UIManager.ToggleUIElement(UIElement.LoadingScreen, false);
 
         // NUDGE ON FACEBOOK
-        if (notifyOnFacebookCheckbox.value)
+        if (notifyOnFacebookCheckbox.value && UserData.FacebookData != null)
         {
             NudgeOnFacebook();
         }
@@ -124,7 +124,6 @@ public class NudgeConfirmationPopup : ScalingPopup
     {
         // Only users with no score yet are nudged, and the current player is left out.
         List<string> friendsToNudge = (from user in Table.Users where ((user.HighScore <= 0) && (user.UserId != UserData.UserID)) select user.FacebookId).ToList();
-        // This dereferences FacebookData without the null check used for fromName.
         string message = string.Format(Localization.Get("341"), UserData.FacebookData.FullName);
         string title = Localization.Get("510");
 
