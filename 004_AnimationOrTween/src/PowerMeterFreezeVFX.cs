@@ -46,9 +46,9 @@ public class PowerMeterFreezeVFX : VFXManager.VFX
 
 	protected override VFXManager.VFX.Results Update( float deltaTime )
 	{
-		// Time only counts while gameplay or the final draw is running, so pauses and other states
-		// stretch the freeze in real time.
-		if ( GameplayScreen.IsInGamePlayState || GameplayScreen.IsInFinalDrawState )
+		// Time only counts once the bolt has landed and while gameplay or the final draw is running,
+		// so pauses and other states stretch the freeze in real time.
+		if ( IsBoltDone && ( GameplayScreen.IsInGamePlayState || GameplayScreen.IsInFinalDrawState ) )
 		{
 			timeActive += deltaTime;
 		} // end if
