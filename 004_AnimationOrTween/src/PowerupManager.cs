@@ -470,22 +470,25 @@ public class PowerupManager : MonoBehaviour
             powerupsOwned = new List<PowerupType>( maxPowerupInventorySize );
 
             //the editor can't serialize MonoBehaviours with mono scripts, so init the powerups dictionary manually
-            Powerups.Add( PowerupType.AutoMatchClear, new AutoMatchClear() );
-            Powerups.Add( PowerupType.BatteryBoost, new BatteryBoost() );
-            Powerups.Add( PowerupType.CardgasmExtender, new CardgasmExtender() );
-            Powerups.Add( PowerupType.ClockCraze, new ClockCraze() );
-            Powerups.Add( PowerupType.DeucesWild, new DeucesWild() );
-            Powerups.Add( PowerupType.HotSuit, new HotSuit() );
-            Powerups.Add( PowerupType.HotterHand, new HotterHand() );
-            Powerups.Add( PowerupType.MultiplierDoubler, new MultiplierDoubler() );
-            Powerups.Add( PowerupType.PowerMeterFreeze, new PowerMeterFreeze() );
-            Powerups.Add( PowerupType.PureMultiplier, new PureMultiplier() );
-            Powerups.Add( PowerupType.RapidFire, new RapidFire() );
-            Powerups.Add( PowerupType.ReverseScoring, new ReverseScoring() );
-            Powerups.Add( PowerupType.SuitDestroyer, new SuitDestroyer() );
-            Powerups.Add( PowerupType.TimeFreeze, new TimeFreeze() );
-            Powerups.Add( PowerupType.WildParty, new WildParty() );
-            Powerups.Add( PowerupType.KeyBoost, new KeyBoost() );
+            if ( Powerups.Count == 0 )
+            {
+                Powerups.Add( PowerupType.AutoMatchClear, new AutoMatchClear() );
+                Powerups.Add( PowerupType.BatteryBoost, new BatteryBoost() );
+                Powerups.Add( PowerupType.CardgasmExtender, new CardgasmExtender() );
+                Powerups.Add( PowerupType.ClockCraze, new ClockCraze() );
+                Powerups.Add( PowerupType.DeucesWild, new DeucesWild() );
+                Powerups.Add( PowerupType.HotSuit, new HotSuit() );
+                Powerups.Add( PowerupType.HotterHand, new HotterHand() );
+                Powerups.Add( PowerupType.MultiplierDoubler, new MultiplierDoubler() );
+                Powerups.Add( PowerupType.PowerMeterFreeze, new PowerMeterFreeze() );
+                Powerups.Add( PowerupType.PureMultiplier, new PureMultiplier() );
+                Powerups.Add( PowerupType.RapidFire, new RapidFire() );
+                Powerups.Add( PowerupType.ReverseScoring, new ReverseScoring() );
+                Powerups.Add( PowerupType.SuitDestroyer, new SuitDestroyer() );
+                Powerups.Add( PowerupType.TimeFreeze, new TimeFreeze() );
+                Powerups.Add( PowerupType.WildParty, new WildParty() );
+                Powerups.Add( PowerupType.KeyBoost, new KeyBoost() );
+            }
 
             // Unsubscribed in OnDestroy so a destroyed manager stops receiving the event.
             GameplayScreen.GameplayEnded += GameEndingHandler;
