@@ -77,7 +77,7 @@ public class PowerupSelectionListPowerup : MonoBehaviour
 		}
 		else if(PowerupManager.PowerupIsDiscounted(powerupType)) {
 			// With Discount 0.8 this shows 20 percent off.
-			int numPercent = (int)((1 - PowerupManager.Discount) * 100);
+			int numPercent = Mathf.RoundToInt((1 - PowerupManager.Discount) * 100);
 			discountLabel.text = string.Format(Localization.Get("334"), numPercent);
 			discountLabel.enabled = true;
 			// These labels are turned on here but nothing in this class turns them off again.
