@@ -132,6 +132,15 @@ public class PowerupUnlockedPopup : MonoBehaviour
         isActive = false;
     }
 
+    void OnDestroy()
+    {
+        PowerupManager.FriendRequestedPowerup -= RequestForPowerupHandler;
+        PowerupManager.FriendGrantedPowerup -= PowerupGrantedHandler;
+
+        ProgressionManager.FriendRequestedLives -= RequestForLivesHandler;
+        ProgressionManager.FriendGrantedLives -= LivesGrantedHandler;
+    }
+
     void Update()
     {
         // if we're not dealing with anything and
