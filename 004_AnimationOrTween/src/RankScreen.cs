@@ -658,6 +658,7 @@ public sealed class RankScreen : GameScreen
 
     private void SaveData()
     {
+        UserData.UserDataSaveFailure -= UserDataSaveFailureHandler;
         UserData.UserDataSaveFailure += UserDataSaveFailureHandler;
         UserData.SaveUserData(false);
     }
