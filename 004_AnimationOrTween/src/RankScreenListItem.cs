@@ -105,19 +105,24 @@ public class RankScreenListItem : MonoBehaviour
     {
         PowerupType powerup;
         string powerups = user.PowerupsUsed;
-        // A slot keeps its previous sprite when the string has no more powerups to extract.
-        for (int i = 0; i < powerupSprites.Length; i++)
+        // Slots after the last extracted powerup are cleared below.
+        int i = 0;
+        for (; i < powerupSprites.Length; i++)
         {
             if (PowerupManager.ExtractPowerupFromString(ref powerups, out powerup))
             {
                 // Powerup exists.
                 powerupSprites[i].spriteName = PowerupManager.PowerupSprite(powerup);
             }
+            else
+            {
+                break;
+            }
         }
-        // Runs only if fewer than 3 sprites are assigned, and then indexes past the array.
-        for (int i = powerupSprites.Length; i < 3; i++)
+        // Clears the remaining slots.
+        for (; i < powerupSprites.Length; i++)
         {
-            // There is no spot for the next powerup in the list.  Clear.
+            // There is no next powerup in the list.  Clear.
             powerupSprites[i].spriteName = "Powerup_Empty";
         }
     }
