@@ -187,6 +187,10 @@ public sealed class ResultsScreen : GameScreen
 		{
 			ScreenManager.GoToScreen(GameScreenType.Map);
 		}
+		else if (nextDestination == GameScreenType.Inbox)
+		{
+			ScreenManager.GoToScreen(GameScreenType.Inbox);
+		}
 		else
 		{
 			ScenarioManager.PlayAgain();
@@ -529,9 +533,9 @@ public sealed class ResultsScreen : GameScreen
 	void EndStateAnimChips()
 	{
 		// Updates the label to the final count if the timer ran out before every chip ticked.
-		if (chipLabel.text != chipCounter.ToString())
+		if (chipLabel.text != chipsEarned.ToString())
 		{
-			chipLabel.text = chipCounter.ToString();
+			chipLabel.text = chipsEarned.ToString();
 			chipLabel.transform.parent.gameObject.animation.Stop();
 			chipLabel.transform.parent.gameObject.animation.Play();
 		}
