@@ -36,6 +36,10 @@ public class ScalingPopup : Popup
 		NGUITools.SetActiveChildren(gameObject, true);
         IsPopupActive = true;
 		
+		EventDelegate.Remove(Tweener.onFinished, HideComplete);
+		EventDelegate.Remove(Tweener.onFinished, Destroy);
+		IsHiding = false;
+
 		// The callback is one-shot, so it fires only for the tween that follows.
 		EventDelegate.Add(Tweener.onFinished, ShowComplete, true);
 		Tweener.Play(true);
