@@ -275,14 +275,14 @@ public class Scenario : MonoBehaviour
 
     /// <summary>
     /// Each pass pulls a card from index i or higher and puts it at the front. Random.Range with
-    /// ints excludes its upper bound, so the last card can only be picked once i has reached it.
-    /// With one card, the pick is Range(0, 0), which returns 0.
+    /// ints excludes its upper bound, so the bound is cards.Count and any remaining card can be picked.
+    /// With one card, the pick is Range(0, 1), which returns 0.
     /// </summary>
     protected void RandomizeDeck(List<Card> cards)
     {
         for (int i = 0; i < cards.Count; i++)
         {
-            int tempInt = Random.Range(i, cards.Count - 1);
+            int tempInt = Random.Range(i, cards.Count);
             Card tempCard = cards[tempInt];
             cards.RemoveAt(tempInt);
             cards.Insert(0, tempCard);
