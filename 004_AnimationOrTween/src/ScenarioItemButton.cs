@@ -17,6 +17,7 @@ public class ScenarioItemButton : MonoBehaviour {
         }
     }
     public int ScenarioNumber { get; private set; }
+    bool forcedLock;
 
     public void Initialize(int scenarioNumber, int progress, bool forceLock) {
         ScenarioNumber = scenarioNumber;
@@ -27,6 +28,7 @@ public class ScenarioItemButton : MonoBehaviour {
 		lockObj.SetActive(ScenarioManager.GetIsScenarioABoss(ScenarioNumber));
         // Starts each item in the unlocked look, because these buttons are reused across sections.
         Unlock();
+        forcedLock = forceLock;
 
 		bool unlockFullProgression = CheatManager.UnlockFullProgression;
 		// A scenario is drawn locked when it is past the progress and the cheat is off, or when a
@@ -46,6 +48,7 @@ public class ScenarioItemButton : MonoBehaviour {
 	}
 
     public void Unlock() {
+        forcedLock = false;
 		icon.color = Color.white;
         normalBackground.enabled = true;
         lockedBackground.enabled = false;
@@ -72,7 +75,7 @@ public class ScenarioItemButton : MonoBehaviour {
 	public void ButtonPressed() {
 		// The same unlock rule as the drawing, checked again on press. A press only plays while
 		// the Map screen is current.
-		if(ScenarioNumber <= UserData.OverallScenarioProgress || CheatManager.UnlockFullProgression) {
+		if((ScenarioNumber <= UserData.OverallScenarioProgress || CheatManager.UnlockFullProgression) && !forcedLock) {
 			if(ScreenManager.CurrentScreen == GameScreenType.Map) {
 				AnalyticsManager.LogLevelClicked(ScenarioNumber);
 				ScenarioManager.PlayScenario(ScenarioNumber);
