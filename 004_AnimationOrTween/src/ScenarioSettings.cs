@@ -291,11 +291,11 @@ public class ScenarioSettings : MonoBehaviour
     {
         if (this.Powerups.Allowed != null && this.Powerups.Allowed.Length > 0)
         {
-            for (int i = 0; i < this.Powerups.Allowed.Length; ++i)
+            foreach (PowerupType pow in Enum.GetValues(typeof(PowerupType)))
             {
-                if (PowerupManager.IsPowerupInInventory(this.Powerups.Allowed[i]))
+                if (Array.IndexOf(this.Powerups.Allowed, pow) < 0 && PowerupManager.IsPowerupInInventory(pow))
                 {
-                    PowerupManager.RefundPowerup(this.Powerups.Allowed[i]);
+                    PowerupManager.RefundPowerup(pow);
                 }
             }
         }
