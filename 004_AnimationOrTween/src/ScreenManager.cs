@@ -166,6 +166,7 @@ public class ScreenManager : MonoBehaviour
     /// </summary>
     void Start()
     {
+        screenObjectDict.Clear();
         foreach (GameScreenType screenType in Enum.GetValues(typeof(GameScreenType)))
         {
             switch (screenType)
@@ -174,8 +175,8 @@ public class ScreenManager : MonoBehaviour
                 case GameScreenType.Changing:
                     break;
                 case GameScreenType.Home:
-                    // Each Add throws if the same type is already present, so running Start twice
-                    // in one session would fail on the static map.
+                    // Each Add throws if the same type is already present, so the static map is
+                    // cleared at the top of Start.
                     screenObjectDict.Add(screenType, MainMenuScreen);
                     break;
                 case GameScreenType.Invite:
@@ -319,8 +320,8 @@ public class ScreenManager : MonoBehaviour
             nextScreen = newScreen;
             // Subscribe before TransitionIn in case the incoming screen completes at once.
             screenObjectDict[nextScreen].TransitionComplete += TransitionCompleteHandler;
-            screenObjectDict[nextScreen].TransitionIn(true);
             currentScreen = GameScreenType.Changing;
+            screenObjectDict[nextScreen].TransitionIn(true);
         }
         else
         {
@@ -389,6 +390,7 @@ public class ScreenManager : MonoBehaviour
             else
             {
                 nextScreen = screenStack.Pop();
+                GameScreenType backScreen = nextScreen;
                 // Unlike GoToScreen, this path does not push the current screen, so going back
                 // never adds to history.
                 if (screenObjectDict[currentScreen].allowTransitions && screenObjectDict[nextScreen].allowTransitions)
@@ -396,8 +398,8 @@ public class ScreenManager : MonoBehaviour
                     UIManager.ToggleUIElement(UIElement.InputBlocker, true);
                     screenObjectDict[currentScreen].TransitionOut(false);
                     screenObjectDict[nextScreen].TransitionComplete += TransitionCompleteHandler;
-                    screenObjectDict[nextScreen].TransitionIn(false);
                     currentScreen = GameScreenType.Changing;
+                    screenObjectDict[nextScreen].TransitionIn(false);
                 }
                 else
                 {
@@ -406,6 +408,11 @@ public class ScreenManager : MonoBehaviour
                     currentScreen = nextScreen;
                     // Reset here because the instant path never reaches TransitionCompleteHandler.
                     nextScreen = GameScreenType.None;
+                }
+
+                if (ScreenChanged != null)
+                {
+                    ScreenChanged(backScreen);
                 }
             }
         }
