@@ -44,6 +44,7 @@ public class SingleplayerPopup : ScalingPopup
         }
 
         GameManager.SoundManager.PlaySound("ChallengeUnlocked", 1.0f);
+        isActive = true;
         Show();
     }
 
