@@ -35,6 +35,8 @@ public class SlidingPopup : Popup
 		
 		IsActive = true;
 		
+		EventDelegate.Remove(tweener.onFinished, HideComplete);
+		EventDelegate.Remove(tweener.onFinished, Destroy);
 		EventDelegate.Add(tweener.onFinished, ShowComplete, true);
 		tweener.Play(true);
 	}
