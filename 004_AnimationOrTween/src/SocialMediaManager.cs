@@ -835,7 +835,7 @@ public class SocialMediaManager : MonoBehaviour
         if (string.IsNullOrEmpty(response))
         {
             Debug.Log("Facebook dialog failed. Probably user cancelled.");
-            DialogFailed(null);
+            InviteFriendsWithRequestFailure();
         }
         else
         {
@@ -858,6 +858,7 @@ public class SocialMediaManager : MonoBehaviour
         {
             { "app_id", FACEBOOK_APP_ID },
             { "title", title },
+            { "message", message },
             { "suggestions", suggestionsArray.ToString() }
         };
         
