@@ -20,6 +20,8 @@ public class StarGoalReminder : MonoBehaviour
 
 	private int scoreGoal;
 
+	private bool goalActive;
+
 	private void ToggleStar(bool isOn)
 	{
 		starOn.enabled = isOn;
@@ -42,6 +44,7 @@ public class StarGoalReminder : MonoBehaviour
 			}
 			// When gameplayEnabled is false, the star and goal label are shown but never lit.
 			trackScore = gameplayEnabled;
+			goalActive = gameplayEnabled;
 		}
 		else
 		{
@@ -55,6 +58,7 @@ public class StarGoalReminder : MonoBehaviour
 				score.enabled = false;
 			}
 			trackScore = false;
+			goalActive = false;
 		}
 	}
 
@@ -74,6 +78,10 @@ public class StarGoalReminder : MonoBehaviour
 
 	private void Update()
 	{
+		if (!goalActive)
+		{
+			return;
+		}
 		// trackScore doubles as the unlit state, so each crossing of the goal toggles the star
 		// just once in either direction.
 		if (trackScore && GameManager.GameScore >= scoreGoal)
