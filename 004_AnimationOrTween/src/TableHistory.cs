@@ -24,7 +24,7 @@ public class TableHistory
 
     /// <summary>
     /// Reward is set only when Place is at or below the tier's number of rewarded placers; Place -1
-    /// also counts as placing.
+    /// does not count as placing.
     /// </summary>
     public ResultData(int age, int tier, int place, int numTop, int[] topPlacers, int[] topScores, int userScore)
     {
@@ -39,7 +39,7 @@ public class TableHistory
       Reward = 0;
 
       int numRewarded = Rewards.GetNumberOfPlacers(Tier);
-      if (Place <= numRewarded) {
+      if (Place >= 0 && Place <= numRewarded) {
         DidLocalUserPlace = true;
         Reward = Rewards.GetRewardFromTierAndPlace(Tier, Place);
       }
@@ -61,7 +61,7 @@ public class TableHistory
       Reward = 0;
 
       int numRewarded = Rewards.GetNumberOfPlacers(Tier);
-      if (Place <= numRewarded) {
+      if (Place >= 0 && Place <= numRewarded) {
         DidLocalUserPlace = true;
         Reward = Rewards.GetRewardFromTierAndPlace(Tier, Place);
       }
