@@ -272,7 +272,7 @@ public class TableList : MonoBehaviour {
 	}
 	
 	private void ShowTables() {
-		if (tableListIsDirty) {
+		if (previousActiveState != currentState || tableListIsDirty) {
 			if (previousActiveState != currentState || tableListIsDirty) {
 				DestroyInstantiatedObjects();
 			}
