@@ -375,6 +375,7 @@ public static class TableManager
         if (response == null)
         {
             Debug.LogWarning("Response from saving poker table is null.");
+            OnUserTablesUpdated(false);
             return;
         }
 
