@@ -327,9 +327,10 @@ public class TableRankBar : MonoBehaviour {
     }
 
     private void StableSort(List<PokerTableUserResponse> list) {
-        // Sorts by score descending; ties that are not the same object return -1 both ways, so the
-        // order among equal scores is left to List.Sort.
-        list.Sort((userA, userB) => userB.HighScore > userA.HighScore ? 1 : userB == userA ? 0 : -1);
+        // Sorts by score descending; users with equal scores keep their existing order.
+        List<PokerTableUserResponse> sorted = list.OrderByDescending(user => user.HighScore).ToList();
+        list.Clear();
+        list.AddRange(sorted);
     }
 
     private Vector3 DetermineBackgroundPosition(int atRank) {
