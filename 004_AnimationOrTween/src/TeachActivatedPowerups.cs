@@ -168,6 +168,7 @@ public class TeachActivatedPowerups : Scenario
     private IEnumerator ExplainPowerupTriggerCoroutine()
     {
         this.timeManager.PauseTimer(true);
+        this.multiManager.Pause();
 
         bool boardUpdated = false;
 
