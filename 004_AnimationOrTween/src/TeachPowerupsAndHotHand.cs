@@ -213,9 +213,9 @@ public class TeachPowerupsAndHotHand : Scenario {
             hotHandReady = true;
         } );
 
-        // The loop also ends when IsClearingDone turns false, so the explanation can begin before
-        // the callback fires.
-        while( !hotHandReady && cardManager.IsClearingDone ) {
+        // The loop waits for both the callback and card clearing to finish before the explanation
+        // begins.
+        while( !hotHandReady || !cardManager.IsClearingDone ) {
             yield return null;
         }
 
