@@ -31,6 +31,15 @@ public class TutorialPopup : MonoBehaviour
         IsDone = true;
 	}
 
+    void OnDestroy()
+    {
+        if (!IsDone)
+        {
+            IsDone = true;
+            instancesActive--;
+        }
+    }
+
     public void Activate()
     {
         // The count only rises on a move from done to open, so calling Activate twice does not
