@@ -138,7 +138,10 @@ public class UIManager : MonoBehaviour
     {
         AdManager.onAdAppear -= MakeRoomForBannerAds;
         AdManager.onAdRemoved -= RestoreBannerAdLocation;
-        instance = null;
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
     /// <summary>
@@ -271,6 +274,10 @@ public class UIManager : MonoBehaviour
         for (int i = 0; i < currentNavButtonSettings.Count; i++)
         {
             NavButtonSettings navButtonSettings = currentNavButtonSettings[i];
+            if (navButtonSettings.navButton == null)
+            {
+                continue;
+            }
             navButtonSettings.navButton.gameObject.transform.localScale = Vector3.one;
             navButtonSettings.navButton.gameObject.SetActive(false);
             navButtonSettings.navButton.pulseTween.enabled = false;
