@@ -79,7 +79,7 @@ public static class Utility
 					IsActive = false;
 
 				//Calculate new deltaTime:
-				float discriminant = (this.velocity * this.velocity) + (2f * this.gravity * deltaY);
+				float discriminant = (this.velocity * this.velocity) + (2f * this.gravity * (endY - currentY));
 				if(discriminant < 0.0f)
 				{
 				    deltaTime = 0.0f;
