@@ -35,6 +35,7 @@ public class VFXManager
                 // manager's list directly, so it assumes the manager is set.
                 return IsMajor
                     && IsQueued
+                    && vfxManager.majorQueuedEffects.Count > 0
                     && vfxManager.majorQueuedEffects[0] == this;
             }
         }
@@ -263,11 +264,12 @@ public class VFXManager
 
     public void EndVFX(VFX effect)
     {
-        // Removing a queued effect does not call EndFX, so no MajorVisualEffectEnd or end callback
-        // follows for it.
+        // Removing a queued effect does not call EndFX, so no end callback follows for it; only
+        // its MajorVisualEffectBegin is balanced here.
         if (majorQueuedEffects.Contains(effect))
         {
             majorQueuedEffects.Remove(effect);
+            GameplayScreen.MajorVisualEffectEnd();
         }
         else if (isInUpdate)
         {
@@ -300,6 +302,10 @@ public class VFXManager
             }
 
             // Queued effects are dropped without EndFX, so their end callbacks never run.
+            for (int q = 0; q < majorQueuedEffects.Count; ++q)
+            {
+                GameplayScreen.MajorVisualEffectEnd();
+            }
             majorQueuedEffects.Clear();
         }
         else
@@ -316,6 +322,10 @@ public class VFXManager
                 majorActiveEffect = null;
             }
 
+            for (int q = 0; q < majorQueuedEffects.Count; ++q)
+            {
+                GameplayScreen.MajorVisualEffectEnd();
+            }
             majorQueuedEffects.Clear();
         }
     }
