@@ -14,6 +14,7 @@ public class WildPartyVFX : VFXManager.VFX
 
 	List<JesterVFX> activeJesters = new List<JesterVFX>();
 	List<JesterVFX> inactiveJesters = new List<JesterVFX>();
+	Dictionary<JesterVFX, Card> jesterCards = new Dictionary<JesterVFX, Card>();
 
 	public WildPartyVFX( System.Action<Card> jesterLandedCB )
 	{
@@ -70,6 +71,7 @@ public class WildPartyVFX : VFXManager.VFX
 			JesterVFX jester = new JesterVFX( cards[i].WorldPosition );
 			jester.LoadContent();
 			activeJesters.Add( jester );
+			jesterCards[jester] = cards[i];
 		} // end for
 	} // end SetAffectedCards
 
@@ -87,8 +89,8 @@ public class WildPartyVFX : VFXManager.VFX
 			{
 				if ( activeJesters[i].IsActive == false )
 				{
-					// Called once per landed jester, always with null rather than the card.
-					jesterLanded( null );
+					// Called once per landed jester, with the card it was dropped on.
+					jesterLanded( jesterCards[activeJesters[i]] );
 					inactiveJesters.Add( activeJesters[i] );
 					activeJesters.RemoveAt( i );
 					// Keeps the index in step after RemoveAt.
