@@ -11,9 +11,9 @@ public class ElectricityVFX : VFXManager.VFX
 
 	public void SetPosition( Vector3 position )
 	{
-		// Requires LoadContent first; the world position is converted to local space and z
-		// flattened to the UI plane.
-		position = gameObject.transform.InverseTransformPoint( position );
+		// Requires LoadContent first; the world position is converted to the effects panel's local
+		// space and z flattened to the UI plane.
+		position = gameObject.transform.parent.InverseTransformPoint( position );
 		position.z = 0.0f;
 		gameObject.transform.localPosition = position;
 	}

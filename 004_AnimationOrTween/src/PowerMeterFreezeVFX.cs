@@ -58,9 +58,9 @@ public class PowerMeterFreezeVFX : VFXManager.VFX
 			// its particles to stop.
 			if ( meterIceExplosionObject.activeSelf == false )
 			{
-				// The meter location is a world point; converting it into the burst's own local
+				// The meter location is a world point; converting it into the effects panel's local
 				// space and zeroing z keeps it on the UI plane.
-				Vector3 localIceLocation = meterIceExplosionObject.transform.InverseTransformPoint( UIManager.MultiplierMeterLocation );
+				Vector3 localIceLocation = meterIceExplosionObject.transform.parent.InverseTransformPoint( UIManager.MultiplierMeterLocation );
 				localIceLocation.z = 0f;
 				meterIceExplosionObject.transform.localPosition = localIceLocation;
 
