@@ -22,9 +22,9 @@ public class PowerupDiscountPopup : MonoBehaviour
 		costLabel.text = string.Format (Localization.Get ("806"), PowerupManager.PowerupCost (powType));
 		buttonCost.text = costLabel.text;
 		descriptionLabel.text = PowerupManager.PowerupLongDescription(powType);
-		// Shows the percentage taken off: with Discount 0.75 the label gets 25. The cast
-		// truncates, so 0.333 gives 66.
-		discountLabel.text = string.Format(Localization.Get("586"), (int)((1 - PowerupManager.Discount) * 100));
+		// Shows the percentage taken off, rounded: with Discount 0.75 the label gets 25, and 0.333
+		// gives 67.
+		discountLabel.text = string.Format(Localization.Get("586"), Mathf.RoundToInt((1 - PowerupManager.Discount) * 100));
 
 		// A cost of zero or below is shown as a full 100 percent discount, whatever Discount
 		// holds.
