@@ -909,9 +909,9 @@ public class CardManager : MonoBehaviour
         // List shuffle
         for (int i = 0; i < (waitingList.Count - 1); ++i)
         {
-            // The upper bound of Random.Range is exclusive, so the last element is never picked as
-            // a swap target.
-            int swpIndex = UnityEngine.Random.Range(i, waitingList.Count - 1);
+            // The upper bound of Random.Range is exclusive, so the bound is the count and any
+            // remaining element can be picked.
+            int swpIndex = UnityEngine.Random.Range(i, waitingList.Count);
             GameBoard.BoardCellData swpCellData = waitingList[swpIndex];
             waitingList[swpIndex] = waitingList[i];
             waitingList[i] = swpCellData;
