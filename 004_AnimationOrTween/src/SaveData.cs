@@ -43,7 +43,6 @@ public class SaveData
     {
         SplitTest.Initialize();
 
-        // Issue#1754
         foreach (ProfileData profile in Profiles)
         {
             // Every profile's chips are overwritten with the starting coin amount.

@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Jobs 3-8, 21 and 23: challenges, combos, special cards, powerups, hot hand, hints, tutorials and the automated
-	/// tester, in levels started as the Player starts them and played by presses through UICamera.
+	/// Challenges, combos, special cards, powerups, hot hand, hints, tutorials and the automated tester, in levels started
+	/// as the Player starts them and played by presses through UICamera.
 	/// </summary>
 	public class GameplayExtrasTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Jobs 12-16: Facebook account, tables, inbox, leaderboard, save and sync, against the server stand-in.
+	/// Facebook account, tables, inbox, leaderboard, save and sync, against the server stand-in.
 	/// Each test has Facebook ids of its own (the server lives for the whole run); "id:name" lists are the friends.
 	/// </summary>
 	public class SocialTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Solo play (jobs 1, 2, 6's purchase, 9 and 10): the saga map, a level's powerup selection, the game on the board through
+	/// Solo play: the saga map, a level's powerup selection, the game on the board through
 	/// touches, keep playing and the results, all as the Player starts the game.
 	/// </summary>
 	public class SoloTests

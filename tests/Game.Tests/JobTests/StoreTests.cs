@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 11, 17-20 and 22: chips and lives, in-app purchases, ads, analytics, settings and menus, cheats.</summary>
+	/// <summary>Chips and lives, in-app purchases, ads, analytics, settings and menus, cheats.</summary>
 	public class StoreTests
 	{
 		const string Product = "com.belrolix.pokerpuzzle.product_";
