@@ -1,4 +1,4 @@
-// Examples: the calls a caller of the Windows Phone bridge (002) and the utility library (003) writes, printing what comes back.
+// Examples: the calls a caller of the Windows Phone bridge (BradaNo.WindowsPhone) and the utility library (Part) writes, printing what comes back.
 using System;
 using System.Collections.Generic;
 using BradaNo.WindowsPhone;
@@ -41,7 +41,7 @@ static class Program
 
 	static void Main()
 	{
-		Console.WriteLine("== 002 WindowsPhoneInterface ==");
+		Console.WriteLine("== BradaNo.WindowsPhone: WindowsPhoneInterface ==");
 		int received = 0;
 		WindowsPhoneInterface.ToastNotificationReceived += toast => { received++; Console.WriteLine("  toast: " + string.Join(", ", toast)); };
 		WindowsPhoneInterface.TileChannelUriReceived += uri => { received++; Console.WriteLine("  tile channel: " + uri); };
@@ -51,7 +51,7 @@ static class Program
 		Console.WriteLine("  ParseObjectId: " + (WindowsPhoneInterface.ParseObjectId ?? "null"));
 		Console.WriteLine("  events received: " + received);
 
-		Console.WriteLine("== 003 GameObjectPool<Chip> (2 to start, at most 3) ==");
+		Console.WriteLine("== Part: GameObjectPool<Chip> (2 to start, at most 3) ==");
 		Transform tray = new GameObject("Tray").transform;
 		Chip source = new GameObject("Chip").AddComponent<Chip>();
 		source.transform.parent = tray;
@@ -72,7 +72,7 @@ static class Program
 		Engine.RunFrames(1, Step);
 		Console.WriteLine("  after Dispose: tray holds " + tray.childCount + " (" + tray.GetChild(0).name + ")");
 
-		Console.WriteLine("== 003 Manager<SoundBoard> ==");
+		Console.WriteLine("== Part: Manager<SoundBoard> ==");
 		SoundBoard board = new GameObject("Board").AddComponent<SoundBoard>();
 		GameObject spare = new GameObject("Spare");
 		SoundBoard duplicate = spare.AddComponent<SoundBoard>();
@@ -81,14 +81,14 @@ static class Program
 		Engine.RunFrames(1, Step);
 		Console.WriteLine("  after destroying Board, Instance is " + (SoundBoard.Instance == null ? "null" : SoundBoard.Instance.name));
 
-		Console.WriteLine("== 003 StateMachine<Lamp> ==");
+		Console.WriteLine("== Part: StateMachine<Lamp> ==");
 		Lamp lamp = new GameObject("Lamp").AddComponent<Lamp>();
 		lamp.TurnOn();
 		Engine.RunFrames(2, Step);
 		lamp.TurnOff();
 		Engine.RunFrames(1, Step);
 
-		Console.WriteLine("== 003 extensions ==");
+		Console.WriteLine("== Part: extensions ==");
 		GameObject table = new GameObject("Table");
 		table.transform.position = new Vector3(10f, 0f, 0f);
 		GameObject seat = table.AddNewChild("Seat", new Vector3(1f, 2f, 0f));
