@@ -93,7 +93,6 @@ public class AnimatedList : MonoBehaviour
 	private Action MoveItemCompleteCallback;
 	private Action ScrollCompleteCallback;
 	private float adjustedPrimaryMoveDuration;
-	private AnimationCurve scrollAnimationCurve;
 
 	public GameObject GetItem(int position)
 	{
@@ -337,7 +336,6 @@ public class AnimatedList : MonoBehaviour
 		// Create CAC for the ease in out
 		float scrollEndTime = Time.time + duration;
 		AnimationCurve curve = AnimationCurve.EaseInOut(Time.time, mainPanel.cachedTransform.localPosition.y, scrollEndTime, finalScrollPosition);
-		scrollAnimationCurve = curve;
 
 		// Ends once the curve's end time has passed, then settles exactly on the end value.
 		while(Time.time < scrollEndTime)
