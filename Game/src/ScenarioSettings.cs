@@ -276,8 +276,7 @@ public class ScenarioSettings : MonoBehaviour
             {
                 if (PowerupManager.IsPowerupInInventory(this.Powerups.Forced[i]))
                 {
-                    // This removes by the index into Forced, not by powerup type.
-                    PowerupManager.RemovePowerup(i);
+                    PowerupManager.RemovePowerup(Array.IndexOf(PowerupManager.PowerupInventory, this.Powerups.Forced[i]));
                 }
             }
         }

@@ -161,6 +161,30 @@ namespace Game.Tests
 			Assert.Equal(bought == 0, ReferenceManager.Object.PurchaseChipsPopup.IsActive);
 		}
 
+		[Fact]
+		public void AForcedPowerupBehindABoughtOneLeavesTheInventoryWithTheLevel()
+		{
+			GameHarness.InFreshGame(typeof(SoloTests), nameof(ForcedBody));
+		}
+
+		static void ForcedBody()
+		{
+			GameHarness.Start();
+			UserData.Chips = 2000;
+			GameHarness.Press("ScenarioManager PlayScenario " + GenericLevel);
+			GameHarness.Run(1f);
+			GameHarness.Press("PowerupSelectionItemSingleplayer/Powerup1 OnClick");
+			GameHarness.Press("PowerupDetailsPopup BuyPowerupButtonPressed");
+			// The level forces BatteryBoost from its replay on: it is given into the slot after the bought ClockCraze.
+			ScenarioManager.GameplaySettings.Powerups.Forced = new[] { PowerupType.BatteryBoost };
+			GameHarness.Press("ScenarioManager PlayScenario " + GenericLevel);
+			GameHarness.Run(1f);
+			Assert.Equal(new[] { PowerupType.ClockCraze, PowerupType.BatteryBoost }, PowerupManager.PowerupInventory);
+
+			GameHarness.Press("PowerupSelectionScreen GoBack");
+			Assert.Equal(new[] { PowerupType.ClockCraze }, PowerupManager.PowerupInventory);
+		}
+
 		[Theory]
 		[InlineData(2000, true)]
 		[InlineData(50, false)]
