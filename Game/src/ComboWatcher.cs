@@ -27,6 +27,11 @@ public class ComboWatcher : MonoBehaviour
         
     }
     
+    protected virtual void Reset()
+    {
+        
+    }
+    
     protected void TriggerDisplay(MatchBase match, string titleText, string awardText)
     {
         // Score runs before the flyout, so the bonus is applied even though the display is queued.
