@@ -169,12 +169,7 @@ namespace Game.Tests
 
 		static void ForcedBody()
 		{
-			GameHarness.Start();
-			UserData.Chips = 2000;
-			GameHarness.Press("ScenarioManager PlayScenario " + GenericLevel);
-			GameHarness.Run(1f);
-			GameHarness.Press("PowerupSelectionItemSingleplayer/Powerup1 OnClick");
-			GameHarness.Press("PowerupDetailsPopup BuyPowerupButtonPressed");
+			BuyBody(2000, 1);
 			// The level forces BatteryBoost from its replay on: it is given into the slot after the bought ClockCraze.
 			ScenarioManager.GameplaySettings.Powerups.Forced = new[] { PowerupType.BatteryBoost };
 			GameHarness.Press("ScenarioManager PlayScenario " + GenericLevel);
